@@ -1,0 +1,5 @@
+using System.IO;
+using SELSALIO.Common;
+
+namespace SELSALIO.Common.File {
+}

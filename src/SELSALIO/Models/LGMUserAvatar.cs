@@ -1,0 +1,18 @@
+using SELSALIO.Common;
+using SELSALIO.Common.Animation;
+
+namespace SELSALIO.Models
+{
+	/// <summary>
+	/// Holds no state of its own, so it behaves exactly like its base object.
+	/// </summary>
+	public class LGMUserAvatar : LGMObject
+   {
+   
+      public LGMUserAvatar()
+      {
+      
+      }
+
+   }
+}
