@@ -1,0 +1,2 @@
+// The application is a static singleton: tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
