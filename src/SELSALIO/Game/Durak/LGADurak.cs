@@ -104,14 +104,14 @@ namespace SELSALIO.Game.Durak
 
 		protected sealed override void onAnalyseTableData(LGData data)
 		{
-			// The base reads the convention first; the model settings below depend on it.
-			base.onAnalyseTableData(data);
-
 			(m_model as LGMDurak).gameTypeSet((m_convention as LGMDurakConvention).m_gameType);
 			(m_model as LGMDurak).teamsSet((m_convention as LGMDurakConvention).m_team);
 			(m_model as LGMDurak).prioritySet((m_convention as LGMDurakConvention).m_priority);
 			(m_model as LGMDurak).addnearonlySet((m_convention as LGMDurakConvention).m_addnearonly);
 			(m_model as LGMDurak).quickSet((m_convention as LGMDurakConvention).m_quick);
+			// The model gets the options above before the base loads a saved game into it.
+			base.onAnalyseTableData(data);
+
 			// Every seat starts with full turn and game time from the convention.
 			foreach (LGMGamePlace place in m_model.m_places)
 			{

@@ -29,7 +29,7 @@ namespace SELSALIO.Game.Common.Card
         /// Builds a field inside the parent's child named templateName, whose child "card" sets the
         /// size of every card. Cards that already exist in the model are restored at once.
         /// </summary>
-        public static LGVCardField field(LGMCardField f, LGVGame parent, string templateName, int resizeType)
+        public static LGVCardField field(LGMCardField f, LGVGame parent, string templateName, int resizeType = 0)
         {
             GameObject fieldGo = LGVCardSpriteStorage.current.FieldPrefab.instantiate();
             LGVCardField cardField = fieldGo.GetComponent<LGVCardField>();

@@ -44,7 +44,7 @@ namespace SELSALIO.Game.Common.Card {
 			, LGVGame parent
 			, LGVGamePlace place
 			, string templateName
-			, Dictionary <string, int> props
+			, Dictionary <string, int> props = null
 		){
 			GameObject handObj = LGVCardSpriteStorage.current.HandActivePrefab.instantiate ( );
 			

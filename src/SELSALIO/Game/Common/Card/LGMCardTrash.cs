@@ -1,0 +1,7 @@
+namespace SELSALIO.Game.Common.Card {
+    /// <summary>
+    /// Cards out of play.
+    /// </summary>
+    public class LGMCardTrash : LGMCardCollection {
+    }
+}
