@@ -155,11 +155,16 @@ namespace GameServer
             return pack;
         }
 
-        /// <summary>The balance as the client's LGCommon.balanceDecode(value, key) reads it:
-        /// the amount in hundredths as a plain decimal string; the session key is not used.</summary>
+        /// <summary>The balance (in hundredths) as the client's LGCommon.balanceDecode(value, key) reads it,
+        /// key = the session key issued at logon.</summary>
         public static string balanceEncode(long cents, string key)
         {
-            return cents.ToString(CultureInfo.InvariantCulture);
+            byte[] v = Encoding.UTF8.GetBytes(cents.ToString(CultureInfo.InvariantCulture));
+            byte[] k = Encoding.UTF8.GetBytes(key ?? string.Empty);
+            StringBuilder sb = new StringBuilder();
+            for (int i = 0; i < v.Length; i++)
+                sb.Append((k.Length > 0 ? v[i] ^ k[i % k.Length] : v[i]).ToString("X2"));
+            return sb.ToString();
         }
 
         /// <summary>Strings the client URL-encodes into attributes (login, password, nick, city names).</summary>
