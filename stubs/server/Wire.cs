@@ -156,7 +156,7 @@ namespace GameServer
         }
 
         /// <summary>The balance (in hundredths) as the client's LGCommon.balanceDecode(value, key) reads it,
-        /// key = the session key issued at logon.</summary>
+        /// in the form of LGCommon.xorEncode2: UTF-8 bytes xor the session key, two hex digits a byte.</summary>
         public static string balanceEncode(long cents, string key)
         {
             byte[] v = Encoding.UTF8.GetBytes(cents.ToString(CultureInfo.InvariantCulture));
