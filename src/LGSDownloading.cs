@@ -1,14 +1,10 @@
 using UnityEngine;
 using UnityEngine.UI;
 using SELSALIO.Common.Events;
-using SELSALIO.Modules.Event;
-using SELSALIO.Modules.Loader;
 using SELSALIO.Modules.Navigator;
-using SELSALIO.Modules.Controller;
 using SELSALIO.Models;
 using SELSALIO.Modules.Session;
 using SELSALIO.Modules.Modal;
-using SELSALIO.Modules.Processor;
 using SELSALIO.Modules.Prefab;
 
 public class LGSDownloading : LGVSceneBase 

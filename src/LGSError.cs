@@ -2,10 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using SELSALIO.Modules.Navigator;
 using SELSALIO.Modules;
-using SELSALIO.Modules.Session.Modals;
 using SELSALIO.Common;
-using SELSALIO.Common.Support;
-using SELSALIO.Models.User;
 
 /// <summary>
 /// Error screen: shows a message passed in as scene content, with only the back button and a

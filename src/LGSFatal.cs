@@ -2,10 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using SELSALIO.Modules.Navigator;
 using SELSALIO.Modules;
-using SELSALIO.Modules.Session.Modals;
 using SELSALIO.Common;
-using SELSALIO.Common.Support;
-using SELSALIO.Models.User;
 
 /// <summary>
 /// Fatal error screen: like the error screen but with a close button that steps back through the

@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using SELSALIO.Modules.Navigator;
 using SELSALIO.Modules;
-using SELSALIO.Modules.Session.Modals;
-using SELSALIO.Models.User;
 using SELSALIO.Common;
 
 /// <summary>

@@ -3,12 +3,10 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using SELSALIO.Modules.Navigator;
 using SELSALIO.Modules;
-using SELSALIO.Modules.Session.Modals;
 using SELSALIO.Common.Events;
 using SELSALIO.Modules.Session;
 using SELSALIO.Common;
 using SELSALIO.Modules.Prefab;
-using SELSALIO.Models.User;
 
 /// <summary>
 /// Main menu: keeps one cell per room path and updates their counters from point info replies and

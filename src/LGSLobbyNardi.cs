@@ -4,7 +4,6 @@ using SELSALIO.Modules;
 using SELSALIO.Modules.Navigator;
 using SELSALIO.Modules.Session;
 using SELSALIO.Models;
-using LG.Defines;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using SELSALIO.Common.Events;
 using SELSALIO.Modules;
 using SELSALIO.Modules.Navigator;
-using SELSALIO.Modules.Event;
 using SELSALIO.Modules.Session;
 using SELSALIO.Common.File;
 using SELSALIO.Models;

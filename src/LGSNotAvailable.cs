@@ -1,10 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using SELSALIO.Common.Events;
-using SELSALIO.Modules.Event;
-using SELSALIO.Modules.Loader;
 using SELSALIO.Modules.Navigator;
-using SELSALIO.Modules.Controller;
 using SELSALIO.Models;
 
 public class LGSNotAvailable : LGVSceneBase 

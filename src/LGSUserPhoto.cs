@@ -6,9 +6,7 @@ using System.Collections.Generic;
 using MiniJSON;
 
 using SELSALIO.Common.Events;
-using SELSALIO.Common.HttpClient;
-using SELSALIO.Common.Geometry;
-using SELSALIO.Modules.LGApplication;
+using SELSALIO.Modules;
 using SELSALIO.Modules.Navigator;
 using SELSALIO.Modules.Modal;
 using SELSALIO.Models;
@@ -143,7 +141,7 @@ public class LGSUserPhoto : LGVSceneBase {
 		}
 		if(m_user.m_photoList.Count>0)
 			onCenterPhoto(0);
-		SELSALIO.Modules.LGApplication.LGApplication.app().modalmanager().modalWaitHide(false);
+		SELSALIO.Modules.LGApplication.app().modalmanager().modalWaitHide(false);
 	}
 
 	public void onPhotoInfo(LGEvent e){

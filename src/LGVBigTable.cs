@@ -3,9 +3,6 @@ using UnityEngine.UI;
 using SELSALIO.Models;
 using SELSALIO.Common;
 using SELSALIO.Modules;
-using SELSALIO.Modules.Game;
-using SELSALIO.Modules.Log;
-using SELSALIO.Modules.Screen;
 
 /// <summary>
 /// Lobby view of one table: stake, time, info texts, a seat layout for 2 to 10 places, and play or

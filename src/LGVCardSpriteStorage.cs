@@ -3,15 +3,8 @@ using System.Collections.Generic;
 using SELSALIO.Common.Events;
 using SELSALIO.Game.Common.Convention;
 using SELSALIO.Game.Common.Modal;
-using SELSALIO.Game.Common.Account;
 using SELSALIO.Common;
-using SELSALIO.Game.Common.Cloud;
-using SELSALIO.Game.Common.Network;
-using SELSALIO.Modules.Account;
-using SELSALIO.Modules.Network.Transport;
 using SELSALIO.Modules.Prefab;
-using SELSALIO.Common.Async;
-using SELSALIO.Game.Client.Network;
 
 /// <summary>
 /// Holds the sprite arrays and card prefabs set in the inspector; awake publishes this instance as

@@ -7,21 +7,11 @@ using SELSALIO.Models;
 using SELSALIO.Game.Common.Convention;
 using SELSALIO.Game.Common.Data;
 using SELSALIO.Game.Nardi.Convention;
-using SELSALIO.Game.Nardi.Data;
 using SELSALIO.Game.Nardi.Place;
 using SELSALIO.Game.Common.Place;
-using SELSALIO.Net;
-using SELSALIO.Settings;
-using SELSALIO.Resources;
-using SELSALIO.Bugsnag;
 using SELSALIO.Models;
 using SELSALIO.Modules;
-using SELSALIO.Utils;
-using SELSALIO.Views;
-using SELSALIO.Canvas;
-using SELSALIO.Modules.Scene;
 using SELSALIO.Modules.Modal;
-using SELSALIO.Modules.Caption;
 
 
 public class LGVNardidConvention : LGVNardiConvention 

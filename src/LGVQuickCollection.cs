@@ -3,14 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using SELSALIO.Common;
 using SELSALIO.Models;
-using SELSALIO.Controllers;
 using SELSALIO.Common.File;
-using SELSALIO.Modules.Connectivity;
-using SELSALIO.Modules.Connectivity.Event;
-using SELSALIO.Scenes;
 using SELSALIO.Modules;
-using SELSALIO.Views;
-using SELSALIO.Models.Bonus;
 
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Stores;
 using SELSALIO.Models;
 using SELSALIO.Modules;
 using SELSALIO.Common;

@@ -9,7 +9,6 @@ using SELSALIO.Modules.Navigator;
 using SELSALIO.Modules.Session;
 using SELSALIO.Models;
 
-using LG.Pay;
 
 /// <summary>
 /// One caption/value row in a table info section.

@@ -9,7 +9,6 @@ using SELSALIO.Modules.Navigator;
 using SELSALIO.Modules.Session;
 using SELSALIO.Models;
 
-using LG.Pay;
 
 /// <summary>
 /// Section with a caption. Rows are parented under CellPlace.

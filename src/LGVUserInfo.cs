@@ -8,15 +8,11 @@ using UnityEngine.Advertisements;
 
 using SELSALIO;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.HttpClient;
-using SELSALIO.Common.Geometry;
-using SELSALIO.Modules.LGApplication;
+using SELSALIO.Modules;
 using SELSALIO.Modules.Chat;
 using SELSALIO.Models;
 using SELSALIO.Common;
 using SELSALIO.Modules.Navigator;
-using SELSALIO.Modules.Award;
-using SELSALIO.Modules.Tournament;
 using MiniJSON;
 
 public class LGVUserInfo : LGVObject {

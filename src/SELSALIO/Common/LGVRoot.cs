@@ -180,10 +180,10 @@ namespace SELSALIO.Common
 
 			if(TouchScreenKeyboard.visible)
 			{
-				GameObject focus = EventSystem.current.currentSelectedGameObject;
-				if(focus != null)
+				GameObject selected = EventSystem.current.currentSelectedGameObject;
+				if(selected != null)
 				{
-					InputField input = focus.GetComponent<InputField>();
+					InputField input = selected.GetComponent<InputField>();
 					if (input != null)
 					{
 						// позиционируем экран
@@ -218,7 +218,7 @@ namespace SELSALIO.Common
 					}
 					else
 					{
-						LGEventManager.manager().eventSend(this,"escape");
+						LGEventManager.manager().eventSend(this,"escape",null);
 					}
 				}
 			}

@@ -1,9 +1,6 @@
 using System;
 using SELSALIO.Common;
-using SELSALIO.Common.Animation;
 using SELSALIO.Modules;
-using SELSALIO.Modules.Data;
-using SELSALIO.Modules.Networking;
 using SELSALIO.Modules.Session;
 using SELSALIO.Modules.Storage;
 

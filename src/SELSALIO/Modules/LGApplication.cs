@@ -7,7 +7,6 @@ using SELSALIO.Common.Threads;
 using SELSALIO.Models;
 using SELSALIO.Modules.Storage;
 using SELSALIO.Modules.Navigator;
-using SELSALIO.Modules.Storage.Preferences;
 using SELSALIO.Modules.Chat;
 using SELSALIO.Modules.Session;
 using SELSALIO.Modules.Bank;

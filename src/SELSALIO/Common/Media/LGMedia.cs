@@ -23,7 +23,7 @@ namespace SELSALIO.Common.Media
 
 		public static void takePhoto()
 		{
-			LGEventManager.manager().eventSend(LGEventManager.manager(), eventCameraOpen);
+			LGEventManager.manager().eventSend(LGEventManager.manager(), eventCameraOpen, null);
 		}
 
 		public static void uploadPhoto()
@@ -39,7 +39,7 @@ namespace SELSALIO.Common.Media
 		public static void Close()
 		{
 			// Sent with no data and error 0.
-			LGEventManager.manager().eventSend(eventCameraClose, null, 0);
+			((LGObject)LGEventManager.manager()).eventSend(eventCameraClose, null, 0);
 		}
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using SELSALIO.Common.Events;
 
 namespace SELSALIO.Common.Sockets {
     /// <summary>

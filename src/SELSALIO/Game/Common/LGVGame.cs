@@ -13,7 +13,6 @@ using SELSALIO.Game.Common.Data;
 using SELSALIO.Game.Common.Modal;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Modules.Modal;
-using SELSALIO.Views.UI;
 
 namespace SELSALIO.Game.Common {
 

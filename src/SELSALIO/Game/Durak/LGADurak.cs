@@ -4,7 +4,6 @@ using UnityEngine;
 
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Controller;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Convention;
 using SELSALIO.Game.Common.Data;
@@ -12,7 +11,6 @@ using SELSALIO.Game.Common.Place;
 using SELSALIO.Game.Durak.Convention;
 using SELSALIO.Models;
 using SELSALIO.Modules;
-using SELSALIO.Services;
 
 namespace SELSALIO.Game.Durak
 {

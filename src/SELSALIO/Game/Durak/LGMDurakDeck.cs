@@ -2,25 +2,17 @@ using System;
 using System.Linq;
 using UnityEngine;
 using SELSALIO.Common;
-using SELSALIO.Common.Protocol;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Device;
-using SELSALIO.Common.Components;
-using SELSALIO.Common.UI;
 using SELSALIO.Models;
 using SELSALIO.Game;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Card;
-using SELSALIO.Game.Common.Timer;
 using SELSALIO.Game.Common.Convention;
 using SELSALIO.Game.Common.Place;
-using SELSALIO.Game.Common.Adapter;
-using SELSALIO.Game.Common.Chat;
 using SELSALIO.Game.Common.Data;
 using SELSALIO.Game.Durak;
 using SELSALIO.Game.Durak.Convention;
 using SELSALIO.Game.Durak.Place;
-using SELSALIO.Game.Durak.Adapter;
 
 namespace SELSALIO.Game.Durak {
   public class LGMDurakDeck : LGMCardDeck {

@@ -3,13 +3,11 @@ using System.Linq;
 using UnityEngine;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.UI;
 using SELSALIO.Models;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Data;
 using SELSALIO.Game.Common.Card;
 using SELSALIO.Game.Common.Place;
-using SELSALIO.Game.Common.Timer;
 using SELSALIO.Game.Durak;
 using SELSALIO.Game.Durak.Place;
 

@@ -1,6 +1,5 @@
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Game.Backgammon;
 using SELSALIO.Game.Common.Board;
 using System;
 using UnityEngine;

@@ -1,6 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
+using SELSALIO.Common;
+using SELSALIO.Common.Events;
 
 namespace SELSALIO.Game.Slots
 {

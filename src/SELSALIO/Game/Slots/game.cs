@@ -8,7 +8,6 @@ using UnityEngine.EventSystems;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using SELSALIO.Modules;
-using SELSALIO.Modules.Auth;
 using SELSALIO.Modules.Session;
 
 namespace SELSALIO.Game.Slots
@@ -1433,7 +1432,7 @@ namespace SELSALIO.Game.Slots
             return false;
         }
 
-        public static LGEvent eventSend(string name, object data, long error)
+        public static LGEvent eventSend(string name, object data, long error = 0)
         {
             if (m_game != null && m_game.m_dispatcher != null)
             {

@@ -1,10 +1,8 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using SELSALIO.Common;
-using SELSALIO.Common.Errors;
 using SELSALIO.Common.Events;
 using SELSALIO.Modules;
-using SELSALIO.Modules.Preload;
 using SELSALIO.Modules.Prefab;
 
 namespace SELSALIO.Modules.Modal

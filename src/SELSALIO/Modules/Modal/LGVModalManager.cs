@@ -3,11 +3,8 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Errors;
 using SELSALIO.Modules.Session;
-using SELSALIO.Modules.Preload;
 using SELSALIO.Modules.Prefab;
-using SELSALIO.Modules.Sound;
 using SELSALIO.Models;
 
 namespace SELSALIO.Modules.Modal

@@ -3,7 +3,6 @@ using SELSALIO.Modules.Prefab;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using SELSALIO.Modules.Session;
-using SELSALIO.UI.Dialog;
 using SELSALIO.Models;
 
 namespace SELSALIO.Modules.Navigator

@@ -2,7 +2,6 @@ using UnityEngine;
 
 
 using SELSALIO.Common;
-using SELSALIO.Common.Utils;
 using SELSALIO.Common.Events;
 
 namespace SELSALIO.Modules.Session 

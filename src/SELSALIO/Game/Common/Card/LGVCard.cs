@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using SELSALIO.Game.Common.Card;
-using SELSALIO.Common.Visual;
-using SELSALIO.Common.Content.Json;
 
 using SELSALIO.Common.Events;
 

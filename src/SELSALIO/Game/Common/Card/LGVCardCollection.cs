@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SELSALIO.Common.Visual;
 
 namespace SELSALIO.Game.Common.Card {
     public class LGVCardCollection : LGVActiveObject, ILGVCardCollection

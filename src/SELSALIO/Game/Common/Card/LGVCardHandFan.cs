@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using SELSALIO.Common;
 using SELSALIO.Game.Common.Place;
-using SELSALIO.Views.UI;
 
 namespace SELSALIO.Game.Common.Card {
 	/// <summary>

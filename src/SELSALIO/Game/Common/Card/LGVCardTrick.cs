@@ -1,21 +1,8 @@
 using UnityEngine;
 using SELSALIO.Common;
-using SELSALIO.Common.Async;
-using SELSALIO.Common.DataModels.Account;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Market;
-using SELSALIO.Game.Client.Network;
-using SELSALIO.Game.Common.Account;
-using SELSALIO.Game.Common.Cloud;
-using SELSALIO.Game.Common.Market;
 using SELSALIO.Game.Common.Modal;
-using SELSALIO.Game.Common.Network;
 using SELSALIO.Game.Common.Place;
-using SELSALIO.Game.Common.Protocol;
-using SELSALIO.Game.Common.Session;
-using SELSALIO.Modules.Account;
-using SELSALIO.Modules.Network.Transport;
-using SELSALIO.Modules.Storage.File;
 using NetSizeT = System.UInt32;
 
 using UnityEngine.UI;

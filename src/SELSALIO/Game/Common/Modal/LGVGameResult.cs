@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using SELSALIO.Game.Common.Data;
 using SELSALIO.Modules;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Android;
 using SELSALIO.Modules.Modal;
 using SELSALIO.Modules.Session;
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using SELSALIO.Game.Common.Data;
 using SELSALIO.Common.Events;
 using SELSALIO.Modules;
-using SELSALIO.Common.Android;
 using SELSALIO.Modules.Modal;
 
 namespace SELSALIO.Game.Common.Modal
