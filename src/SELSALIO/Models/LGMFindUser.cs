@@ -3,61 +3,71 @@ using SELSALIO.Common;
 
 namespace SELSALIO.Models
 {
-    /// <summary>
-    /// One user search: its filters, the key made of them and the users found. The key joins the
-    /// filters with "/" (nick/gender/online/country/countryGeo, e.g. "ann/2/1/0/7"), so lgFind reads
-    /// them back from the right and a nick may hold "/" itself. The users found count as valid for
-    /// 30000 ms (30 s) after they arrive.
-    /// </summary>
-    public class LGMFindUser : LGMObject
-    {
-        public string m_key;
-        public string m_nick;
-        public int m_gender;
-        public bool m_online;
-        public int m_country;
-        public int m_countryGeo;
+	/// <summary>
+	/// One user search: its filters, kept in the key that names it, and the users found. Found
+	/// users count for five minutes.
+	/// </summary>
+	public class LGMFindUser : LGMObject
+	{
+		public string m_key;
+		public string m_nick;
+		public int m_gender;
+		public bool m_online;
+		public int m_country;
+		public int m_countryGeo;
 
-        private List<LGMUser> _m_users;
-        private long m_lastUpdate;
+		private List<LGMUser> m_usersValue;
+		private long m_lastUpdate;
 
-        public List<LGMUser> m_users
-        {
-            get { return _m_users; }
-            set
-            {
-                _m_users = value;
-                m_lastUpdate = LGCommon.now();
-            }
-        }
+		protected LGMFindUser(string key)
+		{
+			m_key = key;
+			m_lastUpdate = 0;
 
-        public string eventFindUser
-        {
-            get { return "/event/find/user/" + m_key; }
-        }
+			// the key is nick|gender|online|country|countryGeo; the nick may hold '|' itself
+			string[] part = key.Split('|');
+			int n = part.Length;
+			m_nick = string.Join("|", part, 0, n - 4);
+			m_gender = LGCommon.stringToInt(part[n - 4]);
+			m_online = part[n - 3] == "1";
+			m_country = LGCommon.stringToInt(part[n - 2]);
+			m_countryGeo = LGCommon.stringToInt(part[n - 1]);
+		}
 
-        public static string makeKey(string nick, int gender, bool online, int country, int countryGeo)
-        {
-            return nick + "/" + gender + "/" + (online ? "1" : "0") + "/" + country + "/" + countryGeo;
-        }
+		public static string makeKey(string nick, int gender, bool online, int country, int countryGeo)
+		{
+			return nick + "|" + gender + "|" + (online ? "1" : "0") + "|" + country + "|" + countryGeo;
+		}
 
-        public static LGMFindUser lgFind(string key)
-        {
-            string[] part = key.Split('/');
-            int n = part.Length;
-            LGMFindUser f = new LGMFindUser();
-            f.m_key = key;
-            f.m_nick = string.Join("/", part, 0, n - 4);
-            f.m_gender = LGCommon.stringToInt(part[n - 4]);
-            f.m_online = part[n - 3] == "1";
-            f.m_country = LGCommon.stringToInt(part[n - 2]);
-            f.m_countryGeo = LGCommon.stringToInt(part[n - 1]);
-            return f;
-        }
+		public static LGMFindUser lgFind(string key)
+		{
+			return new LGMFindUser(key);
+		}
 
-        public bool isValid()
-        {
-            return m_users != null && m_lastUpdate + 30000L >= LGCommon.now();
-        }
-    }
+		public string eventFindUser
+		{
+			get
+			{
+				return "/event/find/user/" + m_key;
+			}
+		}
+
+		public List<LGMUser> m_users
+		{
+			get
+			{
+				return m_usersValue;
+			}
+			set
+			{
+				m_usersValue = value;
+				m_lastUpdate = LGCommon.now();
+			}
+		}
+
+		public bool isValid()
+		{
+			return m_usersValue != null && m_lastUpdate + 300000L >= LGCommon.now();
+		}
+	}
 }

@@ -1,51 +1,80 @@
 using SELSALIO.Common;
 using SELSALIO.Modules;
-using SELSALIO.Modules.Storage;
 
 namespace SELSALIO.Models
 {
 	/// <summary>
-	/// Gift model, an item of the gift catalogue. Its name and icon are derived from the id; the
-	/// storage fills the availability and unit fields from "/gift/info".
+	/// Gift of the catalogue, as LGMAward is for awards: name and icon follow the id, the
+	/// availability and unit fields come from "/gift/info".
 	/// </summary>
 	public class LGMGift : LGMObject
 	{
-		public LGMGift()
+		public string m_name;
+		public string m_icon;
+		public int m_order;
+
+		public int m_avlFrom;
+		public int m_avlTill;
+		public int m_exsFrom;
+		public int m_exsTill;
+		public int m_unit;
+		public int m_unitPrice;
+		public int m_unitMin;
+		public int m_unitMax;
+		public int m_unitDef;
+
+		private int m_avlUserValue;
+		private long m_lastUpdate;
+
+		protected LGMGift()
 		{
 			m_unitMin = 0;
 			m_unitMax = 0;
 			m_unitDef = 1;
+			m_lastUpdate = 0;
 		}
-		
+
 		public static LGMGift gift()
 		{
-			LGMGift g = new LGMGift();
-			g.m_storage = LGApplication.app().storage();
-			return g;
+			return new LGMGift();
 		}
-		
+
 		public static LGMGift gift(int gid)
 		{
-			LGMGift g = LGMGift.gift();
+			LGMGift g = gift();
 			g.m_id = gid;
 			return g;
 		}
-		
+
 		/// <summary>
-		/// Queries are skipped within 30000 ms (30 s) of the last info; a gift never informed is
-		/// always queried.
+		/// Set from each info reply, so it marks the info as fresh.
+		/// </summary>
+		public int m_avlUser
+		{
+			get
+			{
+				return m_avlUserValue;
+			}
+			set
+			{
+				m_avlUserValue = value;
+				m_lastUpdate = LGCommon.now();
+			}
+		}
+
+		/// <summary>
+		/// Info younger than 30 s is not asked again.
 		/// </summary>
 		public bool skipQuery()
 		{
-			long updateLimit = 30000L;
-			long tnow = LGCommon.now();
-			return m_lastUpdate > 0 && m_lastUpdate + updateLimit >= tnow;
+			return m_lastUpdate > 0 && m_lastUpdate + 30000L >= LGCommon.now();
 		}
-		
-		/// <summary>
-		/// Derived fields follow every new id, whether set through gift(int) or directly. For id 5
-		/// the localization key is "gifts.g5title".
-		/// </summary>
+
+		public string eventInfoName()
+		{
+			return "/gift/info/" + m_id;
+		}
+
 		protected override void onIndexChange()
 		{
 			if (m_id > 0)
@@ -54,43 +83,5 @@ namespace SELSALIO.Models
 				m_icon = LGApplication.app().urlGift(m_id);
 			}
 		}
-		
-		public string eventInfoName() { return "/gift/info/" + m_id; }
-		
-		public int m_avlUser
-		{
-			get { return _m_avlUser; }
-			set { _m_avlUser = value; m_lastUpdate = LGCommon.now(); }
-		}
-		
-		public LGStorage m_storage;
-		
-		public string m_name;
-		
-		public string m_icon;
-		
-		public int m_order;
-		
-		private long m_lastUpdate;
-		
-		private int _m_avlUser;
-		
-		public int m_avlFrom;
-		
-		public int m_avlTill;
-		
-		public int m_exsFrom;
-		
-		public int m_exsTill;
-		
-		public int m_unit;
-		
-		public int m_unitPrice;
-		
-		public int m_unitMin;
-		
-		public int m_unitMax;
-		
-		public int m_unitDef;
 	}
 }
