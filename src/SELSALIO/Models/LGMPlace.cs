@@ -1,0 +1,67 @@
+namespace SELSALIO.Models
+{
+    /// <summary>
+    /// One seat of a table. m_id is the server's seat number, starting at 1. m_user is the
+    /// seated player, or null for a free seat. The seat keeps two clocks: a base value
+    /// (m_turnTime, m_gameTime) and the time left (m_currentTurnTime, m_currentGameTime), which
+    /// the adapter's timer counts down while m_running is set.
+    /// </summary>
+    public class LGMPlace : LGMObject
+    {
+        public LGMPlace(int id) : base(id)
+        {
+            m_user = null;
+            clearAllTimers();
+        }
+
+        public void setUpTurnTimerAndGameTimer(int turnTime, int gameTime)
+        {
+            m_turnTime = turnTime;
+            m_gameTime = gameTime;
+            setUpCurrentTurnTimerAndGameTimer(turnTime, gameTime);
+        }
+
+        public void setUpCurrentTurnTimerAndGameTimer(int turnTime, int gameTime)
+        {
+            m_currentTurnTime = turnTime;
+            m_currentGameTime = gameTime;
+        }
+
+        /// <summary>
+        /// The time left never goes below 0, so a spent clock reads exactly 0.
+        /// </summary>
+        public void reduceCurrentTurnTimer(int time)
+        {
+            m_currentTurnTime = System.Math.Max(0, m_currentTurnTime - time);
+        }
+
+        public void reduceCurrentGameTimer(int time)
+        {
+            m_currentGameTime = System.Math.Max(0, m_currentGameTime - time);
+        }
+
+        public void clearAllTimers()
+        {
+            setUpTurnTimerAndGameTimer(0, 0);
+            m_running = false;
+        }
+
+        public void clearCurrentTimers()
+        {
+            setUpCurrentTurnTimerAndGameTimer(0, 0);
+            m_running = false;
+        }
+
+        public LGMUser m_user;
+
+        public bool m_running;
+
+        public int m_turnTime;
+
+        public int m_gameTime;
+
+        public int m_currentTurnTime;
+
+        public int m_currentGameTime;
+    }
+}
