@@ -360,6 +360,8 @@ public class LGSRoomQuick : LGVSceneBase, ILGNavbarSegue
 
 	public void onFilterButtonTouch(int filterIndex)
 	{
+		// Some rooms have only two filters (LGVQuickCollection.setRoom); their third button does nothing.
+		if(filterIndex >= m_collection.m_filters.Count) return;
 		LGVFilter activeFilter = m_collection.m_filters[filterIndex];
 		
 		m_collection.changeFilter(activeFilter);
@@ -430,6 +432,7 @@ public class LGSRoomQuick : LGVSceneBase, ILGNavbarSegue
 		Filter1ButtonLabel.text = fName1;
 		string fName2 = m_collection.m_filters[1].getName();
 		Filter2ButtonLabel.text = fName2;
+		if(m_collection.m_filters.Count < 3) return;
 		string fName3 = m_collection.m_filters[2].getName();
 		Filter3ButtonLabel.text = fName3;
 	}

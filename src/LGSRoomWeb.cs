@@ -217,6 +217,7 @@ public class LGSRoomWeb : LGVSceneBase, ILGNavbarSegue
         GameObject spo = BigTablePrefab.instantiate();
         spo.transform.SetParent(BigTablePlace, false);
         m_bigTable = spo.GetComponent<LGVTableInfo>();
+        m_bigTable.m_bigTable.m_scene = this;
 
         m_bigTable.create(table);
 

@@ -560,7 +560,7 @@ public class LGVTableCollection : LGVObject
 
     public int findFreePositionForTable()
     {
-      return 1;
+      return m_presentedTables.Count;
     }
     
     public void insertTableToPositionWithOffset(LGMTable tbl, int pos, int offset)
@@ -586,7 +586,6 @@ public class LGVTableCollection : LGVObject
     public void removeTableFromPosition(int pos)
     {
       LGMTable tbl = null;
-      // If several tables share the position, the last one found is removed.
       foreach (var item in m_presentedTables.Keys)
       {
         if (m_presentedTables[item] == pos)
@@ -596,11 +595,13 @@ public class LGVTableCollection : LGVObject
       }
 
       m_presentedTables.Remove(tbl);
+      // The cells after it move up one child, and so do their positions.
+      foreach (var item in new List<LGMTable>(m_presentedTables.Keys)) if (m_presentedTables[item] > pos) m_presentedTables[item]--;
 
       LGVTableTableCell cell = transform.GetChild(pos).GetComponentInChildren<LGVTableTableCell>();
       if (cell.state != LGVTableTableCell.TableCellState.Destroyed)
       {
-        Destroy(cell.gameObject);
+        DestroyImmediate(cell.gameObject);
       }
       else
       {

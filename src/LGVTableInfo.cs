@@ -30,7 +30,7 @@ public class LGVTableInfo : LGVObject
 	protected RectTransform bigTablePlace = null;
 	[SerializeField]
 	protected LGVObject bigTablePrefab = null; 
-	LGVBigTable m_bigTable = null;
+	public LGVBigTable m_bigTable = null;
 
 	[SerializeField]
 	protected RectTransform tableInfoPlace = null;
