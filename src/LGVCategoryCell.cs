@@ -61,13 +61,6 @@ public class LGVCategoryCell : LGVObject {
     }
 
 	/// <summary>
-	/// Values of type().
-	/// </summary>
-	public static class LGVCategoryCellType {
-		public const int LGVCategoryCategoryCellType = 1;
-	}
-
-	/// <summary>
 	/// 0 for the base cell, 1 for category cells, 2 for room cells.
 	/// </summary>
 	public virtual int type() {
