@@ -132,7 +132,7 @@ public class LGSRegister : LGVSceneBase
 		
 		// A false return means the request never went out, so no event will come: hide the wait
 		// modal here and go to the error scene.
-		if (!LGApplication.app().session().registerCallerios(Login.text, Password.text, null))
+		if (!LGApplication.app().session().registerGalvira(Login.text, Password.text, null))
 		{
 			LGApplication.app().modalmanager().modalWaitHide(false);
 			m_navigator.gotoScene("LGSError");

@@ -8,7 +8,7 @@ using MiniJSON;
 using SELSALIO.Common.Events;
 using SELSALIO.Common.HttpClient;
 using SELSALIO.Common.Geometry;
-using SELSALIO.Modules.LGApplication;
+using SELSALIO.Modules;
 using SELSALIO.Modules.Navigator;
 using SELSALIO.Modules.Modal;
 using SELSALIO.Models;
@@ -143,7 +143,7 @@ public class LGSUserPhoto : LGVSceneBase {
 		}
 		if(m_user.m_photoList.Count>0)
 			onCenterPhoto(0);
-		SELSALIO.Modules.LGApplication.LGApplication.app().modalmanager().modalWaitHide(false);
+		LGApplication.app().modalmanager().modalWaitHide(false);
 	}
 
 	public void onPhotoInfo(LGEvent e){

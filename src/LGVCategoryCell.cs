@@ -9,6 +9,13 @@ using SELSALIO.Common;
 /// </summary>
 public class LGVCategoryCell : LGVObject {
 
+	/// <summary>
+	/// The values type() answers with, for comparing with it.
+	/// </summary>
+	public static class LGVCategoryCellType {
+		public const int LGVCategoryCategoryCellType = 1;
+	}
+
 	public delegate void OnButtonPressDelegate(LGVCategoryCell cell);
 
 	public OnButtonPressDelegate	OnButtonPress;

@@ -44,7 +44,7 @@ public class LGVModalGallary : LGVModal
 
     public void onCloseButtonPress()
     {
-        LGApplication.app().modalmanager().modalHide(typeof(LGVModalCamera), true);
+        LGApplication.app().modalmanager().modalHide(typeof(LGVModalGallary), true);
     }
 
     public void onAcceptButtonPress()

@@ -189,8 +189,8 @@ public class LGVProfile:LGVObject
     {
         LGVDatePicker l_p = LGVModalManager.DataPickerShow(onBirthdayChange) as LGVDatePicker;
 		l_p.selectedMonth = m_birthdaySelectedM;
-		l_p.selectedDay = m_birthdaySelectedD;
         l_p.selectedYear = m_birthdaySelectedY;
+		l_p.selectedDay = m_birthdaySelectedD;
     }
 
 	public void onLanguageTouch()
@@ -424,7 +424,7 @@ public class LGVProfile:LGVObject
 	private void onProfileLoad(LGEvent e)
 	{
 		LGApplication.app().modalmanager().modalWaitHide(true);
-		if(LGApplication.app().session().loginGuest())
+		if(LGApplication.app().session().isGuest())
 		{
 		return;
 		}

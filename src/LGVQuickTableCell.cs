@@ -253,7 +253,7 @@ public class LGVQuickTableCell : LGVObject
   /// </summary>
   public void  places(Transform parent,int num)
   {
-    if(num > 1 && num < placesPrefab.Length+3)
+    if(num > 1 && num < placesPrefab.Length+2)
     {
       GameObject g = placesPrefab[num-2].instantiate();
       g.transform.SetParent(parent,false);

@@ -10,7 +10,6 @@ using SELSALIO;
 using SELSALIO.Common.Events;
 using SELSALIO.Common.HttpClient;
 using SELSALIO.Common.Geometry;
-using SELSALIO.Modules.LGApplication;
 using SELSALIO.Modules.Chat;
 using SELSALIO.Models;
 using SELSALIO.Common;
@@ -159,7 +158,7 @@ public class LGVUserInfo : LGVObject {
 	private void onProfileLoad(LGEvent e) {
 		app().modalmanager().modalWaitHide(true);
 
-		if (app().session().loginGuest()) return;
+		if (app().session().isGuest()) return;
 
 		if (e.m_error > 0L) {
 			app().navigator().gotoScene("LGSError");
