@@ -3,8 +3,6 @@ using SELSALIO.Modules.Navigator;
 using SELSALIO.Modules;
 using SELSALIO.Models;
 using SELSALIO.Common;
-using SELSALIO.Common.Support;
-using SELSALIO.Models.User;
 using SELSALIO.Game.Common;
 
 /// <summary>

@@ -235,25 +235,25 @@ public abstract class LGGameBase : LGObject
 	{		
 		LGMGameResult result = new LGMGameResult();
 		
-		// Six slots: more than six result nodes would overflow the array.
-		int[] cash = new int[6];
-		int[] order = { 0, 1, 2, 3, 4, 5};
+		int[] cash = new int[data.nodeCount()];
+		int[] order = new int[data.nodeCount()];
 		
-		// Up to six result nodes are read into cash, which has six slots; each slot's index in
-		// order is the node's position in data, so order maps a sorted slot back to its node.
+		// Each result node is read into cash; each slot's index in order is the node's position
+		// in data, so order maps a sorted slot back to its node.
 		for(int i = 0; i < data.nodeCount(); i++)
 		{
 			LGData udata = data.node(i);
 			cash[i] = udata.attrInt("result.cash");
+			order[i] = i;
 		}
 		
 		int value = 0;
 		// Bubble sort, largest cash first: each pass carries the smallest remaining value to the
 		// end, and every swap of cash is mirrored in order. Example: cash {10, 30, 20} gives order
 		// {1, 2, 0}.
-		for (int differ = 0; differ < 5; differ++)
+		for (int differ = 0; differ < cash.Length - 1; differ++)
 		{
-		    for (int i = 0; i < 5 - differ; i++)
+		    for (int i = 0; i < cash.Length - 1 - differ; i++)
 		    {
 		        if (cash[i] < cash[i + 1])
 		        {
@@ -269,9 +269,7 @@ public abstract class LGGameBase : LGObject
 		    }
 		}
 
-		// Rows are added richest first by reading node order[i]. Unused slots hold 0 cash, so if
-		// any player's cash is negative an empty slot can sort ahead of them and order[i] can
-		// point past the last node.
+		// Rows are added richest first by reading node order[i].
 		for(int i = 0; i < data.nodeCount(); i++)
 		{
 			LGData udata = data.node(order[i]);
@@ -621,7 +619,7 @@ public abstract class LGGameBase : LGObject
 	
 	public void rootWatcherDel(LGMUser watcher)
 	{
-		onWaiterLeave(null, watcher);
+		onWatcherLeave(null, watcher);
 	}
 
 // ----------------------------------------------------------------------

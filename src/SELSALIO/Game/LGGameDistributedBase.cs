@@ -755,8 +755,8 @@ namespace SELSALIO.Game
         private void            revote()
         {
             string subject              = m_votingsQueued.Dequeue() as string;
-            // Unboxing a null place, as stored for draw and round end, throws here.
-            int place                   = (int)(m_votingsQueued.Dequeue());
+            // Draw, round end and game end queue no place (null).
+            int place                   = (m_votingsQueued.Dequeue() as int?) ?? 0;
             if("miss" == subject)
                 onSendMiss(place);
             else if("player_drop" == subject)

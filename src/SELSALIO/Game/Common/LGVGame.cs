@@ -13,7 +13,6 @@ using SELSALIO.Game.Common.Data;
 using SELSALIO.Game.Common.Modal;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Modules.Modal;
-using SELSALIO.Views.UI;
 
 namespace SELSALIO.Game.Common {
 
@@ -887,9 +886,8 @@ public class LGVGame : LGVActiveObject, ILGVGame
 
   protected virtual void modalHideAllExcept(string name)
   {
-    // The count is read again on every pass, so hiding a modal that removes it from the manager
-    // can shift the indexes.
-    for (int i = 0; i < LGApplication.app().modalmanager().modalCount(); ++i) {
+    // Runs from the last modal down, since hiding one removes it from the manager's list.
+    for (int i = LGApplication.app().modalmanager().modalCount() - 1; i >= 0; --i) {
       LGVGameModal obj = LGApplication.app().modalmanager().modal(i).
         GetComponent<LGVGameModal>();
       if (obj != null) {

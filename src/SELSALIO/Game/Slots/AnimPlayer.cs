@@ -1,4 +1,3 @@
-using SELSALIO.Settings;
 using UnityEngine;
 using UnityEngine.UI;
 

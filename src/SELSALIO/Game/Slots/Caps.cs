@@ -1,5 +1,4 @@
 using SELSALIO.Common;
-using SELSALIO.Settings;
 using UnityEngine;
 using UnityEngine.UI;
 

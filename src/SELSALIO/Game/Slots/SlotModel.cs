@@ -3,10 +3,8 @@ using System.IO;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using SELSALIO.Window;
 using SELSALIO.Common;
 using SELSALIO.Game.Slots;
-using SELSALIO.Config;
 
 namespace SELSALIO.Game.Slots
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using SELSALIO.Window;
 using SELSALIO.Game.Slots;
 
 namespace SELSALIO.Game.Slots

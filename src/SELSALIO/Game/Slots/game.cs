@@ -8,7 +8,6 @@ using UnityEngine.EventSystems;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
 using SELSALIO.Modules;
-using SELSALIO.Modules.Auth;
 using SELSALIO.Modules.Session;
 
 namespace SELSALIO.Game.Slots

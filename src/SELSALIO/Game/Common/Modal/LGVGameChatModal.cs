@@ -1,12 +1,7 @@
 using UnityEngine;
 using SELSALIO.Modules;
 using SELSALIO.Modules.Modal;
-using SELSALIO.Modules.Network.Transport;
-using SELSALIO.Common.Async;
-using SELSALIO.Game.Common.Account;
 using SELSALIO.Common;
-using SELSALIO.Common.DataModels.Account;
-using SELSALIO.Modules.Storage.File;
 using SELSALIO.Common.Events;
 using SELSALIO.Modules.Prefab;
 using NetSizeT = System.UInt32;

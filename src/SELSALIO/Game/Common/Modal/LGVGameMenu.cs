@@ -3,20 +3,12 @@ using UnityEngine;
 using SELSALIO.Modules;
 
 using SELSALIO.Common;
-using SELSALIO.Common.Async;
-using SELSALIO.Game.Common.Account;
-using SELSALIO.Game.Common.Network;
 using SELSALIO.Modules.Prefab;
-using SELSALIO.Common.DataModels.Account;
-using SELSALIO.Modules.Storage.File;
 using SELSALIO.Common.Events;
-using SELSALIO.Modules.Network.Transport;
 using NetSizeT = System.UInt32;
 
 using UnityEngine.UI;
 
-using SELSALIO.Client;
-using SELSALIO.Game.Client.Network;
 
 namespace SELSALIO.Game.Common.Modal {
 	/// <summary>

@@ -1,15 +1,9 @@
 using UnityEngine;
 
 using SELSALIO.Modules;
-using SELSALIO.Modules.Network.Transport;
-using SELSALIO.Common.Async;
 
 using SELSALIO.Common;
-using SELSALIO.Game.Common.Account;
-using SELSALIO.Game.Common.Network;
-using SELSALIO.Common.DataModels.Account;
 using SELSALIO.Common.Events;
-using SELSALIO.Modules.Storage.File;
 using SELSALIO.Modules.Prefab;
 using NetSizeT = System.UInt32;
 

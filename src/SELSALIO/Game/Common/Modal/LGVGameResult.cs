@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using SELSALIO.Game.Common.Data;
 using SELSALIO.Modules;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Android;
 using SELSALIO.Modules.Modal;
 using SELSALIO.Modules.Session;
 
@@ -73,8 +72,7 @@ namespace SELSALIO.Game.Common.Modal
 		protected LGVGameResultElement[] Player = null;
 
 		/// <summary>
-		/// Seat indexes in the shown row order. Only the first five entries are filled from the
-		/// sort, so the sixth keeps its earlier value.
+		/// Seat indexes in the shown row order, one per result.
 		/// </summary>
 		protected int[]	m_order = new int[6];
 
@@ -119,13 +117,12 @@ namespace SELSALIO.Game.Common.Modal
 
 			//money
 			int i = 0;
-			// Sized for six seats. If results.count() is above six, indexing throws; seats past
-			// count() stay at zero cash.
-			int[]	cashes = new int[6];
-			int[]	places2 = new int[] { 0, 1, 2, 3, 4, 5 };
+			int[]	cashes = new int[results.count()];
+			int[]	places2 = new int[results.count()];
 			// Both branches read cash the same way, so intermediate and final results sort alike.
 			for (; i < results.count(); ++i)
 			{
+				places2[ i ] = i;
 				if (results.m_isIntermediate)
 				{
 					cashes[ i ] = results.cash(i);
@@ -142,9 +139,9 @@ namespace SELSALIO.Game.Common.Modal
 			// Bubble sort by cash, highest first, with places2 moved in step so each row knows its
 			// seat. Example: cashes {50, 200, 0} give places2 {1, 0, 2}. Only strict greater moves
 			// a value, so equal cash keeps seat order.
-			for (; i < 5; ++i)
+			for (; i < cashes.Length - 1; ++i)
 			{
-				for (int j = 0; j < 5 - i; ++j)
+				for (int j = 0; j < cashes.Length - 1 - i; ++j)
 				{
 					if (cashes[j] < cashes[j + 1])
 					{
@@ -160,7 +157,7 @@ namespace SELSALIO.Game.Common.Modal
 			}
 
 			i = 0;
-			for (; i < 5; ++i)
+			for (; i < places2.Length; ++i)
 			{
 				m_order[i] = places2[i];
 			}

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using SELSALIO.Game.Common.Data;
 using SELSALIO.Common.Events;
 using SELSALIO.Modules;
-using SELSALIO.Common.Android;
 using SELSALIO.Modules.Modal;
 
 namespace SELSALIO.Game.Common.Modal
@@ -43,7 +42,7 @@ namespace SELSALIO.Game.Common.Modal
 		protected LGVGameRoundResultElement[] Player = null;
 
 		/// <summary>
-		/// Only the first five seats of the sorted order are stored here.
+		/// Seat indexes in the shown row order, one per result.
 		/// </summary>
 		protected int[]	m_order = new int[6];
 		
@@ -71,12 +70,12 @@ namespace SELSALIO.Game.Common.Modal
 			
 			//money
 			int i = 0;
-			// Same six-seat limit as the game result. roundScore is read the same way in both
-			// branches.
-			int[]	cashes = new int[6];
-			int[]	places2 = new int[] { 0, 1, 2, 3, 4, 5 };
+			// roundScore is read the same way in both branches.
+			int[]	cashes = new int[results.count()];
+			int[]	places2 = new int[results.count()];
 			for (; i < results.count(); ++i)
 			{
+				places2[ i ] = i;
 				if (results.m_isIntermediate)
 				{
 					cashes[ i ] = results.roundScore(i);
@@ -91,9 +90,9 @@ namespace SELSALIO.Game.Common.Modal
 			int cash = 0;
 			i = 0;
 			// Bubble sort by round score, highest first. Ties keep seat order.
-			for (; i < 5; ++i)
+			for (; i < cashes.Length - 1; ++i)
 			{
-				for (int j = 0; j < 5 - i; ++j)
+				for (int j = 0; j < cashes.Length - 1 - i; ++j)
 				{
 					if (cashes[j] < cashes[j + 1])
 					{
@@ -109,7 +108,7 @@ namespace SELSALIO.Game.Common.Modal
 			}
 			
 			i = 0;
-			for (; i < 5; ++i)
+			for (; i < places2.Length; ++i)
 			{
 				m_order[i] = places2[i];
 			}

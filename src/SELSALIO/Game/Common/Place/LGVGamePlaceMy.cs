@@ -2,9 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using SELSALIO.Common;
-using SELSALIO.Common.Animations;
-using SELSALIO.Common.Controls.Pickers;
-using SELSALIO.Common.Sound;
 
 namespace SELSALIO.Game.Common.Place
 {

@@ -4,15 +4,10 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using SELSALIO.Game.Common.Place;
-using SELSALIO.Services;
 using SELSALIO.Common;
-using SELSALIO.Common.Animations;
-using SELSALIO.Common.Tools;
 using SELSALIO.Common.Events;
-using SELSALIO.Common.Graphics;
 using SELSALIO.Models;
 using SELSALIO.Modules;
-using SELSALIO.Controller;
 
 namespace SELSALIO.Game.Common.Place
 {

@@ -1,0 +1,9 @@
+namespace SELSALIO.Game.Common.Place
+{
+	/// <summary>
+	/// The view showing a seated user (filled by LGVGameUser).
+	/// </summary>
+	public interface ILGVGameUser
+	{
+	}
+}
