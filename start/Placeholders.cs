@@ -1,0 +1,220 @@
+// The start's stand-in for the scene data: blank placeholder prefabs generated from the project's scene and modal
+// classes, and the descriptions of the games the code has. No art and no layout: each prefab is an object that
+// carries its class, with blank objects in its serialized fields, as the engine's serializer would leave them.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using SELSALIO.Modules.Modal;
+using SELSALIO.Modules.Navigator;
+using SELSALIO.Modules.Prefab;
+
+namespace Start
+{
+	public class Placeholders
+	{
+		const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+		// objects carrying a project class are filled this deep (the prefab itself is 0)
+		const int Depth = 2;
+
+		// prefab names that are not class names: the wait overlay, the pickers the modal manager shows by name
+		static readonly string[,] Named = {
+			{ "LGVWait", "LGVModalWait" }, { "LGVPickerString", "LGVSinglePicker" },
+			{ "LGVPickerCountry", "LGVSinglePicker" }, { "LGVPickerDate", "LGVDatePicker" } };
+		// prefab fields whose copy the code asks for a bar (LGVSceneBlueprintNavbar*, LGVGameWindow)
+		static readonly Dictionary<string, string> Bars = new Dictionary<string, string> {
+			{ "navbarType", "LGVNavBarLobby" }, { "navbarTypeGame", "LGVNavBarGame" }, { "toolbarType", "LGVToolBarLobby" } };
+		// LGVSpecificLobby takes the prefab whose name holds the project name (LGConfig's project keys)
+		static readonly string[,] Lobbies = {
+			{ "durak", "LGSLobbyDurak" }, { "bura", "LGSLobbyBura" }, { "nardi", "LGSLobbyNardi" },
+			{ "bogatyrs", "LGSLobbySlot" }, { "web", "LGSLobbyWeb" } };
+
+		readonly Transform m_holder;
+		readonly string m_project;
+		readonly Dictionary<string, Type> m_types;
+		readonly Dictionary<string, DeviceSpecificPrefabBase> m_entries = new Dictionary<string, DeviceSpecificPrefabBase>();
+
+		// the prefabs live under an inactive holder: no Awake or Update there, and a copy comes out active
+		public Placeholders(Transform parent, string project)
+		{
+			GameObject holder = new GameObject("Prefabs", typeof(RectTransform));
+			holder.SetActive(false);
+			holder.transform.SetParent(parent, false);
+			m_holder = holder.transform;
+			m_project = project;
+			m_types = typeof(LGVObject).Assembly.GetTypes().GroupBy(t => t.Name).ToDictionary(g => g.Key, g => g.First());
+		}
+
+		public void fill(LGModule module)
+		{
+			LGVPrefabStorage prefabs = module.m_prefabStorage;
+			IEnumerable<Type> classes(Type b) => m_types.Values.Where(t => b.IsAssignableFrom(t) && t != b && !t.IsAbstract).OrderBy(t => t.Name);
+
+			// LGSLobby is the project's lobby, LGSRoom the phone or the web room
+			LGVSpecificLobby lobby = child(m_holder, "LGSLobby").AddComponent<LGVSpecificLobby>();
+			lobby.prefabs = Enumerable.Range(0, Lobbies.GetLength(0)).Where(i => type(Lobbies[i, 1]) != null)
+				.Select(i => prefab(lobby.transform, "LGSLobby_" + Lobbies[i, 0], type(Lobbies[i, 1]))).ToArray();
+			lobby.defaultPrefab = lobby.prefabs.FirstOrDefault();
+			m_entries["LGSLobby"] = lobby;
+			entry("LGSRoom", type(m_project == "web" ? "LGSRoomWeb" : "LGSRoomQuick"));
+
+			DeviceSpecificPrefabBase[] scenes = classes(typeof(LGVSceneBase)).Select(t => entry(t.Name, t)).Append(lobby).Append(m_entries["LGSRoom"]).Distinct().ToArray();
+			for (int i = 0; i < Named.GetLength(0); i++)
+				entry(Named[i, 0], type(Named[i, 1]));
+			DeviceSpecificPrefabBase[] modals = classes(typeof(LGVModal)).Select(t => entry(t.Name, t))
+				.Concat(Enumerable.Range(0, Named.GetLength(0)).Select(i => entry(Named[i, 0], null))).Where(e => e != null).ToArray();
+			set(prefabs, "scenes", scenes);
+			set(prefabs, "modals", modals);
+			prefabs.sceneAppLoad = entry("LGSAppLoad", null);
+			prefabs.sceneNotFound = entry("LGSNotAvailable", null);
+			prefabs.sceneDownloading = entry("LGSDownloading", null);
+
+			LGVSpriteStorage sprites = module.m_spriteStorage;
+			sprites.flags = sprites.projects = sprites.statIcons = sprites.categories = new DeviceSpecificSpriteBase[0];
+			sprites.flagUnknown = child(m_holder, "flagUnknown").AddComponent<DeviceSpecificSpriteBase>();
+			sprites.projectUnknown = child(m_holder, "projectUnknown").AddComponent<DeviceSpecificSpriteBase>();
+
+			module.m_gameStorage.games = games().ToArray();
+		}
+
+		// the games the lobbies open, by handle: the adapter class LGGame creates, the window with the game's view and
+		// the convention view its adapter loads; the slots are casino games and set up no convention
+		IEnumerable<LGGameDescription> games()
+		{
+			foreach (string handle in new[] { "durak2_podkidnoy", "durak2_perevodnoy", "durak2_dozavala", "durak2_teams", "durak2_teams_p" })
+				yield return game(handle, "SELSALIO.Game.Durak.LGADurak", "LGVDurak", "LGVDurakConvention", false);
+			foreach (string handle in new[] { "bura", "bkozel2" })
+				yield return game(handle, "SELSALIO.Game.Bura.LGABura", "LGVBura", "LGVBuraConvention", false);
+			yield return game("nardid", "SELSALIO.Game.Nardi.LGANardi", "LGVNardi", "LGVNardidConvention", false);
+			foreach (string handle in new[] { "slots_bogatyrs", "slots_gnomes" })
+				yield return game(handle, "SELSALIO.Game.Slots.LGASlots", "LGVSlots", null, true);
+		}
+
+		LGGameDescription game(string handle, string adapter, string view, string convention, bool casino)
+		{
+			LGGame game = child(m_holder, handle).AddComponent<LGGame>();
+			game.gameName = handle;
+			game.m_gameAdapterName = adapter;
+			game.isCasinoGame = casino;
+			game.serverVersion = game.clientVersion = "1.0";
+			game.GameWindow = entry("LGVGameWindow_" + view, type("LGVGameWindow"));
+			if (game.GameWindow != null)
+			{
+				Component window = game.GameWindow.defaultPrefab.GetComponent(type("LGVGameWindow"));
+				set(window, "GameViewPrefab", entry(view, type(view)));
+				set(window, "GameConventionPrefab", entry(convention ?? "", type(convention)));
+			}
+			return game;
+		}
+
+		// an entry of the prefab storage named `name`, whose prefab carries the class; one per name
+		DeviceSpecificPrefabBase entry(string name, Type type)
+		{
+			if (m_entries.TryGetValue(name, out DeviceSpecificPrefabBase found) || type == null)
+				return found;
+			GameObject go = child(m_holder, name);
+			DeviceSpecificPrefabBase entry = go.AddComponent<DeviceSpecificPrefabBase>();
+			m_entries[name] = entry;
+			entry.defaultPrefab = prefab(go.transform, name, type);
+			return entry;
+		}
+
+		GameObject prefab(Transform parent, string name, Type type)
+		{
+			GameObject go = child(parent, name);
+			fill(go.AddComponent(type), 0);
+			return go;
+		}
+
+		// the serialized fields (public or [SerializeField], not hidden) the class leaves empty
+		void fill(Component component, int depth)
+		{
+			if (component == null || depth >= Depth)
+				return;
+			for (Type t = component.GetType(); t.Assembly == typeof(LGVObject).Assembly; t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(Declared))
+					if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(HideInInspector))
+						&& !f.IsInitOnly && !f.IsNotSerialized && f.GetValue(component) == null)
+						f.SetValue(component, value(f, component, depth));
+		}
+
+		object value(FieldInfo field, Component owner, int depth)
+		{
+			Type kind = field.FieldType;
+			if (kind == typeof(string))
+				return string.Empty;
+			if (kind.IsArray)
+				return Array.CreateInstance(kind.GetElementType(), 0);
+			if (kind.IsGenericType && kind.GetGenericTypeDefinition() == typeof(List<>))
+				return Activator.CreateInstance(kind);
+			if (kind == typeof(GameObject))
+				return child(owner.transform, field.Name);
+			// a prefab the code copies with instantiate(): an entry of its own, outside the prefab
+			if (kind == typeof(LGVObject) || typeof(DeviceSpecificPrefabBase).IsAssignableFrom(kind))
+			{
+				DeviceSpecificPrefabBase held = field.Name == "blueprintType" ? blueprint(owner.GetType())
+					: entry(Bars.TryGetValue(field.Name, out string bar) ? bar : "LGVObject", type(bar ?? "LGVObject"));
+				return kind.IsInstanceOfType(held) ? held : null;
+			}
+			if (!typeof(Component).IsAssignableFrom(kind) || kind.IsAbstract)
+				return null;
+			Component component = child(owner.transform, field.Name).AddComponent(kind);
+			fill(component, depth + 1);
+			return component;
+		}
+
+		// the blueprint the scene's own code asks for: a tool bar if it handles tool bar buttons, a nav bar if it sends
+		// the bar messages (caption, buttons), else none
+		DeviceSpecificPrefabBase blueprint(Type scene)
+		{
+			List<MethodInfo> own = new List<MethodInfo>();
+			for (Type t = scene; t != null && t != typeof(LGVSceneBase); t = t.BaseType)
+				own.AddRange(t.GetMethods(Declared));
+			string name = own.Any(m => m.Name.StartsWith("onToolbar", StringComparison.Ordinal)) ? "LGVSceneBlueprintNavbarToolbar"
+				: own.Any(m => calls(m, "sendNavigationMessage")) ? "LGVSceneBlueprintNavbar" : "LGVSceneBlueprint";
+			return entry(name, type(name));
+		}
+
+		// whether the method's body calls a method of that name (call/callvirt to a method token)
+		static bool calls(MethodInfo method, string name)
+		{
+			byte[] il = method.GetMethodBody()?.GetILAsByteArray();
+			for (int i = 0; il != null && i + 4 < il.Length; i++)
+				if ((il[i] == 0x28 || il[i] == 0x6F) && (il[i + 4] == 0x06 || il[i + 4] == 0x0A))
+					try
+					{
+						if (method.Module.ResolveMethod(BitConverter.ToInt32(il, i + 1)).Name == name)
+							return true;
+					}
+					catch (ArgumentException) { }
+			return false;
+		}
+
+		Type type(string name)
+		{
+			return name != null && m_types.TryGetValue(name, out Type t) ? t : null;
+		}
+
+		static GameObject child(Transform parent, string name)
+		{
+			GameObject go = new GameObject(name, typeof(RectTransform));
+			go.transform.SetParent(parent, false);
+			return go;
+		}
+
+		// protected serialized fields, set as the engine's serializer sets them
+		static void set(object target, string field, object value)
+		{
+			for (Type t = target.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(field, Declared);
+				if (f != null)
+				{
+					f.SetValue(target, value);
+					return;
+				}
+			}
+		}
+	}
+}
