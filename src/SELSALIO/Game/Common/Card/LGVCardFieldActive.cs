@@ -389,7 +389,7 @@ namespace SELSALIO.Game.Common.Card
             if (m_correct && m_dragging)
             {
                 m_owner.restoreField();
-                m_owner.onDrag(m_currentCard, m_correctPlace);
+                m_owner.onDrag(m_currentCard, m_correctPlace, null);
             }
             else
             {
