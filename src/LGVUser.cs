@@ -11,6 +11,7 @@ public class LGVUser : LGVObject
 {
 	[SerializeField] protected LGVAvatar m_avatar;
 	[SerializeField] protected Text m_nickLabel;
+	[SerializeField] protected GameObject m_background;
 
 	/// <summary>
 	/// The game the user is shown for, set by the table that seats him.
@@ -19,6 +20,15 @@ public class LGVUser : LGVObject
 
 	protected LGMUser m_user;
 	protected System.Action<LGMUser> m_onUserTouch;
+
+	/// <summary>
+	/// Whether the plate behind avatar and nick shows (a game seat hides it).
+	/// </summary>
+	public bool showBG
+	{
+		get { return m_background != null && m_background.activeSelf; }
+		set { if (m_background != null) m_background.SetActive(value); }
+	}
 
 	/// <summary>
 	/// Shows the user; null clears the view. With download set an avatar not yet loaded is fetched,
