@@ -155,7 +155,7 @@ public class LGVUserInfo : LGVObject {
 	private void onProfileLoad(LGEvent e) {
 		app().modalmanager().modalWaitHide(true);
 
-		if (app().session().loginGuest()) return;
+		if (app().session().isGuest()) return;
 
 		if (e.m_error > 0L) {
 			app().navigator().gotoScene("LGSError");
