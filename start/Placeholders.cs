@@ -150,12 +150,14 @@ namespace Start
 				return Activator.CreateInstance(kind);
 			if (kind == typeof(GameObject))
 				return child(owner.transform, field.Name);
-			// a prefab the code copies with instantiate(): an entry of its own, outside the prefab
+			// a prefab the code copies with instantiate(): an entry of its own, outside the prefab, whose prefab carries
+			// the class the code takes from the copy
 			if (kind == typeof(LGVObject) || typeof(DeviceSpecificPrefabBase).IsAssignableFrom(kind))
 			{
-				DeviceSpecificPrefabBase held = field.Name == "blueprintType" ? blueprint(owner.GetType())
-					: entry(Bars.TryGetValue(field.Name, out string bar) ? bar : "LGVObject", type(bar ?? "LGVObject"));
-				return kind.IsInstanceOfType(held) ? held : null;
+				Type held = Bars.TryGetValue(field.Name, out string bar) ? type(bar) : taken(field);
+				held = held != null && typeof(Component).IsAssignableFrom(held) && !held.IsAbstract ? held : typeof(LGVObject);
+				DeviceSpecificPrefabBase handle = field.Name == "blueprintType" ? blueprint(owner.GetType()) : entry(held.Name, held);
+				return kind.IsInstanceOfType(handle) ? handle : null;
 			}
 			if (!typeof(Component).IsAssignableFrom(kind) || kind.IsAbstract)
 				return null;
@@ -176,19 +178,47 @@ namespace Start
 			return entry(name, type(name));
 		}
 
-		// whether the method's body calls a method of that name (call/callvirt to a method token)
+		// the class the code takes from a copy of the field's prefab: the first GetComponent<T>() or `as T` shortly after
+		// a method of the field's class reads the field
+		static Type taken(FieldInfo field)
+		{
+			foreach (MethodInfo method in field.DeclaringType.GetMethods(Declared))
+			{
+				byte[] il = method.GetMethodBody()?.GetILAsByteArray();
+				for (int i = 0; il != null && i + 4 < il.Length; i++)
+					if (il[i] == 0x7B && member(method, il, i) == (MemberInfo)field)
+						for (int j = i + 5; j + 4 < il.Length && j < i + 64; j++)
+						{
+							MemberInfo next = il[j] == 0x75 || il[j] == 0x28 || il[j] == 0x6F ? member(method, il, j) : null;
+							Type t = il[j] == 0x75 ? next as Type : next is MethodInfo m && m.Name == "GetComponent" && m.IsGenericMethod ? m.GetGenericArguments()[0] : null;
+							if (t != null)
+								return t;
+						}
+			}
+			return null;
+		}
+
+		// whether the method's body calls a method of that name
 		static bool calls(MethodInfo method, string name)
 		{
 			byte[] il = method.GetMethodBody()?.GetILAsByteArray();
 			for (int i = 0; il != null && i + 4 < il.Length; i++)
-				if ((il[i] == 0x28 || il[i] == 0x6F) && (il[i + 4] == 0x06 || il[i + 4] == 0x0A))
-					try
-					{
-						if (method.Module.ResolveMethod(BitConverter.ToInt32(il, i + 1)).Name == name)
-							return true;
-					}
-					catch (ArgumentException) { }
+				if ((il[i] == 0x28 || il[i] == 0x6F) && member(method, il, i)?.Name == name)
+					return true;
 			return false;
+		}
+
+		// the field, method or type whose token follows the opcode at i (null when the bytes are no token)
+		static MemberInfo member(MethodInfo method, byte[] il, int i)
+		{
+			try
+			{
+				return method.Module.ResolveMember(BitConverter.ToInt32(il, i + 1));
+			}
+			catch (Exception)
+			{
+				return null;
+			}
 		}
 
 		Type type(string name)

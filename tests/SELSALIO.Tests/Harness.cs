@@ -1,12 +1,15 @@
 // Test helper: the program as the start builds it (Start.Program.bootstrap), against the server stand-in run as its
 // own process on a free loopback port (SELSALIO_SERVER), with a data folder of its own (SELSALIO_DATA). Dispose
-// resets the engine, so each test starts from nothing. Usage: using (Harness h = new Harness()) { h.runUntil(...); }
+// ends the application and resets the engine, so each test starts from nothing. Usage: using (Harness h = new Harness()) { h.runUntil(...); }
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading.Tasks;
 using UnityEngine;
 using SELSALIO.Common;
+using SELSALIO.Common.Events;
+using SELSALIO.Modules;
 
 public sealed class Harness : IDisposable
 {
@@ -17,7 +20,7 @@ public sealed class Harness : IDisposable
 
 	public Harness(string project = "durak")
 	{
-		PlayerLoop.Reset();
+		reset();
 		data = Directory.CreateTempSubdirectory("selsalio-test-").FullName;
 		Environment.SetEnvironmentVariable("SELSALIO_DATA", data);
 		Environment.SetEnvironmentVariable("SELSALIO_SERVER", s_server.Value);
@@ -32,7 +35,17 @@ public sealed class Harness : IDisposable
 
 	public void Dispose()
 	{
+		reset();
+	}
+
+	// the objects go first (their OnDisable still reaches the application), then the application, which refuses a
+	// second instance while it lives, and the event manager, one per process: as when the process ends
+	static void reset()
+	{
 		PlayerLoop.Reset();
+		if (LGApplication.app() != null)
+			LGApplication.app().destroy();
+		typeof(LGEventManager).GetField("m_manager", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 
 	// the built server stand-in (stubs/server, same configuration as the tests), port 0: it names the port it took
