@@ -57,15 +57,12 @@ namespace Start
 				.Select(i => prefab(lobby.transform, "LGSLobby_" + Lobbies[i, 0], type(Lobbies[i, 1]))).ToArray();
 			lobby.defaultPrefab = lobby.prefabs.FirstOrDefault();
 			m_entries["LGSLobby"] = lobby;
-			entry("LGSRoom", type(m_project == "web" ? "LGSRoomWeb" : "LGSRoomQuick"));
+			DeviceSpecificPrefabBase room = entry("LGSRoom", type(m_project == "web" ? "LGSRoomWeb" : "LGSRoomQuick"));
 
-			DeviceSpecificPrefabBase[] scenes = classes(typeof(LGVSceneBase)).Select(t => entry(t.Name, t)).Append(lobby).Append(m_entries["LGSRoom"]).Distinct().ToArray();
-			for (int i = 0; i < Named.GetLength(0); i++)
-				entry(Named[i, 0], type(Named[i, 1]));
-			DeviceSpecificPrefabBase[] modals = classes(typeof(LGVModal)).Select(t => entry(t.Name, t))
-				.Concat(Enumerable.Range(0, Named.GetLength(0)).Select(i => entry(Named[i, 0], null))).Where(e => e != null).ToArray();
-			set(prefabs, "scenes", scenes);
-			set(prefabs, "modals", modals);
+			set(prefabs, "scenes", classes(typeof(LGVSceneBase)).Select(t => entry(t.Name, t)).Append(lobby).Append(room)
+				.Where(e => e != null).Distinct().ToArray());
+			set(prefabs, "modals", classes(typeof(LGVModal)).Select(t => entry(t.Name, t))
+				.Concat(Enumerable.Range(0, Named.GetLength(0)).Select(i => entry(Named[i, 0], type(Named[i, 1])))).Where(e => e != null).ToArray());
 			prefabs.sceneAppLoad = entry("LGSAppLoad", null);
 			prefabs.sceneNotFound = entry("LGSNotAvailable", null);
 			prefabs.sceneDownloading = entry("LGSDownloading", null);
