@@ -132,7 +132,7 @@ namespace Start
 			for (Type t = component.GetType(); t.Assembly == typeof(LGVObject).Assembly; t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(Declared))
 					if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(HideInInspector))
-						&& !f.IsInitOnly && !f.IsNotSerialized && f.GetValue(component) == null)
+						&& !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && f.GetValue(component) == null)
 						f.SetValue(component, value(f, component, depth));
 		}
 
