@@ -133,11 +133,11 @@ namespace SELSALIO.Game.Nardi
 
 				// Both sides already rolled their single opening die, so the opening window is not
 				// opened again.
-				if (i1 > 0 && i2 > 0) return;
+				if (i1 > 0 && i2 > 0) {}
 
 				// Only one side has an opening die: the window shows it, with the left side in the
 				// high-priority slot and the right side in the low-priority slot.
-				if (i1 > 0)
+				else if (i1 > 0)
 				{
 					if (m_firstDice == null) createFirstDiceWindow();
 					m_firstDice.setHighPriorityDiceWithValue(i1, lmp);

@@ -57,6 +57,8 @@ public class LGVNardiCell : LGVBoardCell
 			
 			if (!equals)
 			{
+				foreach (LGVNardiShashka s in m_shashkas)
+					s.destroy();
 				m_shashkas.Clear();
 
 				// Each new checker is placed from shashkaRect, which reads m_shashkas.Count, so
@@ -213,11 +215,8 @@ public class LGVNardiCell : LGVBoardCell
 		for (int i = 0; i < m_shashkas.Count; i++)
 		{
 			LGVShashka vb = m_shashkas[i] as LGVShashka;
-			for (int j = 0; j < m_model.m_shashkas.Count; j++)
-			{
-				LGMShashka mb = m_model.m_shashkas[j] as LGMShashka;
-				if (vb.m_model.m_id != mb.m_id) return false;
-			}
+			LGMShashka mb = m_model.m_shashkas[i] as LGMShashka;
+			if (vb.m_model.m_id != mb.m_id) return false;
 		}
 
 		return true;
