@@ -70,7 +70,7 @@ public class LGSBank : LGVSceneBase {
 		} else if (model.m_type == 22) {
 			m_selectedCell = model;
 		} else {
-			m_bank.getFeature(model.m_productId);
+			m_bank.getFeature(model.m_id.ToString());
 		}
 
 		// This runs after the type dispatch, so the product is also requested before the review

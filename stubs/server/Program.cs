@@ -48,6 +48,7 @@ namespace GameServer
             app.MapPost("/tools/passremind.php", ctx => script(ctx, hub, data => remind(hub, ctx, data)));
             app.MapPost("/auth/index.php", ctx => script(ctx, hub, data => socialKey(hub, data)));
             app.MapPost("/social/push.php", ctx => script(ctx, hub, data => pushToken(hub, data)));
+            BankCommands.register(app, hub);
             app.MapPost("/proxy", ctx => script(ctx, hub, cmd => hub.m_dispatcher.runProxy(cmd, hub.m_sessions.find(ctx.Request.Headers["x-mepspackhsh"]))));
             app.Map("/sock", async ctx =>
             {

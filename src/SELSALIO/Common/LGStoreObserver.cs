@@ -123,6 +123,7 @@ namespace SELSALIO.Common
 			
 			m_products.Clear();
 			m_productTitles.Clear();
+			m_descriptions.Clear();
 			m_prices.Clear();
 			m_currencies.Clear();
 			

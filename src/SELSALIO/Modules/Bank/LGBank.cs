@@ -174,10 +174,9 @@ namespace SELSALIO.Modules.Bank
 				item.m_icon			= itemData.attrStr("icon");
 				item.m_productId	= itemData.attrStr("product_id");
 				item.m_title		= LGCommon.urlDecode(itemData.attrStr("title"));
-				// The server sends prices in hundredths and integer division drops the remainder,
-				// so 199 becomes 1. For IAP items this is replaced by the store price once product
-				// data arrives.
-				item.m_price		= itemData.attrInt("price") / 100;
+				// The server sends prices in hundredths. For IAP items this is replaced by the store
+				// price once product data arrives.
+				item.m_price		= itemData.attrInt("price") / 100.0;
 				item.m_currency		= itemData.attrStr("currency");
 				item.m_amount		= itemData.attrInt("amount");
 				item.m_availableCount= itemData.attrInt("available");
