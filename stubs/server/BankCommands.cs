@@ -182,13 +182,13 @@ namespace GameServer
                     purchase = JsonDocument.Parse(Convert.FromBase64String(text(receipt, "Payload") ?? string.Empty)).RootElement;
                 }
             }
-            catch (Exception e) when (e is JsonException || e is FormatException || e is InvalidOperationException || e is ArgumentNullException)
+            catch (Exception e) when (e is JsonException || e is FormatException)
             {
                 return Wire.error(BadReceipt);
             }
             string transaction = text(purchase, "orderId");
             Offer o = s_offers.FirstOrDefault(x => x.m_type == 12 && x.m_productId == text(purchase, "productId"));
-            bool paid = purchase.TryGetProperty("purchaseState", out JsonElement state) && state.ValueKind == JsonValueKind.Number && state.GetInt32() == 0;
+            bool paid = purchase.ValueKind == JsonValueKind.Object && purchase.TryGetProperty("purchaseState", out JsonElement state) && state.ValueKind == JsonValueKind.Number && state.TryGetInt32(out int n) && n == 0;
             if (o == null || !paid || string.IsNullOrEmpty(transaction) || !s_transactions.Add(transaction))
             {
                 return Wire.error(BadReceipt);
