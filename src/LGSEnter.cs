@@ -83,6 +83,7 @@ public class LGSEnter : LGVSceneBase {
 	protected override void OnLGSceneCreate()
 	{
 		base.OnLGSceneCreate();
+		logMsg("<color=green>Enter " + GetType().ToString() + "</color>");
 		// The screen just above the splash: back would return to it.
 		sendNavigationMessage(new LGVNavigationMessage(LGVNavigationMessage.NavigationMessageType.hideBackButton));
 		sendNavigationMessage(new LGVNavigationMessage(LGVNavigationMessage.NavigationMessageType.hideBankButton));
