@@ -1,4 +1,5 @@
 using SELSALIO.Common;
+using SELSALIO.Game.Core;
 
 namespace SELSALIO.Game.Common.Card {
 	/// <summary>
