@@ -3,7 +3,7 @@ using SELSALIO.Modules;
 using SELSALIO.Modules.Navigator;
 using Xunit;
 
-// J1 to the entry scene and the ways in from it, through the start, the session and the server stand-in.
+// The entry scene's ways in, through the start, the session and the server stand-in.
 public class LGSEnterTests
 {
 	static LGVNavigator navigator() { return LGApplication.app().navigator(); }
@@ -13,14 +13,13 @@ public class LGSEnterTests
 	// runs frames until the scene on top is a T with no animation left, and returns it
 	static T until<T>(Harness h) where T : LGVSceneBase
 	{
-		Assert.True(h.runUntil(() => LGApplication.app() != null && navigator() != null && top() is T && navigator().noAnimPlaying), "no " + typeof(T).Name + " on top");
+		Assert.True(h.runUntil(() => LGApplication.app()?.navigator() != null && top() is T && navigator().noAnimPlaying), "no " + typeof(T).Name + " on top");
 		return (T)top();
 	}
 
-	// the splash goes to the entry; its buttons open the logon scenes, the last account only once one is stored:
-	// register (J15), the session moves on to the lobby, and after logout the entry offers that account
+	// each button opens its logon scene; with no stored account the last-account way stays shut
 	[Fact]
-	public void SplashGoesToEntryWhoseButtonsOpenTheLogonScenes()
+	public void EntryButtonsOpenTheLogonScenes()
 	{
 		using (Harness h = new Harness())
 		{
@@ -31,6 +30,7 @@ public class LGSEnterTests
 				(enter.onLogonButtonPress, typeof(LGSLogon)),
 				(enter.onSocialButtonPress, typeof(LGSLogonSocial)),
 				(enter.onGameButtonPress, typeof(LGSLogonGooglePlay)),
+				(enter.onRegisterButtonPress, typeof(LGSRegister)),
 			};
 			foreach ((Action press, Type scene) in ways)
 			{
@@ -42,8 +42,17 @@ public class LGSEnterTests
 			enter.onLastButtonPress();
 			h.runUntil(() => false, 0.5);
 			Assert.Same(enter, top());
+		}
+	}
 
-			enter.onRegisterButtonPress();
+	// register (J15) and the session moves on to the lobby; after logout the entry offers the stored account, which
+	// logs on again (J11)
+	[Fact]
+	public void AfterRegisterAndLogoutTheLastAccountLogsOnAgain()
+	{
+		using (Harness h = new Harness())
+		{
+			until<LGSEnter>(h).onRegisterButtonPress();
 			LGSRegister register = until<LGSRegister>(h);
 			register.Login.text = "enter" + DateTime.Now.Ticks + "@mail.example";
 			register.Password.text = "secret";
@@ -52,8 +61,13 @@ public class LGSEnterTests
 
 			LGApplication.app().m_login = null;
 			LGApplication.app().session().logout();
-			Assert.Same(enter, until<LGSEnter>(h));
+			LGSEnter enter = until<LGSEnter>(h);
 			Assert.True(enter.lastButton.gameObject.activeSelf);
+
+			enter.onLastButtonPress();
+			until<LGSLogonLast>(h).onLogonButtonPress();
+			until<LGSLobby>(h);
+			Assert.True(LGApplication.app().session().isLogon());
 			Assert.Equal(register.Login.text, LGApplication.app().m_login);
 		}
 	}
