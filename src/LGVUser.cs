@@ -11,11 +11,20 @@ public class LGVUser : LGVObject
 {
 	[SerializeField] protected LGVAvatar m_avatar;
 	[SerializeField] protected Text m_nickLabel;
+	[SerializeField] protected GameObject m_background;
 
 	/// <summary>
 	/// The game the user is shown for, set by the table that seats him.
 	/// </summary>
 	public int m_gameId;
+
+	/// <summary>
+	/// Shows or hides the view's background (a seat at a game table hides it).
+	/// </summary>
+	public bool showBG
+	{
+		set { if (m_background != null) m_background.SetActive(value); }
+	}
 
 	protected LGMUser m_user;
 	protected System.Action<LGMUser> m_onUserTouch;
