@@ -18,16 +18,17 @@ public class LGVUser : LGVObject
 	/// </summary>
 	public int m_gameId;
 
+	protected LGMUser m_user;
+	protected System.Action<LGMUser> m_onUserTouch;
+
 	/// <summary>
-	/// Shows or hides the view's background (a seat at a game table hides it).
+	/// Whether the plate behind avatar and nick shows (a game seat hides it).
 	/// </summary>
 	public bool showBG
 	{
+		get { return m_background != null && m_background.activeSelf; }
 		set { if (m_background != null) m_background.SetActive(value); }
 	}
-
-	protected LGMUser m_user;
-	protected System.Action<LGMUser> m_onUserTouch;
 
 	/// <summary>
 	/// Shows the user; null clears the view. With download set an avatar not yet loaded is fetched,
