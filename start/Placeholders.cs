@@ -151,7 +151,7 @@ namespace Start
 			// the class the code takes from the copy
 			if (kind == typeof(LGVObject) || typeof(DeviceSpecificPrefabBase).IsAssignableFrom(kind))
 			{
-				Type held = Bars.TryGetValue(field.Name, out string bar) ? type(bar) : taken(field);
+				Type held = Bars.TryGetValue(field.Name, out string bar) ? type(bar) : named(field) ?? taken(field);
 				held = held != null && typeof(Component).IsAssignableFrom(held) && !held.IsAbstract ? held : typeof(LGVObject);
 				DeviceSpecificPrefabBase handle = field.Name == "blueprintType" ? blueprint(owner.GetType()) : entry(held.Name, held);
 				return kind.IsInstanceOfType(handle) ? handle : null;
@@ -173,6 +173,13 @@ namespace Start
 			string name = own.Any(m => m.Name.StartsWith("onToolbar", StringComparison.Ordinal)) ? "LGVSceneBlueprintNavbarToolbar"
 				: own.Any(m => calls(m, "sendNavigationMessage")) ? "LGVSceneBlueprintNavbar" : "LGVSceneBlueprint";
 			return entry(name, type(name));
+		}
+
+		// the class a prefab field names: bankBuyCellPrefab holds an LGVBankBuyCell
+		Type named(FieldInfo field)
+		{
+			string name = field.Name;
+			return name.Length > 6 && name.EndsWith("Prefab", StringComparison.Ordinal) ? type("LGV" + char.ToUpper(name[0]) + name.Substring(1, name.Length - 7)) : null;
 		}
 
 		// the class the code takes from a copy of the field's prefab: the first GetComponent<T>() or `as T` shortly after

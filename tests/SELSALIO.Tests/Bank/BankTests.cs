@@ -3,7 +3,6 @@
 using System;
 using System.Linq;
 using System.Net.Http;
-using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -18,38 +17,9 @@ using SELSALIO.Modules.Prefab;
 
 public class BankTests
 {
-	// The scene data's cell prefabs: each bank*CellPrefab field holds the LGVBank*Cell its name says, with blank
-	// objects in its serialized fields (the start's placeholders give these LGVObject fields no such class).
-	static void cellPrefabs()
-	{
-		GameObject holder = new GameObject("BankCells");
-		holder.SetActive(false);
-		LGSBank bank = LGVPrefabStorage.current.m_scenes["lgsbank"].defaultPrefab.GetComponent<LGSBank>();
-		foreach (FieldInfo f in typeof(LGSBank).GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(x => x.FieldType == typeof(LGVObject)))
-		{
-			Type cell = typeof(LGSBank).Assembly.GetType("LGV" + char.ToUpper(f.Name[0]) + f.Name.Substring(1, f.Name.Length - "Prefab".Length - 1));
-			if (cell == null)
-				continue;
-			GameObject prefab = new GameObject(cell.Name, typeof(RectTransform));
-			prefab.transform.SetParent(holder.transform, false);
-			Component c = prefab.AddComponent(cell);
-			foreach (FieldInfo g in cell.GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(g => typeof(Component).IsAssignableFrom(g.FieldType)))
-			{
-				GameObject blank = new GameObject(g.Name, typeof(RectTransform));
-				blank.transform.SetParent(prefab.transform, false);
-				g.SetValue(c, blank.AddComponent(g.FieldType));
-			}
-			DeviceSpecificPrefabBase entry = new GameObject(cell.Name).AddComponent<DeviceSpecificPrefabBase>();
-			entry.transform.SetParent(holder.transform, false);
-			entry.defaultPrefab = prefab;
-			f.SetValue(bank, entry);
-		}
-	}
-
 	// a guest logged on, in the lobby the session went to; the store initialises anew, as in a new process
 	static LGApplication logon(Harness h)
 	{
-		cellPrefabs();
 		LGStoreObserver.m_StoreController = null;
 		Assert.True(h.runUntil(() => LGApplication.app() != null && LGApplication.app().session().isConfig()));
 		LGApplication app = LGApplication.app();
