@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using SELSALIO.Common;
+using SELSALIO.Common.Events;
 using SELSALIO.Models;
 using SELSALIO.Game.Common;
 using SELSALIO.Game.Common.Board;
@@ -212,7 +213,7 @@ namespace SELSALIO.Game.Nardi
 				restore(r);
 				show();
 				if (m_state == 1) offer();
-				if (m_state == 2 && m_dice.Count > 0 && view() != null) view().rollDices(m_roll1 * 10 + m_roll2);
+				showRoll();
 				if (m_state == 2 && m_dice.Count == 0 && m_current == myPlace()) roll();
 			}
 			base.loadRecoverData(error, data, immediate);
@@ -263,7 +264,7 @@ namespace SELSALIO.Game.Nardi
 			if (d1 == d2) m_dice.AddRange(new int[] { d1, d2 });
 			m_heads = 0;
 			m_firstMove = isLong() && cell(head(color())).m_shashkas.Count == Checkers;
-			if (view() != null) view().rollDices(d1 * 10 + d2);
+			showRoll();
 			if (legal(position(), m_dice, m_heads).Count == 0) endMove();
 			return true;
 		}
@@ -511,6 +512,28 @@ namespace SELSALIO.Game.Nardi
 			if (m_asked != 0 || adapter() == null) return;
 			m_asked = 2;
 			adapter().gameRandom(2, 6);
+		}
+
+		/// <summary>
+		/// The roll goes to the board's dice once the opening roll's window has closed (m_animate):
+		/// both are driven by the same dice events.
+		/// </summary>
+		private void showRoll()
+		{
+			if (view() == null || m_roll1 == 0) return;
+			if (m_animate > 0)
+			{
+				eventSign("LGMNardiRoll" + m_uniqueId, onShowRoll);
+				eventSchedule("LGMNardiRoll" + m_uniqueId, 1, 500, 500, this);
+				return;
+			}
+			view().rollDices(m_roll1 * 10 + m_roll2);
+		}
+
+		private void onShowRoll(LGEvent e)
+		{
+			eventUnsign("LGMNardiRoll" + m_uniqueId, onShowRoll);
+			showRoll();
 		}
 
 		/// <summary>
