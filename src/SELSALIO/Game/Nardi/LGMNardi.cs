@@ -224,7 +224,7 @@ namespace SELSALIO.Game.Nardi
 		/// </summary>
 		public void turnFirstDice(LGMGamePlace place)
 		{
-			if (m_state != 1 || place.m_id != myPlace() || m_first[myPlace()] != 0 || m_asked != 0 || adapter() == null) return;
+			if (m_state != 1 || place.m_id != myPlace() || !seated(place.m_id) || m_first[myPlace()] != 0 || m_asked != 0 || adapter() == null) return;
 			m_asked = 1;
 			adapter().gameRandom(1, 6);
 		}
