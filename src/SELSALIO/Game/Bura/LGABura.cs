@@ -50,7 +50,9 @@ namespace SELSALIO.Game.Bura
 		{
 			if (Debug.isDebugBuild)
 				Debug.Log("onEnterAsCreator");
+			m_conventionView = window.LoadGameConvention();
 			m_conventionView.m_adapter = this;
+			m_conventionView.create();
 		}
 
 		protected sealed override void onLeaveAsCreator(LGMError error)

@@ -4,6 +4,7 @@ using SELSALIO.Game.Common.Card;
 using SELSALIO.Game.Common.Data;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Game.Bura.Place;
+using SELSALIO.Game.Core;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -469,7 +470,7 @@ namespace SELSALIO.Game.Bura
                 // position this player's cards go into.
                 for (int yo = 0; yo < m_bura.m_field.cardCount(); yo++)
                 {
-                    if (m_bura.m_field.cardAt(yo) == null)
+                    if (m_bura.m_field.cardAt(yo) == null || m_bura.m_field.cardAt(yo).m_gap)
                     {
                         break;
                     }

@@ -98,8 +98,8 @@ namespace SELSALIO.Game.Bura.Place
                 {
                     if (data.node("RecoverData").node(i).attrInt("place") == m_id)
                     {
-                        m_scoreGame = (float)data.node("RecoverData").node(i).attrInt("score");
-                        m_scoreRound = (float)data.node("RecoverData").node(i).attrInt("points");
+                        m_scoreGame = data.node("RecoverData").node(i).attrInt("score");
+                        m_scoreRound = data.node("RecoverData").node(i).attrInt("points");
                     }
                 }    
             }

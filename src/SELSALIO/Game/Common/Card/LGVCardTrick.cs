@@ -16,7 +16,7 @@ namespace SELSALIO.Game.Common.Card
 		/// Like a trash pile, but parented under the given place while the card target still comes
 		/// from the template found on the game.
 		/// </summary>
-		public static LGVCardTrick trick( LGMCardTrick d, LGVGame parent, LGVGamePlace place, string templateName, bool dissolve ) {
+		public static LGVCardTrick trick( LGMCardTrick d, LGVGame parent, LGVGamePlace place, string templateName, bool dissolve = false ) {
 			GameObject cgo				= LGVCardSpriteStorage.current.TrickPrefab.instantiate();
 			LGVCardTrick c				= cgo.GetComponent<LGVCardTrick>();
 			

@@ -40,7 +40,7 @@ namespace SELSALIO.Game.Common.Card
 		/// An empty template name skips that template. With no card template the prefab is left
 		/// unparented and showCard does nothing; with no suit template showSuit does nothing.
 		/// </summary>
-		public static LGVCardTrump trump( LGMCardTrump d, LGVGame parent, string templateCard, string templateSuit, bool showCard, bool showSuit ) {
+		public static LGVCardTrump trump( LGMCardTrump d, LGVGame parent, string templateCard, string templateSuit, bool showCard = false, bool showSuit = false ) {
 			GameObject cgo				= LGVCardSpriteStorage.current.CardTrumpPrefab.instantiate( );
 			LGVCardTrump c				= cgo.GetComponent<LGVCardTrump>( );
 			
