@@ -148,10 +148,12 @@ namespace Start
 			if (kind == typeof(GameObject))
 				return child(owner.transform, field.Name);
 			// a prefab the code copies with instantiate(): an entry of its own, outside the prefab, whose prefab carries
-			// the class the code takes from the copy
+			// the class the code takes from the copy, or the kind of it that the field's name says
 			if (kind == typeof(LGVObject) || typeof(DeviceSpecificPrefabBase).IsAssignableFrom(kind))
 			{
-				Type held = Bars.TryGetValue(field.Name, out string bar) ? type(bar) : named(field) ?? taken(field);
+				Type held = Bars.TryGetValue(field.Name, out string bar) ? type(bar) : taken(field);
+				Type name = named(field);
+				held = name != null && (held == null || held.IsAssignableFrom(name)) ? name : held;
 				held = held != null && typeof(Component).IsAssignableFrom(held) && !held.IsAbstract ? held : typeof(LGVObject);
 				DeviceSpecificPrefabBase handle = field.Name == "blueprintType" ? blueprint(owner.GetType()) : entry(held.Name, held);
 				return kind.IsInstanceOfType(handle) ? handle : null;
