@@ -17,6 +17,8 @@ namespace Start
 		const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		// objects carrying a project class are filled this deep (the prefab itself is 0)
 		const int Depth = 2;
+		// the children a name numbered by the code stands for: enough for a board's cells
+		const int Numbered = 32;
 
 		// prefab names that are not class names: the wait overlay, the pickers the modal manager shows by name
 		static readonly string[,] Named = {
@@ -124,16 +126,72 @@ namespace Start
 			return go;
 		}
 
-		// the serialized fields (public or [SerializeField], not hidden) the class leaves empty
+		// the serialized fields (public or [SerializeField], not hidden) the class leaves empty and does not set itself,
+		// and the children its code looks up by name
 		void fill(Component component, int depth)
 		{
 			if (component == null || depth >= Depth)
 				return;
 			for (Type t = component.GetType(); t.Assembly == typeof(LGVObject).Assembly; t = t.BaseType)
+			{
 				foreach (FieldInfo f in t.GetFields(Declared))
 					if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(HideInInspector))
-						&& !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && f.GetValue(component) == null)
+						&& !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && f.GetValue(component) == null && !stored(f))
 						f.SetValue(component, value(f, component, depth));
+				foreach (MethodInfo m in t.GetMethods(Declared))
+					found(m, component.transform);
+			}
+		}
+
+		// the children a method looks up by a constant name (find<Text>("Title"), skinFind(skin, "XWhite"),
+		// FindChild("card")), carrying the component asked for; find<Text>() finds a child "Text"; a name numbered by a
+		// value the code computes ("Cell {0}") stands for Numbered children
+		static void found(MethodInfo method, Transform owner)
+		{
+			byte[] il = method.GetMethodBody()?.GetILAsByteArray();
+			for (int i = 5; il != null && i + 4 < il.Length; i++)
+			{
+				MethodInfo call = il[i] == 0x28 || il[i] == 0x6F ? member(method, il, i) as MethodInfo : null;
+				if (call == null || call.IsStatic || !(call.Name == "find" || call.Name.EndsWith("Find", StringComparison.Ordinal) || call.Name == "FindChild"))
+					continue;
+				Type kind = call.IsGenericMethod ? call.GetGenericArguments()[0] : null;
+				string name = call.GetParameters().Length == 0 ? kind?.Name : il[i - 5] == 0x72 ? text(method, il, i - 5) : null;
+				string format = member(method, il, i - 5)?.Name != "Format" ? null
+					: Enumerable.Range(i - 32, 27).Where(j => j >= 0 && il[j] == 0x72).Select(j => text(method, il, j)).LastOrDefault(f => f != null && f.Contains("{0}"));
+				foreach (string n in format != null ? Enumerable.Range(0, Numbered).Select(k => string.Format(format, k)) : new[] { name })
+					if (n != null)
+					{
+						Transform child = owner.Find(n) ?? Placeholders.child(owner, n).transform;
+						if (kind != null && typeof(Component).IsAssignableFrom(kind) && !kind.IsAbstract && child.GetComponent(kind) == null)
+							child.gameObject.AddComponent(kind);
+					}
+			}
+		}
+
+		// the string an ldstr at i loads, or null
+		static string text(MethodInfo method, byte[] il, int i)
+		{
+			try
+			{
+				return method.Module.ResolveString(BitConverter.ToInt32(il, i + 1));
+			}
+			catch (Exception)
+			{
+				return null;
+			}
+		}
+
+		// whether the field's class sets it itself to something (not null), outside an editor's menu command
+		static bool stored(FieldInfo field)
+		{
+			foreach (MethodInfo method in field.DeclaringType.GetMethods(Declared).Where(m => !m.IsDefined(typeof(ContextMenu))))
+			{
+				byte[] il = method.GetMethodBody()?.GetILAsByteArray();
+				for (int i = 1; il != null && i + 4 < il.Length; i++)
+					if (il[i] == 0x7D && il[i - 1] != 0x14 && member(method, il, i) == (MemberInfo)field)
+						return true;
+			}
+			return false;
 		}
 
 		object value(FieldInfo field, Component owner, int depth)
@@ -145,8 +203,10 @@ namespace Start
 				return Array.CreateInstance(kind.GetElementType(), 0);
 			if (kind.IsGenericType && kind.GetGenericTypeDefinition() == typeof(List<>))
 				return Activator.CreateInstance(kind);
+			// a prefab the code hands to a builder (LGVBoardCell.cell(nardiCellPrefab, ...)): an entry of its own
 			if (kind == typeof(GameObject))
-				return child(owner.transform, field.Name);
+				return taken(field, true) is Type made && typeof(Component).IsAssignableFrom(made) && !made.IsAbstract
+					? entry(made.Name, made).defaultPrefab : child(owner.transform, field.Name);
 			// a prefab the code copies with instantiate(): an entry of its own, outside the prefab, whose prefab carries
 			// the class the code takes from the copy, or the kind of it that the field's name says
 			if (kind == typeof(LGVObject) || typeof(DeviceSpecificPrefabBase).IsAssignableFrom(kind))
@@ -184,22 +244,49 @@ namespace Start
 			return name.Length > 6 && name.EndsWith("Prefab", StringComparison.Ordinal) ? type("LGV" + char.ToUpper(name[0]) + name.Substring(1, name.Length - 7)) : null;
 		}
 
-		// the class the code takes from a copy of the field's prefab: the first GetComponent<T>() or `as T` shortly after
-		// a method of the field's class reads the field
-		static Type taken(FieldInfo field)
+		// the class the code takes from a copy of the field's prefab: the class a builder the field is handed to makes, or
+		// the first GetComponent<T>() or `as T` shortly after a method of the field's class reads the field; only the
+		// builder's when handed
+		static Type taken(FieldInfo field, bool handed = false)
 		{
 			foreach (MethodInfo method in field.DeclaringType.GetMethods(Declared))
 			{
 				byte[] il = method.GetMethodBody()?.GetILAsByteArray();
 				for (int i = 0; il != null && i + 4 < il.Length; i++)
 					if (il[i] == 0x7B && member(method, il, i) == (MemberInfo)field)
-						for (int j = i + 5; j + 4 < il.Length && j < i + 64; j++)
-						{
-							MemberInfo next = il[j] == 0x75 || il[j] == 0x28 || il[j] == 0x6F ? member(method, il, j) : null;
-							Type t = il[j] == 0x75 ? next as Type : next is MethodInfo m && m.Name == "GetComponent" && m.IsGenericMethod ? m.GetGenericArguments()[0] : null;
-							if (t != null)
-								return t;
-						}
+					{
+						Type t = built(method, il, i, field) ?? (handed ? null : got(method, il, i + 5, i + 64));
+						if (t != null)
+							return t;
+					}
+			}
+			return null;
+		}
+
+		// when the method hands the field read at i to a builder of the project (LGVBoard.board(boardPrefab, ...)): the
+		// kind the caller takes from the builder's answer (`as LGVNardiBoard`), else the class the builder takes
+		static Type built(MethodInfo method, byte[] il, int i, FieldInfo field)
+		{
+			for (int j = i + 5; j + 4 < il.Length && j < i + 24; j++)
+				if (il[j] == 0x28 && member(method, il, j) is MethodInfo b && b.IsStatic && b.DeclaringType.Assembly == field.DeclaringType.Assembly
+					&& b.GetParameters().Any(p => p.ParameterType.IsAssignableFrom(field.FieldType)))
+				{
+					Type made = got(b, b.GetMethodBody().GetILAsByteArray(), 0, int.MaxValue);
+					Type kind = j + 9 < il.Length && il[j + 5] == 0x75 ? member(method, il, j + 5) as Type : null;
+					return kind != null && (made == null || made.IsAssignableFrom(kind)) ? kind : made;
+				}
+			return null;
+		}
+
+		// the first GetComponent<T>() or `as T` between the offsets
+		static Type got(MethodInfo method, byte[] il, int from, int to)
+		{
+			for (int j = from; j + 4 < il.Length && j < to; j++)
+			{
+				MemberInfo next = il[j] == 0x75 || il[j] == 0x28 || il[j] == 0x6F ? member(method, il, j) : null;
+				Type t = il[j] == 0x75 ? next as Type : next is MethodInfo m && m.Name == "GetComponent" && m.IsGenericMethod ? m.GetGenericArguments()[0] : null;
+				if (t != null)
+					return t;
 			}
 			return null;
 		}
