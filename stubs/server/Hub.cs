@@ -10,6 +10,7 @@ namespace GameServer
         public readonly object m_sync = new object();
         public readonly UserStore m_users = new UserStore();
         public readonly SessionStore m_sessions = new SessionStore();
+        public readonly TableStore m_tables = new TableStore();
         public readonly Dispatcher m_dispatcher;
         /// <summary>host:port the server listens on; the locator names it for the proxy CGI and the socket.</summary>
         public string m_address;
@@ -18,6 +19,7 @@ namespace GameServer
         {
             m_dispatcher = new Dispatcher(this);
             SessionCommands.register(this);
+            LobbyCommands.register(this);
         }
 
         public static void log(string msg)
