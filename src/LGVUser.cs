@@ -40,7 +40,8 @@ public class LGVUser : LGVObject
 		m_user = user;
 		if (m_user == null)
 			return;
-		m_nickLabel.text = m_user.m_nick.Replace("#", string.Empty);
+		// A user whose data has not come yet has no nick.
+		m_nickLabel.text = m_user.m_nick == null ? string.Empty : m_user.m_nick.Replace("#", string.Empty);
 		if (m_user.m_avatarImage != null)
 		{
 			m_avatar.setImage(m_user.m_avatarImage.image());

@@ -1,0 +1,228 @@
+// J18-J25: the lobby, rooms and tables, through the start's bootstrap, the real session and the scenes' own handlers,
+// against the server stand-in; other users are plain protocol clients. Each test keeps to a room of its own.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using SELSALIO.Models;
+using SELSALIO.Modules;
+using SELSALIO.Modules.Navigator;
+using SELSALIO.Modules.Prefab;
+
+public class LobbyTests
+{
+	// a guest logged on, in the lobby the session went to
+	static LGApplication logon(Harness h)
+	{
+		Assert.True(h.runUntil(() => LGApplication.app() != null && LGApplication.app().session().isConfig()));
+		LGApplication app = LGApplication.app();
+		app.session().loginGuest();
+		Assert.True(h.runUntil(() => top() is LGSLobby || top() is LGSLobbyWeb));
+		return app;
+	}
+
+	static LGVSceneBase top()
+	{
+		return LGApplication.app().navigator().LastSceneInStack();
+	}
+
+	static string text(Component c, string field)
+	{
+		return c.transform.Find(field).GetComponent<Text>().text;
+	}
+
+	static XElement room(string handle)
+	{
+		return new XElement("room", new XAttribute("id", 1), new XAttribute("handle", handle));
+	}
+
+	// users in a room now, as the server counts them for another client
+	static int users(PlainClient c, string point)
+	{
+		string info = (string)c.command("/lobby/point_info", new XElement("point", new XAttribute("path", point))).Element("point").Attribute("info");
+		return int.Parse(info.Split(':')[1].Split(',')[0]);
+	}
+
+	// a table the client makes in room 1 of the handle, with a Durak convention; the id
+	static int create(PlainClient c, string handle, int places, int bet, bool watch = true, string key = "")
+	{
+		int id = (int)c.command("/lobby/table_create", new XElement("table", new XAttribute("room", 1), new XAttribute("handle", handle))).Element("table").Attribute("id");
+		c.command("/" + handle + "/1/" + id + "/apply_convention", new XElement("convention", new XAttribute("places", places), new XAttribute("bet", bet),
+			new XAttribute("time_turn", 30), new XAttribute("time_game", 300), new XAttribute("key", key), new XAttribute("private", key.Length > 0 ? 1 : 0),
+			new XAttribute("watch", watch ? 1 : 0), new XAttribute("teamplay", 0), new XAttribute("deck", 36)));
+		return id;
+	}
+
+	// the durak lobby's tile of a room (the tiles in the order LGSLobbyDurak makes them)
+	static LGVCategoryCell tile(string point)
+	{
+		string[] tiles = { "bank", "durak2_dozavala.1", "durak2_perevodnoy.1", "durak2_podkidnoy.1", "durak2_teams.1", "durak2_teams_p.1" };
+		return top().GetComponentsInChildren<LGVCategoryCollectionCategoryCell>()[Array.IndexOf(tiles, point)];
+	}
+
+	// the room, from the lobby's tile
+	static LGSRoomQuick enter(string point)
+	{
+		tile(point).onButtonPress();
+		LGSRoomQuick room = top() as LGSRoomQuick;
+		Assert.NotNull(room);
+		return room;
+	}
+
+	// a prefab the room's prefab holds in a field
+	static GameObject held(string field)
+	{
+		Component room = LGVPrefabStorage.current.m_scenes["lgsroom"].defaultPrefab.GetComponent<LGSRoomQuick>();
+		return ((DeviceSpecificPrefabBase)typeof(LGSRoomQuick).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(room)).defaultPrefab;
+	}
+
+	// the room's table grid as a layout could have it: cells as large as the grid, a page of one table
+	static void onePerPage()
+	{
+		GameObject grid = held("CellCollectionPrefab");
+		grid.GetComponent<LGVQuickCollection>().cellSize = grid.GetComponent<RectTransform>().rect.size;
+	}
+
+	// LOCAL: until the start's placeholders carry them, the big table's seats: the layout as its prefab's hierarchy
+	// holds it ("Places/Places N/Place k" for 2 to 10 seats), read by the prefab's own editor helper (findPlaces), and
+	// the user view its seat prefabs hold (the one the table info's watcher rows hold)
+	static void bigTableSeats()
+	{
+		const BindingFlags Field = BindingFlags.NonPublic | BindingFlags.Instance;
+		LGVBigTable table = held("BigTablePrefab").GetComponent<LGVBigTable>();
+		object user = typeof(LGSTableInfo).GetField("tableInfoUserCellPrefab", Field).GetValue(LGVPrefabStorage.current.m_scenes["lgstableinfo"].defaultPrefab.GetComponent<LGSTableInfo>());
+		foreach (string corner in new[] { "TLprefab", "TRprefab", "BLprefab", "BRprefab" })
+			typeof(LGVBigTable).GetField(corner, Field).SetValue(table, user);
+		Transform places = new GameObject("Places", typeof(RectTransform)).transform;
+		places.SetParent(((GameObject)typeof(LGVBigTable).GetField("m_places", Field).GetValue(table)).transform, false);
+		for (int n = 2; n <= 10; n++)
+		{
+			Transform group = new GameObject("Places " + n, typeof(RectTransform)).transform;
+			group.SetParent(places, false);
+			for (int k = 1; k <= n; k++)
+				new GameObject("Place " + k, typeof(RectTransform)).transform.SetParent(group, false);
+		}
+		typeof(LGVBigTable).GetMethod("findPlaces", Field).Invoke(table, null);
+	}
+
+	// the ids of the tables the room lists, page by page
+	static List<int> listed(LGSRoomQuick room)
+	{
+		LGVQuickCollection c = room.GetComponentInChildren<LGVQuickCollection>();
+		return c.m_tablesBefore.Concat(c.m_tables).Concat(c.m_tablesAfter).Select(t => t.m_id).ToList();
+	}
+
+	[Fact]
+	public void J18_lobbyCountersFollowTheRooms()
+	{
+		using (Harness h = new Harness())
+		using (PlainClient other = new PlainClient())
+		{
+			logon(h);
+			LGVCategoryCell podkidnoy = tile("durak2_podkidnoy.1");
+			int before = users(other, "durak2_podkidnoy.1");
+			other.command("/lobby/room_enter", room("durak2_podkidnoy"));
+			Assert.True(h.runUntil(() => text(podkidnoy, "count") == (before + 1).ToString()));
+			other.command("/lobby/room_leave", room("durak2_podkidnoy"));
+			Assert.True(h.runUntil(() => text(podkidnoy, "count") == before.ToString()));
+		}
+	}
+
+	[Fact]
+	public void J19_webLobbySumsACategoryAndOpensIt()
+	{
+		using (Harness h = new Harness("web"))
+		using (PlainClient other = new PlainClient())
+		{
+			logon(h);
+			string[] durak = { "durak2_podkidnoy.1", "durak2_perevodnoy.1", "durak2_dozavala.1", "durak2_teams.1", "durak2_teams_p.1" };
+			int teams = users(other, "durak2_teams.1") + 1;
+			int all = durak.Sum(p => users(other, p)) + 1;
+			other.command("/lobby/room_enter", room("durak2_teams"));
+			LGVCategoryCollectionCategoryCell category = null;
+			Assert.True(h.runUntil(() => (category = top().GetComponentsInChildren<LGVCategoryCollectionCategoryCell>().FirstOrDefault(c => c.m_category.m_name == "durak")) != null
+				&& text(category, "count") == all.ToString()));
+			category.onButtonPress();
+			Assert.IsType<LGSCategory>(top());
+			LGVCategoryCollectionRoomCell[] rooms = top().GetComponentsInChildren<LGVCategoryCollectionRoomCell>();
+			Assert.Equal(durak, rooms.Select(r => r.m_room.path(".")));
+			Assert.Equal(teams.ToString(), text(rooms[3], "count"));
+		}
+	}
+
+	[Fact]
+	public void J20_roomShowsItsTablesAsOthersCreateAndLeaveThem()
+	{
+		using (Harness h = new Harness())
+		using (PlainClient first = new PlainClient())
+		using (PlainClient second = new PlainClient())
+		{
+			logon(h);
+			int old = create(first, "durak2_dozavala", 2, 2500);
+			LGSRoomQuick room = enter("durak2_dozavala.1");
+			Assert.True(h.runUntil(() => listed(room).Contains(old)));
+			int made = create(second, "durak2_dozavala", 4, 2500);
+			Assert.True(h.runUntil(() => listed(room).Contains(made)));
+			first.command("/lobby/table_leave", new XElement("table", new XAttribute("id", old), new XAttribute("room", 1), new XAttribute("handle", "durak2_dozavala")));
+			Assert.True(h.runUntil(() => !listed(room).Contains(old)));
+			Assert.Contains(made, listed(room));
+		}
+	}
+
+	[Fact]
+	public void J21_roomPagesAndFiltersItsTables()
+	{
+		using (Harness h = new Harness())
+		using (PlainClient other = new PlainClient())
+		{
+			logon(h);
+			onePerPage();
+			int two = create(other, "durak2_perevodnoy", 2, 2500);
+			int four = create(other, "durak2_perevodnoy", 4, 10000);
+			LGSRoomQuick room = enter("durak2_perevodnoy.1");
+			LGVQuickCollection cells = room.GetComponentInChildren<LGVQuickCollection>();
+			Assert.True(h.runUntil(() => listed(room).Contains(two) && listed(room).Contains(four)));
+			// one table a page here: the next page shows the table after the one shown
+			int next = cells.m_tablesAfter[0].m_id;
+			room.onRightScrollButtonTouch();
+			Assert.Equal(next, Assert.Single(cells.m_tables).m_id);
+			room.onLeftScrollButtonTouch();
+			Assert.Empty(cells.m_tablesBefore);
+			// the seats filter's first choice: tables of two seats
+			room.onAnyPlacesTouch();
+			Assert.Contains(two, listed(room));
+			Assert.DoesNotContain(four, listed(room));
+		}
+	}
+
+	[Fact]
+	public void J22_tableInfoShowsRulesAndWatchersLive()
+	{
+		using (Harness h = new Harness())
+		using (PlainClient owner = new PlainClient())
+		using (PlainClient watcher = new PlainClient())
+		{
+			logon(h);
+			bigTableSeats();
+			int id = create(owner, "durak2_teams_p", 4, 10000);
+			LGSRoomQuick room = enter("durak2_teams_p.1");
+			LGVQuickCollection cells = room.GetComponentInChildren<LGVQuickCollection>();
+			Assert.True(h.runUntil(() => listed(room).Contains(id)));
+			cells.onCellTouch(cells.m_tables.First(t => t.m_id == id));
+			room.onTableInfoTouch();
+			LGSTableInfo info = Assert.IsType<LGSTableInfo>(top());
+			Assert.True(h.runUntil(() => info.m_isInTableInfo));
+			Dictionary<string, string> rows = info.GetComponentsInChildren<LGVTableInfoCell>().ToDictionary(c => text(c, "Caption"), c => text(c, "Value"));
+			Assert.Equal("4", rows["durak.durak_full_info_places"]);
+			Assert.Equal("36", rows["durak.durak_full_info_deck"]);
+			Transform watchers = info.transform.Find("tableInfoPlace");
+			Assert.Empty(watchers.GetComponentsInChildren<LGVUser>());
+			watcher.command("/lobby/table_join", new XElement("table", new XAttribute("id", id), new XAttribute("room", 1), new XAttribute("handle", "durak2_teams_p"), new XAttribute("watch", "yes")));
+			Assert.True(h.runUntil(() => watchers.GetComponentsInChildren<LGVUser>().Length == 1));
+		}
+	}
+}
