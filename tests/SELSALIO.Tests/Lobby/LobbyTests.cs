@@ -8,6 +8,7 @@ using System.Xml.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using SELSALIO.Game.Common;
 using SELSALIO.Models;
 using SELSALIO.Modules;
 using SELSALIO.Modules.Navigator;
@@ -223,6 +224,60 @@ public class LobbyTests
 			Assert.Empty(watchers.GetComponentsInChildren<LGVUser>());
 			watcher.command("/lobby/table_join", new XElement("table", new XAttribute("id", id), new XAttribute("room", 1), new XAttribute("handle", "durak2_teams_p"), new XAttribute("watch", "yes")));
 			Assert.True(h.runUntil(() => watchers.GetComponentsInChildren<LGVUser>().Length == 1));
+		}
+	}
+
+	[Fact]
+	public void J23_privateTableWantsItsPassword()
+	{
+		using (Harness h = new Harness())
+		using (PlainClient owner = new PlainClient())
+		{
+			LGApplication app = logon(h);
+			int id = create(owner, "durak2_teams", 2, 2500, key: "secret");
+			LGSRoomQuick room = enter("durak2_teams.1");
+			LGVQuickCollection cells = room.GetComponentInChildren<LGVQuickCollection>();
+			Assert.True(h.runUntil(() => listed(room).Contains(id)));
+			cells.onCellPlayPassTouch(cells.m_tables.First(t => t.m_id == id));
+			LGSTablePassword password = Assert.IsType<LGSTablePassword>(top());
+			InputField input = password.transform.Find("PasswordInputField").GetComponent<InputField>();
+			input.text = "wrong";
+			password.onEnterTouch();
+			Assert.IsType<LGSGame>(top());
+			Assert.True(h.runUntil(() => top() is LGSError));
+			// back to the password: the right one lets the user in
+			app.navigator().sceneBack();
+			Assert.Same(password, top());
+			input.text = "secret";
+			password.onEnterTouch();
+			Assert.True(h.runUntil(() => owner.pushed("/durak2_teams/1/" + id + "/table_update", e => e.Name == "waiter_add")));
+			Assert.IsType<LGSGame>(top());
+		}
+	}
+
+	[Fact]
+	public void J24_joinAsWatcherThenAsPlayer()
+	{
+		using (Harness h = new Harness())
+		using (PlainClient owner = new PlainClient())
+		{
+			LGApplication app = logon(h);
+			int id = create(owner, "durak2_podkidnoy", 2, 2500);
+			LGSRoomQuick room = enter("durak2_podkidnoy.1");
+			LGVQuickCollection cells = room.GetComponentInChildren<LGVQuickCollection>();
+			Assert.True(h.runUntil(() => listed(room).Contains(id)));
+			string update = "/durak2_podkidnoy/1/" + id + "/table_update";
+			Func<XElement, bool> me = e => (int)e.Element("user").Attribute("id") == app.session().id();
+			// the join's reply starts the game in the game scene: its view comes
+			cells.onCellWatchTouch(cells.m_tables.First(t => t.m_id == id));
+			LGSGame game = Assert.IsType<LGSGame>(top());
+			Assert.True(h.runUntil(() => owner.pushed(update, e => e.Name == "watcher_add" && me(e))));
+			Assert.True(h.runUntil(() => game.GetComponentsInChildren<MonoBehaviour>().OfType<ILGVGame>().Any()));
+			app.navigator().sceneBack();
+			Assert.True(h.runUntil(() => owner.pushed(update, e => e.Name == "watcher_del" && me(e)) && listed(room).Contains(id)));
+			cells.onCellPlayTouch(cells.m_tables.First(t => t.m_id == id));
+			Assert.IsType<LGSGame>(top());
+			Assert.True(h.runUntil(() => owner.pushed(update, e => e.Name == "waiter_add" && me(e))));
 		}
 	}
 }
