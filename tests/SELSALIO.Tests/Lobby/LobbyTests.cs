@@ -3,7 +3,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
+using System.Text;
 using System.Xml.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -36,7 +38,7 @@ public class LobbyTests
 		return c.transform.Find(field).GetComponent<Text>().text;
 	}
 
-	static XElement room(string handle)
+	static XElement roomNode(string handle)
 	{
 		return new XElement("room", new XAttribute("id", 1), new XAttribute("handle", handle));
 	}
@@ -65,12 +67,12 @@ public class LobbyTests
 		return top().GetComponentsInChildren<LGVCategoryCollectionCategoryCell>()[Array.IndexOf(tiles, point)];
 	}
 
-	// the room, from the lobby's tile
-	static LGSRoomQuick enter(string point)
+	// the room, from the lobby's tile, once shown (its grid has the room's filters)
+	static LGSRoomQuick enter(Harness h, string point)
 	{
 		tile(point).onButtonPress();
-		LGSRoomQuick room = top() as LGSRoomQuick;
-		Assert.NotNull(room);
+		LGSRoomQuick room = Assert.IsType<LGSRoomQuick>(top());
+		Assert.True(h.runUntil(() => room.GetComponentInChildren<LGVQuickCollection>().m_filters.Count > 0));
 		return room;
 	}
 
@@ -126,9 +128,9 @@ public class LobbyTests
 			logon(h);
 			LGVCategoryCell podkidnoy = tile("durak2_podkidnoy.1");
 			int before = users(other, "durak2_podkidnoy.1");
-			other.command("/lobby/room_enter", room("durak2_podkidnoy"));
+			other.command("/lobby/room_enter", roomNode("durak2_podkidnoy"));
 			Assert.True(h.runUntil(() => text(podkidnoy, "count") == (before + 1).ToString()));
-			other.command("/lobby/room_leave", room("durak2_podkidnoy"));
+			other.command("/lobby/room_leave", roomNode("durak2_podkidnoy"));
 			Assert.True(h.runUntil(() => text(podkidnoy, "count") == before.ToString()));
 		}
 	}
@@ -143,7 +145,7 @@ public class LobbyTests
 			string[] durak = { "durak2_podkidnoy.1", "durak2_perevodnoy.1", "durak2_dozavala.1", "durak2_teams.1", "durak2_teams_p.1" };
 			int teams = users(other, "durak2_teams.1") + 1;
 			int all = durak.Sum(p => users(other, p)) + 1;
-			other.command("/lobby/room_enter", room("durak2_teams"));
+			other.command("/lobby/room_enter", roomNode("durak2_teams"));
 			LGVCategoryCollectionCategoryCell category = null;
 			Assert.True(h.runUntil(() => (category = top().GetComponentsInChildren<LGVCategoryCollectionCategoryCell>().FirstOrDefault(c => c.m_category.m_name == "durak")) != null
 				&& text(category, "count") == all.ToString()));
@@ -164,7 +166,7 @@ public class LobbyTests
 		{
 			logon(h);
 			int old = create(first, "durak2_dozavala", 2, 2500);
-			LGSRoomQuick room = enter("durak2_dozavala.1");
+			LGSRoomQuick room = enter(h, "durak2_dozavala.1");
 			Assert.True(h.runUntil(() => listed(room).Contains(old)));
 			int made = create(second, "durak2_dozavala", 4, 2500);
 			Assert.True(h.runUntil(() => listed(room).Contains(made)));
@@ -184,7 +186,7 @@ public class LobbyTests
 			onePerPage();
 			int two = create(other, "durak2_perevodnoy", 2, 2500);
 			int four = create(other, "durak2_perevodnoy", 4, 10000);
-			LGSRoomQuick room = enter("durak2_perevodnoy.1");
+			LGSRoomQuick room = enter(h, "durak2_perevodnoy.1");
 			LGVQuickCollection cells = room.GetComponentInChildren<LGVQuickCollection>();
 			Assert.True(h.runUntil(() => listed(room).Contains(two) && listed(room).Contains(four)));
 			// one table a page here: the next page shows the table after the one shown
@@ -210,7 +212,7 @@ public class LobbyTests
 			logon(h);
 			bigTableSeats();
 			int id = create(owner, "durak2_teams_p", 4, 10000);
-			LGSRoomQuick room = enter("durak2_teams_p.1");
+			LGSRoomQuick room = enter(h, "durak2_teams_p.1");
 			LGVQuickCollection cells = room.GetComponentInChildren<LGVQuickCollection>();
 			Assert.True(h.runUntil(() => listed(room).Contains(id)));
 			cells.onCellTouch(cells.m_tables.First(t => t.m_id == id));
@@ -235,7 +237,7 @@ public class LobbyTests
 		{
 			LGApplication app = logon(h);
 			int id = create(owner, "durak2_teams", 2, 2500, key: "secret");
-			LGSRoomQuick room = enter("durak2_teams.1");
+			LGSRoomQuick room = enter(h, "durak2_teams.1");
 			LGVQuickCollection cells = room.GetComponentInChildren<LGVQuickCollection>();
 			Assert.True(h.runUntil(() => listed(room).Contains(id)));
 			cells.onCellPlayPassTouch(cells.m_tables.First(t => t.m_id == id));
@@ -263,7 +265,7 @@ public class LobbyTests
 		{
 			LGApplication app = logon(h);
 			int id = create(owner, "durak2_podkidnoy", 2, 2500);
-			LGSRoomQuick room = enter("durak2_podkidnoy.1");
+			LGSRoomQuick room = enter(h, "durak2_podkidnoy.1");
 			LGVQuickCollection cells = room.GetComponentInChildren<LGVQuickCollection>();
 			Assert.True(h.runUntil(() => listed(room).Contains(id)));
 			string update = "/durak2_podkidnoy/1/" + id + "/table_update";
@@ -278,6 +280,32 @@ public class LobbyTests
 			cells.onCellPlayTouch(cells.m_tables.First(t => t.m_id == id));
 			Assert.IsType<LGSGame>(top());
 			Assert.True(h.runUntil(() => owner.pushed(update, e => e.Name == "waiter_add" && me(e))));
+		}
+	}
+
+	[Fact]
+	public void J25_createTableOrWithLowBalanceTheBalanceScene()
+	{
+		using (Harness h = new Harness())
+		using (PlainClient other = new PlainClient())
+		{
+			LGApplication app = logon(h);
+			LGSRoomQuick room = enter(h, "durak2_dozavala.1");
+			List<int> known = other.command("/lobby/room_enter", roomNode("durak2_dozavala")).Descendants("table").Select(t => (int)t.Attribute("id")).ToList();
+			string update = "/durak2_dozavala/1/room_update";
+			room.onCreateTouch();
+			Assert.IsType<LGSGame>(top());
+			Assert.True(h.runUntil(() => other.pushed(update, e => e.Name == "table_set" && !known.Contains((int)e.Element("table").Attribute("id")))));
+			// leaving the new table before any other came removes it
+			app.navigator().sceneBack();
+			Assert.True(h.runUntil(() => other.pushed(update, e => e.Name == "table_del" && !known.Contains((int)e.Element("table").Attribute("id")))));
+			Assert.Same(room, top());
+			string user = "<user id=\"" + app.session().id() + "\" balance=\"2499\"/>";
+			using (HttpClient http = new HttpClient())
+				http.PostAsync("http://" + Environment.GetEnvironmentVariable("SELSALIO_SERVER") + "/stand-in/balance", new StringContent(user, Encoding.UTF8, "text/xml")).Wait();
+			Assert.True(h.runUntil(() => app.session().balance() == 2499));
+			room.onCreateTouch();
+			Assert.IsType<LGSBalance>(top());
 		}
 	}
 }
