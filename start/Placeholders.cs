@@ -151,7 +151,10 @@ namespace Start
 			// the class the code takes from the copy
 			if (kind == typeof(LGVObject) || typeof(DeviceSpecificPrefabBase).IsAssignableFrom(kind))
 			{
-				Type held = Bars.TryGetValue(field.Name, out string bar) ? type(bar) : named(field) ?? taken(field);
+				// the class the name says, unless the code takes a class derived from it (categoryCellPrefab's copy is an
+				// LGVCategoryCollectionCategoryCell)
+				Type name = named(field), copy = taken(field);
+				Type held = Bars.TryGetValue(field.Name, out string bar) ? type(bar) : name != null && (copy == null || !name.IsAssignableFrom(copy)) ? name : copy;
 				held = held != null && typeof(Component).IsAssignableFrom(held) && !held.IsAbstract ? held : typeof(LGVObject);
 				DeviceSpecificPrefabBase handle = field.Name == "blueprintType" ? blueprint(owner.GetType()) : entry(held.Name, held);
 				return kind.IsInstanceOfType(handle) ? handle : null;

@@ -1,5 +1,6 @@
 // J18-J25: the lobby, rooms and tables, through the start's bootstrap, the real session and the scenes' own handlers,
-// against the server stand-in; other users are plain protocol clients. Each test keeps to a room of its own.
+// against the server stand-in; other users are plain protocol clients. The server lives through all tests, so a test
+// looks at its own tables and at counts relative to what the server said before.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -51,12 +52,12 @@ public class LobbyTests
 	}
 
 	// a table the client makes in room 1 of the handle, with a Durak convention; the id
-	static int create(PlainClient c, string handle, int places, int bet, bool watch = true, string key = "")
+	static int create(PlainClient c, string handle, int places, int bet, string key = "")
 	{
 		int id = (int)c.command("/lobby/table_create", new XElement("table", new XAttribute("room", 1), new XAttribute("handle", handle))).Element("table").Attribute("id");
 		c.command("/" + handle + "/1/" + id + "/apply_convention", new XElement("convention", new XAttribute("places", places), new XAttribute("bet", bet),
 			new XAttribute("time_turn", 30), new XAttribute("time_game", 300), new XAttribute("key", key), new XAttribute("private", key.Length > 0 ? 1 : 0),
-			new XAttribute("watch", watch ? 1 : 0), new XAttribute("teamplay", 0), new XAttribute("deck", 36)));
+			new XAttribute("watch", 1), new XAttribute("teamplay", 0), new XAttribute("deck", 36)));
 		return id;
 	}
 
