@@ -11,8 +11,10 @@ namespace GameServer
     /// watchers, and the rules its creator applied (the convention).</summary>
     public sealed class Table
     {
-        /// <summary>Convention attributes that are table fields, not rules shown to others (key is the password).</summary>
-        static readonly string[] Own = { "name", "places", "bet", "fee", "time_turn", "time_game", "key", "private", "watch", "custom", "teamplay" };
+        /// <summary>Convention attributes that are table fields, not rules shown to others (key is the password), and
+        /// the keys desc2 has already (the client's convention refuses a key twice).</summary>
+        static readonly string[] Own = { "name", "places", "bet", "fee", "time_turn", "time_game", "key", "private", "watch", "custom", "teamplay",
+            "game_id", "turn_time", "game_time", "observe", "users", "watchers" };
 
         public readonly Room m_room;
         public readonly int m_id;
@@ -108,7 +110,7 @@ namespace GameServer
             foreach (XAttribute a in m_convention == null ? Enumerable.Empty<XAttribute>() : m_convention.Attributes())
             {
                 string name = a.Name.LocalName;
-                if (!Own.Contains(name) && r.All(p => p.Key != name) && a.Value.IndexOfAny(new[] { ':', '=' }) < 0 && !string.IsNullOrEmpty(a.Value))
+                if (!Own.Contains(name) && a.Value.IndexOfAny(new[] { ':', '=' }) < 0 && !string.IsNullOrEmpty(a.Value))
                 {
                     r.Add(new KeyValuePair<string, string>(name, a.Value));
                 }
