@@ -144,8 +144,9 @@ namespace Start
 		}
 
 		// the children a method looks up by a constant name (find<Text>("Title"), skinFind(skin, "XWhite"),
-		// FindChild("card")), carrying the component asked for; find<Text>() finds a child "Text"; a name numbered by a
-		// value the code computes ("Cell {0}") stands for Numbered children
+		// FindChild("card")), carrying the engine's component asked for; find<Text>() finds a child "Text"; a name
+		// numbered by a value the code computes ("Cell {0}") stands for Numbered children. The project's own classes
+		// found are views the code puts there itself.
 		static void found(MethodInfo method, Transform owner)
 		{
 			byte[] il = method.GetMethodBody()?.GetILAsByteArray();
@@ -154,7 +155,7 @@ namespace Start
 				MethodInfo call = il[i] == 0x28 || il[i] == 0x6F ? member(method, il, i) as MethodInfo : null;
 				if (call == null || call.IsStatic || !(call.Name == "find" || call.Name.EndsWith("Find", StringComparison.Ordinal) || call.Name == "FindChild"))
 					continue;
-				Type kind = call.IsGenericMethod ? call.GetGenericArguments()[0] : null;
+				Type kind = call.IsGenericMethod && call.GetGenericArguments()[0].Assembly != typeof(LGVObject).Assembly ? call.GetGenericArguments()[0] : null;
 				string name = call.GetParameters().Length == 0 ? kind?.Name : il[i - 5] == 0x72 ? text(method, il, i - 5) : null;
 				string format = member(method, il, i - 5)?.Name != "Format" ? null
 					: Enumerable.Range(i - 32, 27).Where(j => j >= 0 && il[j] == 0x72).Select(j => text(method, il, j)).LastOrDefault(f => f != null && f.Contains("{0}"));
