@@ -1,0 +1,71 @@
+using System;
+using SELSALIO.Models;
+using SELSALIO.Modules;
+using Xunit;
+
+// The ways to log on, from the entry scene and the modals, through the session and the server stand-in.
+public class LogonTests
+{
+	static LGApplication app() { return LGApplication.app(); }
+
+	// logs out as the profile does; the session's close returns to the entry scene
+	static void logout(Harness h)
+	{
+		app().session().logout();
+		h.until<LGSEnter>();
+	}
+
+	// J15 modal: register through the enter modal; J10: log on again through the login modal; J9: the logon scene
+	// leaves a too-short login be, maps a wrong password to the error scene with its text (J5) and logs on with the
+	// right one
+	[Fact]
+	public void RegisterAndLogOnWithLoginAndPassword()
+	{
+		using (Harness h = new Harness())
+		{
+			h.until<LGSEnter>();
+			app().modalmanager().modalShow("LGVModalEnter", true);
+			h.modal<LGVModalEnter>().onRegisterPress();
+			LGVModalRegister register = h.modal<LGVModalRegister>();
+			string login = "logon" + DateTime.Now.Ticks + "@mail.example";
+			register.Login.text = login;
+			register.Password.text = "secret";
+			register.onLoginValueChange(login);
+			register.onAgreeChange(true);
+			Assert.True(register.registerButton.interactable);
+			register.onRegisterButtonPress();
+			h.until<LGSLobby>();
+			Assert.Equal(login, LGMUser.lgMe().m_login);
+			logout(h);
+
+			app().modalmanager().modalShow("LGVModalEnter", true);
+			h.modal<LGVModalEnter>().onLoginPress();
+			LGVModalLogin modal = h.modal<LGVModalLogin>();
+			modal.login.text = login;
+			modal.password.text = "secret";
+			modal.onLogonButtonPress();
+			h.until<LGSLobby>();
+			logout(h);
+
+			Screens.navigator().gotoScene("LGSLogon");
+			LGSLogon scene = h.until<LGSLogon>();
+			scene.login.text = "abc";
+			scene.password.text = "secret";
+			scene.onLogonButtonPress();
+			h.wait(0.5);
+			Assert.Same(scene, Screens.top());
+			Assert.False(app().modalmanager().isModalWaitShow());
+
+			scene.login.text = login;
+			scene.password.text = "wrong";
+			scene.onLogonButtonPress();
+			Assert.Equal("errors.error11002", h.until<LGSError>().errorText.text);
+			Screens.navigator().sceneBack();
+			Assert.Same(scene, h.until<LGSLogon>());
+			scene.password.text = "secret";
+			scene.onLogonButtonPress();
+			h.until<LGSLobby>();
+			Assert.True(app().session().isLogon());
+		}
+	}
+}

@@ -1,0 +1,32 @@
+using SELSALIO.Modules;
+using UnityEngine;
+using Xunit;
+
+// The screens the navigator itself shows, and leaving the app, from the entry scene.
+public class SystemScenesTests
+{
+	// J2, J3: a scene the code names but the build lacks and the asset list does not offer is reported "not available";
+	// J7: back returns from it, back on the entry scene asks to exit; "no" stays, "yes" quits
+	[Fact]
+	public void MissingSceneIsNotAvailableAndBackLeadsToTheExitDialog()
+	{
+		using (Harness h = new Harness())
+		{
+			h.until<LGSEnter>();
+			Screens.navigator().gotoScene("LGSChat");
+			Assert.Equal("Not available now", h.until<LGSNotAvailable>().errorText.text);
+
+			Input.PressKey(KeyCode.Escape);
+			h.until<LGSEnter>();
+			h.wait(0.6);
+			Input.PressKey(KeyCode.Escape);
+			h.modal<LGVModalExit>().onNoPress();
+			Assert.True(h.runUntil(() => Screens.modals().modalCount() == 0));
+			h.wait(0.6);
+			Input.PressKey(KeyCode.Escape);
+			h.modal<LGVModalExit>().onYesPress();
+			Assert.True(PlayerLoop.quitRequested);
+			Assert.IsType<LGSEnter>(Screens.top());
+		}
+	}
+}
