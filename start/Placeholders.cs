@@ -159,6 +159,9 @@ namespace Start
 			if (!typeof(Component).IsAssignableFrom(kind) || kind.IsAbstract)
 				return null;
 			Component component = child(owner.transform, field.Name).AddComponent(kind);
+			// a slider as the engine's menu makes one: its fill is an image
+			if (component is UnityEngine.UI.Slider slider)
+				slider.fillRect = child(slider.transform, "Fill").AddComponent<UnityEngine.UI.Image>().rectTransform;
 			fill(component, depth + 1);
 			return component;
 		}

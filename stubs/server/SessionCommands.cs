@@ -1,5 +1,6 @@
 // Plain stand-in for the game server: the session commands (logon, register, logout, wake, poll, profile, balance).
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -20,10 +21,29 @@ namespace GameServer
             d.server("/bankerfun/balance_get", balanceGet);
         }
 
+        /// <summary>A client older than its project's release is told to update (LGMError.errorSessionVersion).</summary>
+        const int OldVersion = 11004;
+
+        /// <summary>The release of each project (session@project, LGConfig's ids) that the server serves.</summary>
+        static readonly Dictionary<string, decimal> s_releases = new Dictionary<string, decimal> {
+            { "51", 3.03m }, { "47", 3.03m }, { "117", 3.03m }, { "70", 1.10m }, { "113", 1.00m } };
+
+        /// <summary>&lt;session project version/&gt; of a logon or register: refused when older than the release.</summary>
+        static void checkVersion(Command c)
+        {
+            if (s_releases.TryGetValue(c.attr("session.project") ?? string.Empty, out decimal release)
+                && decimal.TryParse(c.attr("session.version"), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal version)
+                && version < release)
+            {
+                throw new Refused(OldVersion);
+            }
+        }
+
         /// <summary>&lt;user guest=""/&gt;, &lt;user login password/&gt;, &lt;user quick gcid/&gt; (game center),
         /// &lt;user quick/&gt; (device), &lt;user secret/&gt; (social external key); values URL-encoded.</summary>
         static IEnumerable<XElement> logon(Command c)
         {
+            checkVersion(c);
             UserStore users = c.m_hub.m_users;
             XElement n = c.node("user") ?? throw new Refused(Errors.Unknown);
             string login = Wire.urlDecode(Wire.attr(n, "login"));
@@ -77,6 +97,7 @@ namespace GameServer
         /// <summary>&lt;user login password nick/&gt; + &lt;code/&gt;; a login already taken is refused as a logon error.</summary>
         static IEnumerable<XElement> register(Command c)
         {
+            checkVersion(c);
             UserStore users = c.m_hub.m_users;
             string login = Wire.urlDecode(c.attr("user.login"));
             string password = Wire.urlDecode(c.attr("user.password"));

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using SELSALIO.Models;
 using SELSALIO.Modules;
 using Xunit;
@@ -54,7 +55,7 @@ public class LogonTests
 			scene.onLogonButtonPress();
 			h.wait(0.5);
 			Assert.Same(scene, Screens.top());
-			Assert.False(app().modalmanager().isModalWaitShow());
+			Assert.NotEqual("abc", app().m_login);
 
 			scene.login.text = login;
 			scene.password.text = "wrong";
@@ -66,6 +67,75 @@ public class LogonTests
 			scene.onLogonButtonPress();
 			h.until<LGSLobby>();
 			Assert.True(app().session().isLogon());
+		}
+	}
+
+	// J12: a guest through the enter modal (no account stored yet), then the quick logon of this device, which the
+	// terms switch lets through
+	[Fact]
+	public void GuestAndQuickLogon()
+	{
+		using (Harness h = new Harness())
+		{
+			h.until<LGSEnter>();
+			app().modalmanager().modalShow("LGVModalEnter", true);
+			h.modal<LGVModalEnter>().onGuestPress();
+			h.until<LGSLobby>();
+			Assert.True(app().session().isGuest());
+			logout(h);
+
+			Screens.top().GetComponent<LGSEnter>().onQuickButtonPress();
+			LGSLogonQuick quick = h.until<LGSLogonQuick>();
+			Assert.False(quick.logonButton.interactable);
+			quick.onAgreeChange(true);
+			Assert.True(quick.logonButton.interactable);
+			quick.onLogonButtonPress();
+			h.until<LGSLobby>();
+			Assert.True(app().session().isLogon());
+			Assert.False(app().session().isGuest());
+		}
+	}
+
+	// J13: VK, then Facebook: the network's sign-in, the secret key for its token, the social logon; J14: the platform
+	// account from the entry button (Google Play on this platform; the Game Center scene is the same code)
+	[Fact]
+	public void SocialAndPlatformLogon()
+	{
+		using (Harness h = new Harness())
+		{
+			h.until<LGSEnter>().onSocialButtonPress();
+			LGSLogonSocial social = h.until<LGSLogonSocial>();
+			social.onAgreeChange(true);
+			social.onLogonButtonVKPress();
+			h.until<LGSLobby>();
+			int vk = app().session().id();
+			logout(h);
+
+			h.until<LGSEnter>().onSocialButtonPress();
+			h.until<LGSLogonSocial>().onLogonButtonFBPress();
+			h.until<LGSLobby>();
+			int fb = app().session().id();
+			logout(h);
+
+			h.until<LGSEnter>().onGameButtonPress();
+			LGSLogonGooglePlay play = h.until<LGSLogonGooglePlay>();
+			play.onAgreeChange(true);
+			play.onLogonButtonPress();
+			h.until<LGSLobby>();
+			Assert.Equal(3, new[] { vk, fb, app().session().id() }.Distinct().Count(id => id > 0));
+		}
+	}
+
+	// J4: the test build (version 1.00 of the durak project, whose release is 3.03) is told to update
+	[Fact]
+	public void AnOldVersionIsToldToUpdate()
+	{
+		using (Harness h = new Harness("test"))
+		{
+			h.until<LGSEnter>().onQuickButtonPress();
+			h.until<LGSLogonQuick>().onLogonButtonPress();
+			h.until<LGSUpdate>();
+			Assert.False(app().session().isLogon());
 		}
 	}
 }

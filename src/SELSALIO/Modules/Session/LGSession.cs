@@ -929,7 +929,7 @@ namespace SELSALIO.Modules.Session {
         // A reply is matched to its pending request through m_index. If no request matches,
         // onServerMsg receives null and closes the session.
         LGSessionRequest rm = (LGSessionRequest)m_srvRequest[r.m_index];
-        rm.msgSet(r.msg());
+        if (rm != null) rm.msgSet(r.msg());
         onServerMsg(rm);
       }
     }
