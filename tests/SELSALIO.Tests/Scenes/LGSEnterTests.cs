@@ -6,16 +6,9 @@ using Xunit;
 // The entry scene's ways in, through the start, the session and the server stand-in.
 public class LGSEnterTests
 {
-	static LGVNavigator navigator() { return LGApplication.app().navigator(); }
+	static LGVNavigator navigator() { return Screens.navigator(); }
 
-	static LGVSceneBase top() { return navigator().LastSceneInStack(); }
-
-	// runs frames until the scene on top is a T with no animation left, and returns it
-	static T until<T>(Harness h) where T : LGVSceneBase
-	{
-		Assert.True(h.runUntil(() => LGApplication.app()?.navigator() != null && top() is T && navigator().noAnimPlaying), "no " + typeof(T).Name + " on top");
-		return (T)top();
-	}
+	static LGVSceneBase top() { return Screens.top(); }
 
 	// each button opens its logon scene; with no stored account the last-account way stays shut
 	[Fact]
@@ -23,7 +16,7 @@ public class LGSEnterTests
 	{
 		using (Harness h = new Harness())
 		{
-			LGSEnter enter = until<LGSEnter>(h);
+			LGSEnter enter = h.until<LGSEnter>();
 			Assert.False(enter.lastButton.gameObject.activeSelf);
 			(Action press, Type scene)[] ways = {
 				(enter.onQuickButtonPress, typeof(LGSLogonQuick)),
@@ -37,7 +30,7 @@ public class LGSEnterTests
 				press();
 				Assert.True(h.runUntil(() => top().GetType() == scene && navigator().noAnimPlaying), scene.Name);
 				navigator().sceneBack();
-				until<LGSEnter>(h);
+				h.until<LGSEnter>();
 			}
 			enter.onLastButtonPress();
 			h.runUntil(() => false, 0.5);
@@ -52,21 +45,21 @@ public class LGSEnterTests
 	{
 		using (Harness h = new Harness())
 		{
-			until<LGSEnter>(h).onRegisterButtonPress();
-			LGSRegister register = until<LGSRegister>(h);
+			h.until<LGSEnter>().onRegisterButtonPress();
+			LGSRegister register = h.until<LGSRegister>();
 			register.Login.text = "enter" + DateTime.Now.Ticks + "@mail.example";
 			register.Password.text = "secret";
 			register.onRegisterButtonPress();
-			until<LGSLobby>(h);
+			h.until<LGSLobby>();
 
 			LGApplication.app().m_login = null;
 			LGApplication.app().session().logout();
-			LGSEnter enter = until<LGSEnter>(h);
+			LGSEnter enter = h.until<LGSEnter>();
 			Assert.True(enter.lastButton.gameObject.activeSelf);
 
 			enter.onLastButtonPress();
-			until<LGSLogonLast>(h).onLogonButtonPress();
-			until<LGSLobby>(h);
+			h.until<LGSLogonLast>().onLogonButtonPress();
+			h.until<LGSLobby>();
 			Assert.True(LGApplication.app().session().isLogon());
 			Assert.Equal(register.Login.text, LGApplication.app().m_login);
 		}

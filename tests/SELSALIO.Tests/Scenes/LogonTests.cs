@@ -84,7 +84,7 @@ public class LogonTests
 			Assert.True(app().session().isGuest());
 			logout(h);
 
-			Screens.top().GetComponent<LGSEnter>().onQuickButtonPress();
+			h.until<LGSEnter>().onQuickButtonPress();
 			LGSLogonQuick quick = h.until<LGSLogonQuick>();
 			Assert.False(quick.logonButton.interactable);
 			quick.onAgreeChange(true);
@@ -112,7 +112,9 @@ public class LogonTests
 			logout(h);
 
 			h.until<LGSEnter>().onSocialButtonPress();
-			h.until<LGSLogonSocial>().onLogonButtonFBPress();
+			social = h.until<LGSLogonSocial>();
+			social.onAgreeChange(true);
+			social.onLogonButtonFBPress();
 			h.until<LGSLobby>();
 			int fb = app().session().id();
 			logout(h);
@@ -133,7 +135,9 @@ public class LogonTests
 		using (Harness h = new Harness("test"))
 		{
 			h.until<LGSEnter>().onQuickButtonPress();
-			h.until<LGSLogonQuick>().onLogonButtonPress();
+			LGSLogonQuick quick = h.until<LGSLogonQuick>();
+			quick.onAgreeChange(true);
+			quick.onLogonButtonPress();
 			h.until<LGSUpdate>();
 			Assert.False(app().session().isLogon());
 		}
