@@ -299,7 +299,7 @@ public class LGVObject : MonoBehaviour
 
 	public string localizable(string key, string def)
 	{
-		return def;
+		return SELSALIO.Common.LGLocalizator.text(key, def);
 	}
 
 	#endregion

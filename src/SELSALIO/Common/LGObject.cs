@@ -84,7 +84,7 @@ namespace SELSALIO.Common
 
 		public string localizable(string key, string def)
 		{
-			return def;
+			return LGLocalizator.text(key, def);
 		}
 
 		#endregion
