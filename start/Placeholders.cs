@@ -158,6 +158,9 @@ namespace Start
 				DeviceSpecificPrefabBase handle = field.Name == "blueprintType" ? blueprint(owner.GetType()) : entry(held.Name, held);
 				return kind.IsInstanceOfType(handle) ? handle : null;
 			}
+			// a serializable plain class (an event, a settings group): the serializer never leaves it null
+			if (kind.IsClass && !kind.IsAbstract && kind.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(kind) && kind.GetConstructor(Type.EmptyTypes) != null)
+				return Activator.CreateInstance(kind);
 			if (!typeof(Component).IsAssignableFrom(kind) || kind.IsAbstract)
 				return null;
 			Component component = child(owner.transform, field.Name).AddComponent(kind);
