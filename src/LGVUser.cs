@@ -17,8 +17,18 @@ public class LGVUser : LGVObject
 	/// </summary>
 	public int m_gameId;
 
+	[SerializeField] protected GameObject m_background;
+
 	protected LGMUser m_user;
 	protected System.Action<LGMUser> m_onUserTouch;
+
+	/// <summary>
+	/// Shows or hides the background behind avatar and nick; the game seats hide it.
+	/// </summary>
+	public bool showBG
+	{
+		set { if (m_background != null) m_background.SetActive(value); }
+	}
 
 	/// <summary>
 	/// Shows the user; null clears the view. With download set an avatar not yet loaded is fetched,

@@ -1426,7 +1426,7 @@ namespace SELSALIO.Game.Slots
         {
             if (m_game != null && m_game.m_dispatcher != null)
             {
-                return m_game.m_dispatcher.eventUnsignAll();
+                return m_game.m_dispatcher.eventUnsignAll() > 0;
             }
 
             return false;
