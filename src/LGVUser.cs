@@ -11,22 +11,22 @@ public class LGVUser : LGVObject
 {
 	[SerializeField] protected LGVAvatar m_avatar;
 	[SerializeField] protected Text m_nickLabel;
+	[SerializeField] protected GameObject m_background;
 
 	/// <summary>
 	/// The game the user is shown for, set by the table that seats him.
 	/// </summary>
 	public int m_gameId;
 
-	[SerializeField] protected GameObject m_background;
-
 	protected LGMUser m_user;
 	protected System.Action<LGMUser> m_onUserTouch;
 
 	/// <summary>
-	/// Shows or hides the background behind avatar and nick; the game seats hide it.
+	/// Whether the plate behind avatar and nick shows (a game seat hides it).
 	/// </summary>
 	public bool showBG
 	{
+		get { return m_background != null && m_background.activeSelf; }
 		set { if (m_background != null) m_background.SetActive(value); }
 	}
 
