@@ -198,8 +198,8 @@ namespace SELSALIO.Game
                     else
                     {
                         UnityEngine.Debug.Log("@@@@@@@@@@@ random @@@@@@@@@@");
-                        // The integer Range excludes its upper bound, so this always yields 1.
-                        game.sounds().playReelSpin(UnityEngine.Random.Range(1, 2));
+                        // The integer Range excludes its upper bound: sound 1 or 2.
+                        game.sounds().playReelSpin(UnityEngine.Random.Range(1, 3));
                         
                     }
 

@@ -526,8 +526,8 @@ public class SlotModel
             SlotReel drum = reel(i+1);
 
             // Unity's integer Random.Range excludes its upper bound, so start falls in
-            // 0..symbolCount-2.
-            int start = UnityEngine.Random.Range(0, drum.symbolCount()-1);
+            // 0..symbolCount-1.
+            int start = UnityEngine.Random.Range(0, drum.symbolCount());
             List<int> drumRow = new List<int>();
             for (int j = 0; j < drum.window(); j++)
             {
