@@ -104,6 +104,8 @@ namespace Start
 				Component window = game.GameWindow.defaultPrefab.GetComponent(type("LGVGameWindow"));
 				set(window, "GameViewPrefab", entry(view, type(view)));
 				set(window, "GameConventionPrefab", entry(convention ?? "", type(convention)));
+				if (casino)
+					SlotMachine.build(m_holder, handle, entry(view, null).defaultPrefab);
 			}
 			return game;
 		}

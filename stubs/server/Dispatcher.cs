@@ -90,12 +90,27 @@ namespace GameServer
             return msg;
         }
 
+        /// <summary>A table's command path with its numbers as "*": "/slots_bogatyrs/1/7/turn_make" is
+        /// "/slots_bogatyrs/*/*/turn_make", the path a handler for every table of that game registers.</summary>
+        public static string pattern(string path)
+        {
+            string[] parts = path.Split('/');
+            for (int i = 0; i < parts.Length; i++)
+            {
+                if (parts[i].Length > 0 && int.TryParse(parts[i], out _))
+                {
+                    parts[i] = "*";
+                }
+            }
+            return string.Join("/", parts);
+        }
+
         int run(Dictionary<string, Handler> handlers, XElement cmd, Session session, out IEnumerable<XElement> nodes)
         {
             nodes = null;
             string path = Wire.attr(cmd, "path") ?? string.Empty;
             string who = session == null ? "-" : session.m_user.m_id.ToString();
-            if (!handlers.TryGetValue(path, out Handler h))
+            if (!handlers.TryGetValue(path, out Handler h) && !handlers.TryGetValue(pattern(path), out h))
             {
                 Hub.log(cmd.Name.LocalName + " " + path + " from " + who + ": unknown command");
                 return Errors.Unknown;
