@@ -1,10 +1,10 @@
 // Plain stand-in for the game server: the casino tables (the slot machines). One player a table: its entry
-// (client_ready, apply_convention, context, waiter_to_player, game_ready), then rounds of turns: the server offers a
-// turn (turn_offer), the client makes it (turn_make: a spin, the gamble, the dragon bonus), the server pushes what the
-// turn gave (turn_make) and the balance it changed. The server only draws: where the reels stop, the gamble's card, a
-// strike's damage and luck. What a spin wins is the client's own result: the client's slot classes (SlotModel,
-// SlotSpinResult) on the machine data the client has; the gamble and the dragon draw as the client's local
-// versions (SlotGamble, SlotBonusZmeiLocal) do.
+// (client_ready, context, waiter_to_player, game_ready; the lobby's table echoes the convention), then rounds of
+// turns: the server offers a turn (turn_offer), the client makes it (turn_make: a spin, the gamble, the dragon
+// bonus), the server pushes what the turn gave (turn_make) and the balance it changed. The server only draws: where
+// the reels stop, the gamble's card, a strike's damage and luck. What a spin wins is the client's own result: the
+// client's slot classes (SlotModel, SlotSpinResult) on the machine data the client has; the gamble and the dragon
+// draw as the client's local versions (SlotGamble, SlotBonusZmeiLocal) do.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,7 +33,6 @@ namespace GameServer
             {
                 string t = "/" + handle + "/*/*/";
                 d.server(t + "client_ready", clientReady);
-                d.server(t + "apply_convention", applyConvention);
                 d.server(t + "context", context);
                 d.server(t + "waiter_to_player", waiterToPlayer);
                 d.server(t + "game_ready", gameReady);
@@ -49,7 +48,6 @@ namespace GameServer
             public readonly string m_path;
             public readonly string[] m_parts;
             public readonly Machine m_machine;
-            public XElement m_convention;
             public int m_game;
             /// <summary>The last spin's win, in points: what the gamble stakes.</summary>
             public int m_win;
@@ -110,19 +108,11 @@ namespace GameServer
             return Enumerable.Empty<XElement>();
         }
 
-        /// <summary>The sender plays (intention 1); the convention comes back once applied.</summary>
+        /// <summary>The sender plays (intention 1) and, no convention being sent, applies the machine's own.</summary>
         static IEnumerable<XElement> clientReady(Command c)
         {
-            Table t = table(c);
-            XElement user = Wire.el("user", "id", c.session().m_user.m_id, "game_id", 1, "game_version", "1.2", "intention", 1);
-            return t.m_convention == null ? new[] { user } : new[] { user, new XElement(t.m_convention) };
-        }
-
-        static IEnumerable<XElement> applyConvention(Command c)
-        {
-            Table t = table(c);
-            t.m_convention = new XElement(c.node("convention") ?? throw new Refused(Errors.Unknown));
-            return new[] { new XElement(t.m_convention) };
+            table(c);
+            return new[] { Wire.el("user", "id", c.session().m_user.m_id, "game_id", 1, "game_version", "1.2", "intention", 1) };
         }
 
         /// <summary>The table of one seat, the sender's: the casino seats its player at once.</summary>
