@@ -103,6 +103,8 @@ namespace Start
 				Component window = game.GameWindow.defaultPrefab.GetComponent(type("LGVGameWindow"));
 				set(window, "GameViewPrefab", entry(view, type(view)));
 				set(window, "GameConventionPrefab", entry(convention ?? "", type(convention)));
+				if (casino)
+					SlotMachine.build(m_holder, handle, entry(view, null).defaultPrefab);
 			}
 			return game;
 		}
@@ -219,9 +221,15 @@ namespace Start
 				DeviceSpecificPrefabBase handle = field.Name == "blueprintType" ? blueprint(owner.GetType()) : entry(held.Name, held);
 				return kind.IsInstanceOfType(handle) ? handle : null;
 			}
+			// a serializable plain class (an event, a settings group): the serializer never leaves it null
+			if (kind.IsClass && !kind.IsAbstract && kind.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(kind) && kind.GetConstructor(Type.EmptyTypes) != null)
+				return Activator.CreateInstance(kind);
 			if (!typeof(Component).IsAssignableFrom(kind) || kind.IsAbstract)
 				return null;
 			Component component = child(owner.transform, field.Name).AddComponent(kind);
+			// a slider as the engine's menu makes one: its fill is an image
+			if (component is UnityEngine.UI.Slider slider)
+				slider.fillRect = child(slider.transform, "Fill").AddComponent<UnityEngine.UI.Image>().rectTransform;
 			fill(component, depth + 1);
 			return component;
 		}

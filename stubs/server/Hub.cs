@@ -20,6 +20,7 @@ namespace GameServer
             m_dispatcher = new Dispatcher(this);
             SessionCommands.register(this);
             LobbyCommands.register(this);
+            CasinoCommands.register(this);
         }
 
         public static void log(string msg)
