@@ -128,8 +128,8 @@ namespace Start
 			return go;
 		}
 
-		// the serialized fields (public or [SerializeField], not hidden) the class leaves empty and does not set itself,
-		// and the children its code looks up by name
+		// the serialized fields (public or [SerializeField], not hidden) the class leaves empty, but the views it sets
+		// itself, and the children its code looks up by name
 		void fill(Component component, int depth)
 		{
 			if (component == null || depth >= Depth)
@@ -138,7 +138,8 @@ namespace Start
 			{
 				foreach (FieldInfo f in t.GetFields(Declared))
 					if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(HideInInspector))
-						&& !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && f.GetValue(component) == null && !stored(f))
+						&& !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && f.GetValue(component) == null
+						&& !(typeof(Component).IsAssignableFrom(f.FieldType) && stored(f)))
 						f.SetValue(component, value(f, component, depth));
 				foreach (MethodInfo m in t.GetMethods(Declared))
 					found(m, component.transform);

@@ -1,0 +1,93 @@
+// J25 and J28 for Nardi: the program (start, session, scene, window, adapter, model, view with its board, dice and
+// opening roll window) creates a table with its convention view and plays a game from the opening roll to its end
+// against another user, a plain protocol client: it rolls with the server's numbers and moves a checker a step the
+// rules allow (the program's model knows them: every client of a distributed game runs the same rules).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using Xunit;
+using SELSALIO.Models;
+using SELSALIO.Modules;
+using SELSALIO.Modules.Navigator;
+using SELSALIO.Game.Common.Board;
+using SELSALIO.Game.Common.Modal;
+using SELSALIO.Game.Nardi;
+using SELSALIO.Game.Nardi.Place;
+
+public class NardiGameTests
+{
+	[Fact(Skip = "needs the server stand-in's game traffic (branch game-server: stubs/server/GameCommands.cs, start/GameTable.cs)")]
+	public void J28_createATableWithAConventionAndPlayAGameFromTheOpeningRollToItsEnd()
+	{
+		using (Harness h = new Harness("nardi"))
+		{
+			Assert.True(h.runUntil(() => LGApplication.app() != null && LGApplication.app().session().isConfig()));
+			LGApplication app = LGApplication.app();
+			app.session().loginGuest();
+			Assert.True(h.runUntil(() => app.navigator().LastSceneInStack() is LGSLobby));
+			// the room's create button, then the convention view's
+			app.navigator().gotoScene("LGSGame", new LGMTable("nardid", 1, 0));
+			LGVNardidConvention convention = null;
+			Assert.True(h.runUntil(() => (convention = h.root.GetComponentInChildren<LGVNardidConvention>()) != null));
+			convention.onCreateTouch();
+			LGVNardi view = null;
+			Assert.True(h.runUntil(() => (view = h.root.GetComponentInChildren<LGVNardi>()) != null && view.m_model?.placeMy() != null));
+			LGMNardi nardi = (LGMNardi)view.m_model;
+			LGANardi adapter = (LGANardi)nardi.m_adapterHelper;
+			using (OtherPlayer other = new OtherPlayer(h, nardi.m_convention.m_table, "nardid"))
+			{
+				LGVGameVoteBegin vote = null;
+				Assert.True(h.runUntil(() => (vote = h.root.GetComponentInChildren<LGVGameVoteBegin>()) != null));
+				vote.onButtonOkTouch();
+				Assert.True(h.runUntil(() => view.m_firstDice != null && view.m_board != null));
+
+				// the program's opening die comes from its window, its moves from the board's calls its views make; the
+				// other rolls and moves a step, or asks for the end of the game it won (the winner asks)
+				LGMNardiPlace seat = (LGMNardiPlace)nardi.placeById(other.seat);
+				Func<XElement, int> die = reply => int.Parse(((string)reply.Element("data").Attribute("array")).Split(',')[0]) % 6 + 1;
+				LGMNardiPlaceMy my = (LGMNardiPlaceMy)nardi.placeMy();
+				Func<string> table = () => adapter.m_state + " " + nardi.current() + " " + seat.m_firstDice + my.m_firstDice + " " + seat.m_dice1 + my.m_dice1 + " "
+					+ string.Concat(nardi.m_board.m_cells.Select(c => c.m_shashkas.Count + ","));
+				bool ended = false;
+				for (int moves = 0; !ended && moves < 1000; moves++)
+				{
+					string before = table();
+					LGMShashka mine = nardi.m_board.m_cells.SelectMany(c => c.m_shashkas).FirstOrDefault(s => s.m_active);
+					if (mine != null)
+					{
+						nardi.m_board.stepNextShashka(mine.m_id);
+						nardi.m_board.stepNextCell(mine.m_paths.OrderBy(p => p.Value.Count).Last().Key);
+						nardi.m_board.stepEnd();
+					}
+					else if (adapter.m_state == 1 && seat.m_firstDice == 0)
+						other.command("game", new XElement("data", new XElement("FirstDice", new XAttribute("place", other.seat),
+							new XAttribute("value", die(other.command("random", new XElement("data", new XAttribute("size", 1), new XAttribute("max", 6))))))));
+					else if (adapter.m_state == 2 && nardi.current() == other.seat && seat.m_dice1 == 0)
+						other.command("game", new XElement("data", new XElement("Dice", new XAttribute("place", other.seat),
+							new XAttribute("d1", die(other.command("random", new XElement("data", new XAttribute("size", 1), new XAttribute("max", 6))))),
+							new XAttribute("d2", die(other.command("random", new XElement("data", new XAttribute("size", 1), new XAttribute("max", 6))))))));
+					else if (adapter.m_state == 2 && nardi.current() == other.seat)
+					{
+						int[] step = legal(nardi)[0];
+						other.command("game", new XElement("data", new XElement("Move", new XAttribute("place", other.seat), new XAttribute("c0", step[0]), new XAttribute("c1", step[1]))));
+					}
+					else if (adapter.m_state == 5 && nardi.current() == other.seat)
+						other.command("voting_request", new XElement("data", new XAttribute("subject", "finish"), new XElement("result",
+							nardi.m_places.Select(p => new XElement("user", new XAttribute("id", p.m_user.m_id), new XAttribute("win", nardi.getWinForPlace(p)))))));
+					Assert.True(h.runUntil(() => (ended = other.ended()) || table() != before, 30), before);
+				}
+				Assert.True(ended);
+			}
+		}
+	}
+
+	// the steps {from, to, die} the seat to move may take now
+	static List<int[]> legal(LGMNardi n)
+	{
+		object get(string name, params object[] args) => args.Length == 0 && typeof(LGMNardi).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance) is FieldInfo f
+			? f.GetValue(n) : typeof(LGMNardi).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(n, args);
+		return (List<int[]>)get("legal", get("position"), get("m_dice"), get("m_heads"));
+	}
+}
