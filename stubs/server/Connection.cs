@@ -21,6 +21,8 @@ namespace GameServer
         int m_seq;
         /// <summary>Pushes made while a pack's commands run; they follow the replies.</summary>
         List<XElement> m_held;
+        /// <summary>Pushes made while a command runs that its reply follows (Session.pushAhead).</summary>
+        List<XElement> m_ahead;
 
         public Connection(Hub hub, WebSocket ws)
         {
@@ -114,6 +116,17 @@ namespace GameServer
             m_out.Writer.TryWrite(Wire.frame(m_seq++, m_session == null ? "00000000" : m_session.m_hsh, nodes));
         }
 
+        /// <summary>Queues a push before the reply of the command running, or sends it now when none runs.</summary>
+        public void sendAhead(XElement cmd)
+        {
+            if (m_ahead != null)
+            {
+                m_ahead.Add(cmd);
+                return;
+            }
+            send(new[] { cmd });
+        }
+
         void receive(MemoryStream bytes)
         {
             string text = Encoding.UTF8.GetString(bytes.GetBuffer(), 0, (int)bytes.Length);
@@ -128,6 +141,7 @@ namespace GameServer
             {
                 List<XElement> replies = new List<XElement>();
                 m_held = new List<XElement>();
+                m_ahead = new List<XElement>();
                 foreach (XElement cmd in pack.Elements())
                 {
                     string name = cmd.Name.LocalName;
@@ -142,11 +156,15 @@ namespace GameServer
                     }
                     else if (name == "cmd_cts")
                     {
-                        replies.Add(m_hub.m_dispatcher.runServer(cmd, m_session));
+                        XElement reply = m_hub.m_dispatcher.runServer(cmd, m_session);
+                        replies.AddRange(m_ahead);
+                        m_ahead.Clear();
+                        replies.Add(reply);
                     }
                 }
                 List<XElement> held = m_held;
                 m_held = null;
+                m_ahead = null;
                 if (replies.Count > 0)
                 {
                     send(replies);

@@ -21,6 +21,8 @@ namespace GameServer
             SessionCommands.register(this);
             LobbyCommands.register(this);
             CasinoCommands.register(this);
+            GameCommands.register(this);
+            ChatCommands.register(this);
         }
 
         public static void log(string msg)

@@ -153,6 +153,7 @@ namespace GameServer
         /// waiter left is removed: the room loses it (table_del) and its watchers are sent away (/lobby/table_drop).</summary>
         public static void leave(Hub hub, Table t, int user, Session sender)
         {
+            GameCommands.leaving(hub, t, user);
             bool player = t.m_seats.Contains(user);
             string kind = player ? "player_del" : t.m_watchers.Contains(user) ? "watcher_del" : "waiter_del";
             if (!t.remove(user))

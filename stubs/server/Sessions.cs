@@ -40,6 +40,23 @@ namespace GameServer
             }
         }
 
+        /// <summary>A push this client must read before the reply of the command it is running (the seat a
+        /// waiter_to_player reply names); without a socket it waits like any push.</summary>
+        public void pushAhead(string path, params XElement[] nodes)
+        {
+            XElement cmd = Wire.el("cmd_stc", "id", 0, "path", path);
+            cmd.Add(nodes);
+            Hub.log("push " + m_user.m_id + " " + path);
+            if (m_socket != null)
+            {
+                m_socket.sendAhead(cmd);
+            }
+            else
+            {
+                m_pending.Add(cmd);
+            }
+        }
+
         /// <summary>The pushes kept while no socket was bound; they leave the session.</summary>
         public List<XElement> takePending()
         {

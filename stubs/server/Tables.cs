@@ -42,6 +42,7 @@ namespace GameServer
         {
             m_room = room;
             m_id = id;
+            m_gameId = SELSALIO.LGConfig.gameId(room.m_handle);
         }
 
         public string path()
