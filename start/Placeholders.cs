@@ -16,7 +16,7 @@ namespace Start
 	{
 		const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		// objects carrying a project class are filled this deep (the prefab itself is 0)
-		const int Depth = 2;
+		const int Depth = 4;
 
 		// prefab names that are not class names: the wait overlay, the pickers the modal manager shows by name
 		static readonly string[,] Named = {
@@ -73,6 +73,8 @@ namespace Start
 			sprites.projectUnknown = child(m_holder, "projectUnknown").AddComponent<DeviceSpecificSpriteBase>();
 
 			module.m_gameStorage.games = games().ToArray();
+			// the card storage is a module of the default one
+			module.modules = new[] { (LGModule)GameTable.shared(this, module.transform) };
 		}
 
 		// the games the lobbies open, by handle: the adapter class LGGame creates, the window with the game's view and
@@ -103,12 +105,14 @@ namespace Start
 				set(window, "GameConventionPrefab", entry(convention ?? "", type(convention)));
 				if (casino)
 					SlotMachine.build(m_holder, handle, entry(view, null).defaultPrefab);
+				else if (entry(view, null) != null)
+					GameTable.build(this, m_holder, entry(view, null).defaultPrefab);
 			}
 			return game;
 		}
 
 		// an entry of the prefab storage named `name`, whose prefab carries the class; one per name
-		DeviceSpecificPrefabBase entry(string name, Type type)
+		internal DeviceSpecificPrefabBase entry(string name, Type type)
 		{
 			if (m_entries.TryGetValue(name, out DeviceSpecificPrefabBase found) || type == null)
 				return found;
@@ -119,10 +123,13 @@ namespace Start
 			return entry;
 		}
 
-		GameObject prefab(Transform parent, string name, Type type)
+		internal GameObject prefab(Transform parent, string name, Type type)
 		{
 			GameObject go = child(parent, name);
 			fill(go.AddComponent(type), 0);
+			// a game's dialog is shown by the modal manager, which takes the dialog's LGVModal from the copy
+			if (this.type("LGVGameModal").IsAssignableFrom(type))
+				fill(go.AddComponent<LGVModal>(), 0);
 			return go;
 		}
 
@@ -147,8 +154,10 @@ namespace Start
 				return Array.CreateInstance(kind.GetElementType(), 0);
 			if (kind.IsGenericType && kind.GetGenericTypeDefinition() == typeof(List<>))
 				return Activator.CreateInstance(kind);
+			// a prefab the code copies with Instantiate (a seat's glows, timers, base): an entry of its own whose prefab
+			// carries the class the code takes from the copy; any other object is a child of the prefab
 			if (kind == typeof(GameObject))
-				return child(owner.transform, field.Name);
+				return copied(field) ? entry(copyClass(field).Name, copyClass(field)).defaultPrefab : child(owner.transform, field.Name);
 			// a prefab the code copies with instantiate(): an entry of its own, outside the prefab, whose prefab carries
 			// the class the code takes from the copy, or the kind of it that the field's name says
 			if (kind == typeof(LGVObject) || typeof(DeviceSpecificPrefabBase).IsAssignableFrom(kind))
@@ -163,7 +172,8 @@ namespace Start
 			// a serializable plain class (an event, a settings group): the serializer never leaves it null
 			if (kind.IsClass && !kind.IsAbstract && kind.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(kind) && kind.GetConstructor(Type.EmptyTypes) != null)
 				return Activator.CreateInstance(kind);
-			if (!typeof(Component).IsAssignableFrom(kind) || kind.IsAbstract)
+			// a game's view is the one the window holds: other objects only point at it
+			if (!typeof(Component).IsAssignableFrom(kind) || kind.IsAbstract || type("LGVGame").IsAssignableFrom(kind))
 				return null;
 			Component component = child(owner.transform, field.Name).AddComponent(kind);
 			// a slider as the engine's menu makes one: its fill is an image
@@ -212,6 +222,27 @@ namespace Start
 			return null;
 		}
 
+		// the class the code takes from a copy of the field's prefab, a plain view when it takes none
+		static Type copyClass(FieldInfo field)
+		{
+			Type t = taken(field);
+			return t != null && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract ? t : typeof(LGVObject);
+		}
+
+		// whether a method of the field's class passes the field straight to Instantiate
+		static bool copied(FieldInfo field)
+		{
+			foreach (MethodInfo method in field.DeclaringType.GetMethods(Declared))
+			{
+				byte[] il = method.GetMethodBody()?.GetILAsByteArray();
+				for (int i = 0; il != null && i + 9 < il.Length; i++)
+					if (il[i] == 0x7B && member(method, il, i) == (MemberInfo)field && (il[i + 5] == 0x28 || il[i + 5] == 0x6F)
+						&& member(method, il, i + 5)?.Name == "Instantiate")
+						return true;
+			}
+			return false;
+		}
+
 		// whether the method's body calls a method of that name
 		static bool calls(MethodInfo method, string name)
 		{
@@ -235,12 +266,12 @@ namespace Start
 			}
 		}
 
-		Type type(string name)
+		internal Type type(string name)
 		{
 			return name != null && m_types.TryGetValue(name, out Type t) ? t : null;
 		}
 
-		static GameObject child(Transform parent, string name)
+		internal static GameObject child(Transform parent, string name)
 		{
 			GameObject go = new GameObject(name, typeof(RectTransform));
 			go.transform.SetParent(parent, false);
@@ -248,7 +279,7 @@ namespace Start
 		}
 
 		// protected serialized fields, set as the engine's serializer sets them
-		static void set(object target, string field, object value)
+		internal static void set(object target, string field, object value)
 		{
 			for (Type t = target.GetType(); t != null; t = t.BaseType)
 			{

@@ -1,0 +1,105 @@
+// The start's stand-in for the scene data of a game's table (a view of LGVGame: LGVDurak, LGVBura, ...): the table
+// layouts the view copies by seat count (a template a seat, "Place0" the local player's, and the spots the card views
+// go in: deck, trump and its suit, trash, field, the local player's hand, each holding a "card" of a card's size),
+// the seat views the templates name (the game's <view>PlaceMy and <view>Place), and the card storage with the
+// prefabs of a card, a deck, a trump, a trash, a trick, a field and the hands. No art.
+using System;
+using System.Reflection;
+using UnityEngine;
+using SELSALIO.Modules.Prefab;
+
+namespace Start
+{
+	public static class GameTable
+	{
+		// the card storage's prefab fields and the class each prefab carries
+		static readonly string[,] Cards = {
+			{ "CardPrefab", "LGVCard" }, { "DeckPrefab", "LGVCardDeck" }, { "CardTrumpPrefab", "LGVCardTrump" },
+			{ "TrashPrefab", "LGVCardTrash" }, { "TrickPrefab", "LGVCardTrick" }, { "FieldPrefab", "LGVCardField" },
+			{ "FieldRoundPrefab", "LGVCardField" }, { "FieldActivePrefab", "LGVCardFieldActive" },
+			{ "HandFanPrefab", "LGVCardHandFan" }, { "HandLinePrefab", "LGVCardHandLine" }, { "HandActivePrefab", "LGVCardHandActive" } };
+		// the spots the card views are put in
+		static readonly string[] Spots = { "Deck", "Trump", "Suit", "Trash", "Field", "Player 0 Field" };
+		// layouts by seat count; 22 is the layout of teams of two
+		static readonly int[] Layouts = { 2, 3, 4, 5, 6, 22 };
+
+		/// <summary>What the games' tables share: the card storage, a module the default module wakes (LGModule.load),
+		/// the rows of the results dialog (one a seat of the largest table) and the chat's button and dialog.</summary>
+		public static Component shared(Placeholders p, Transform parent)
+		{
+			Type row = p.type("LGVGameResultElement");
+			GameObject result = p.entry("LGVGameResult", p.type("LGVGameResult")).defaultPrefab;
+			Array rows = Array.CreateInstance(row, 6);
+			for (int i = 0; i < rows.Length; i++)
+				rows.SetValue(p.prefab(result.transform, "Player" + i, row).GetComponent(row), i);
+			Placeholders.set(result.GetComponent(p.type("LGVGameResult")), "Player", rows);
+			// the chat's button flashes on a new line; its dialog holds the chat's lines
+			p.entry("Button", typeof(UnityEngine.UI.Button)).defaultPrefab.AddComponent<Animator>();
+			p.prefab(p.entry("LGVGameChatModal", p.type("LGVGameChatModal")).defaultPrefab.transform, "Chat", p.type("LGVChat"));
+
+			GameObject go = Placeholders.child(parent, "CardStorage");
+			Component storage = go.AddComponent(p.type("LGVCardSpriteStorage"));
+			Placeholders.set(storage, "m_specific", string.Empty);
+			Placeholders.set(storage, "cardBG", Placeholders.child(go.transform, "cardBG").AddComponent(p.type("DeviceSpecificSpriteBase")));
+			foreach (string sprites in new[] { "cardCenters", "cardNames", "cardSuits" })
+				Placeholders.set(storage, sprites, Array.CreateInstance(p.type("DeviceSpecificSpriteBase"), 0));
+			for (int i = 0; i < Cards.GetLength(0); i++)
+				Placeholders.set(storage, Cards[i, 0], p.entry(Cards[i, 1], p.type(Cards[i, 1])));
+			return storage;
+		}
+
+		/// <summary>The layouts and seat views of a game's view prefab (once for the handles that share it).</summary>
+		public static void build(Placeholders p, Transform holder, GameObject viewPrefab)
+		{
+			Component view = viewPrefab.GetComponent<LGVObject>();
+			string name = view.GetType().Name;
+			Type mine = p.type(name + "PlaceMy"), other = p.type(name + "Place");
+			if (mine == null || other == null || p.entry(name + "Place_MY", null) != null)
+				return;
+			Component my = seat(p, holder, name + "Place_MY", mine), top = seat(p, holder, name + "Place_TOP", other);
+			// the local seat's base holds its buttons
+			Placeholders.set(my, "placeBasePrefab", p.entry("LGVGamePlaceBaseMy", p.type("LGVGamePlaceBaseMy")).defaultPrefab);
+			Placeholders.set(view, "placeViewPrefabs", new LGVObject[] { (LGVObject)my, (LGVObject)top });
+			Placeholders.set(view, "placePPrefabs", Array.ConvertAll(Layouts, n => layout(holder, name + "P_" + n, n, true)));
+			Placeholders.set(view, "placeWPrefabs", Array.ConvertAll(Layouts, n => layout(holder, name + "W_" + n, n, false)));
+			Placeholders.set(view, "gameChatModalPrefab", p.entry("LGVGameChatModal", null));
+			// the team tables' backgrounds, which the view keeps when it clears the table (by these names)
+			foreach (string back in new[] { "back22P", "back22W" })
+				if (view.GetType().GetField(back, BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(view) is GameObject go)
+					go.name = "B" + back.Substring(1);
+			// the layer the moving cards are brought to the front in
+			RectTransform layer = (RectTransform)view.GetType().GetField("m_gameLayer").GetValue(view);
+			layer.gameObject.AddComponent(p.type("LGVGameObject"));
+		}
+
+		// a seat view (an entry, so it is made once), with the spot its hand of cards goes to
+		static Component seat(Placeholders p, Transform holder, string name, Type type)
+		{
+			GameObject go = p.entry(name, type).defaultPrefab;
+			Placeholders.child(go.transform, "View - avatar");
+			return go.GetComponent(type);
+		}
+
+		// a layout of a player (whose seat is Place0, the local one) or of a watcher
+		static LGVObject layout(Transform holder, string name, int count, bool player)
+		{
+			GameObject go = Placeholders.child(holder, name);
+			for (int i = 0; i < (count == 22 ? 4 : count); i++)
+			{
+				GameObject place = Placeholders.child(go.transform, "Place" + i);
+				place.AddComponent<SELSALIO.Game.Common.LGVTemplate>().context = player && i == 0 ? "my" : "top";
+				card(place.transform);
+			}
+			foreach (string spot in Spots)
+				card(Placeholders.child(go.transform, spot).transform);
+			Placeholders.child(go.transform, "ChatButtonPlace");
+			return go.AddComponent<LGVObject>();
+		}
+
+		// the size of a card at a spot
+		static void card(Transform spot)
+		{
+			((RectTransform)Placeholders.child(spot, "card").transform).sizeDelta = new Vector2(100, 140);
+		}
+	}
+}
