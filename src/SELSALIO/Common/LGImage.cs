@@ -56,6 +56,12 @@ namespace SELSALIO.Common
 		/// </summary>
 		public void fromHttp(string url, Action<LGEvent> cb, Vector2 size)
 		{
+			// no address yet (a user whose data has not come): a download that failed
+			if (url == null)
+			{
+				cb(LGEvent.lgEvent("LGEventImageDownloaded", 1, this, this));
+				return;
+			}
 			LGHttpImage http = new LGHttpImage();
 			http.queryImage(url, e => {
 				if (!e.isError())

@@ -177,9 +177,8 @@ public class LGVGame : LGVActiveObject, ILGVGame
       LGVGamePlace o = relativePlayerPlacer(place.m_id);
       o.m_model = place;
       o.create();
-      // Add throws on a duplicate seat id, so m_places must be empty before create() runs.
-      // placeOrder clears it first for this reason.
-      m_places.Add(o.m_model.m_id, o);
+      // A seat left by a role the view's leave did not clear (player to watcher) is replaced.
+      m_places[o.m_model.m_id] = o;
     }
     onCreate();
   }
@@ -1156,7 +1155,7 @@ public class LGVGame : LGVActiveObject, ILGVGame
   public void playerAdd(LGMGamePlace place)
   {
     LGVGamePlace o = relativePlayerPlacer(place.m_id);
-    m_players.Add(place.m_id, o);
+    m_players[place.m_id] = o;
   }
 
   public void playerDel(int id)
