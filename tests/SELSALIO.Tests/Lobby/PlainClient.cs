@@ -52,6 +52,15 @@ public sealed class PlainClient : IDisposable
 		return m_pushes.Any(p => (string)p.Attribute("path") == path && match(p.Elements().First()));
 	}
 
+	// the pushes come since the last call, oldest first (pushed no longer sees them)
+	public List<XElement> take()
+	{
+		List<XElement> taken = new List<XElement>();
+		while (m_pushes.TryDequeue(out XElement e))
+			taken.Add(e);
+		return taken;
+	}
+
 	void send(XElement cmd)
 	{
 		string tail = " seq=\"00000000\" hsh=\"" + m_hsh + "\" sgn=\"0000000000000000\">" + cmd.ToString(SaveOptions.DisableFormatting) + "</pack>";
