@@ -13,10 +13,10 @@ using SELSALIO.Modules.Navigator;
 
 public sealed class DurakTable : IDisposable
 {
-	const string Handle = "durak2_podkidnoy";
+	public const string Handle = "durak2_podkidnoy";
 
 	readonly Harness m_h;
-	readonly int m_id;
+	public readonly int id;
 	public readonly PlainClient other = new PlainClient();
 	/// <summary>The table's path, before its verbs ("/durak2_podkidnoy/1/7").</summary>
 	public readonly string path;
@@ -29,8 +29,8 @@ public sealed class DurakTable : IDisposable
 		Assert.True(h.runUntil(() => LGApplication.app() != null && LGApplication.app().session().isConfig()));
 		LGApplication.app().session().loginGuest();
 		Assert.True(h.runUntil(() => top() is LGSLobby));
-		m_id = (int)other.command("/lobby/table_create", new XElement("table", new XAttribute("room", 1), new XAttribute("handle", Handle))).Element("table").Attribute("id");
-		path = "/" + Handle + "/1/" + m_id;
+		id = (int)other.command("/lobby/table_create", new XElement("table", new XAttribute("room", 1), new XAttribute("handle", Handle))).Element("table").Attribute("id");
+		path = "/" + Handle + "/1/" + id;
 		other.command(path + "/apply_convention", new XElement("convention", new XAttribute("name", ""), new XAttribute("places", 2),
 			new XAttribute("bet", 2500), new XAttribute("chip_price", 2500), new XAttribute("chip_count", 1), new XAttribute("fee", 0),
 			new XAttribute("time_turn", 30), new XAttribute("time_game", 600), new XAttribute("key", ""), new XAttribute("private", 0),
@@ -57,7 +57,7 @@ public sealed class DurakTable : IDisposable
 	/// comes, with the user in a seat or watching.</summary>
 	public void join(bool watch)
 	{
-		LGMTable table = new LGMTable(Handle, 1, m_id);
+		LGMTable table = new LGMTable(Handle, 1, id);
 		table.m_wantToWatch = watch;
 		LGApplication.app().navigator().gotoScene("LGSGame", table);
 		Assert.True(m_h.runUntil(() => (view = top().GetComponentInChildren<LGVDurak>()) != null && view.m_model != null

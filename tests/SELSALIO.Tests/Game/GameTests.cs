@@ -80,6 +80,55 @@ public class GameTests
 		}
 	}
 
+	// J26: two players play Durak from the deal to its end: the server relays every packet to both, the models come to
+	// the same end, the responsible one asks to finish with the results, the other agrees, the server ends the game with
+	// them and both see the loser pay the winner the bet
+	[Fact]
+	public void J26_durakPlayedToTheEnd()
+	{
+		using (Harness h = new Harness())
+		using (DurakTable t = new DurakTable(h, deck: 2))
+		{
+			t.join(false);
+			t.sit();
+			t.begin();
+			LGMDurak m = t.model();
+			string seen = null;
+			XElement end = null;
+			bool asked = false;
+			Assert.True(h.runUntil(() =>
+			{
+				foreach (XElement p in t.other.take())
+				{
+					if (t.verb(p) == "voting_request")
+						t.other.command(t.path + "/voting_accept", new XElement("data", new XAttribute("subject", "finish")));
+					end = t.verb(p) == "game_end" ? p : end;
+				}
+				// in a state the seats have moved in already, the move waits to come back
+				string state = string.Join(",", m.m_field.cardCount(), m.takes(), m.current(), m.next(), m.m_deck.cardCount(), t.adapter().m_state,
+					string.Join(",", m.m_places.Select(p => ((LGMDurakPlace)p).m_hand.cardCount())));
+				if (t.adapter().m_state == 2 && state != seen)
+				{
+					seen = state;
+					move(t, 1);
+					move(t, 2);
+				}
+				// the other is the responsible one: it asks to finish, with the results its model gives
+				if (t.adapter().m_state == 5 && m.current() == 2 && !asked)
+				{
+					asked = true;
+					t.other.command(t.path + "/voting_request", new XElement("data", new XAttribute("subject", "finish"), new XElement("result",
+						m.m_places.Select(p => new XElement("user", new XAttribute("id", p.m_user.m_id), new XAttribute("score", p.m_scoreGame), new XAttribute("win", m.getWinForPlace(p)))))));
+				}
+				return end != null;
+			}, 120));
+			// each gets the share of the pot the models give, less the bet: the loser pays the winner the bet
+			Assert.All(m.m_places, p => Assert.Equal(m.getWinForPlace(p) - 2500,
+				(int)end.Descendants("user").Single(u => (int)u.Attribute("id") == p.m_user.m_id).Element("result").Attribute("cash")));
+			Assert.True(h.runUntil(() => h.root.GetComponentInChildren<LGVGameResult>() != null));
+		}
+	}
+
 	// J30: a game ends by a vote the other asks for or when the other leaves: the seat to move has its clock
 	// running down; the other asks for a draw, the user's game agrees, the server closes the vote and ends the game, the
 	// results show a draw; the user plays again, the other leaves during the game and the user wins its bet
@@ -103,7 +152,7 @@ public class GameTests
 			t.other.command(t.path + "/game_accept");
 			h.root.GetComponentInChildren<LGVGameResult>().onButtonPlayAgainTouch();
 			Assert.True(h.runUntil(() => a.m_state == 2));
-			t.other.command("/lobby/table_leave", new XElement("table", new XAttribute("id", t.path.Split('/')[3]), new XAttribute("room", 1), new XAttribute("handle", "durak2_podkidnoy")));
+			t.other.command("/lobby/table_leave", new XElement("table", new XAttribute("id", t.id), new XAttribute("room", 1), new XAttribute("handle", DurakTable.Handle)));
 			Assert.True(h.runUntil(() => results(h).SequenceEqual(new[] { "25.00", "-25.00" })));
 		}
 	}
@@ -123,9 +172,8 @@ public class GameTests
 		using (Harness h = new Harness())
 		using (DurakTable t = new DurakTable(h))
 		{
-			int room = int.Parse(t.path.Split('/')[3]);
-			Func<string, XElement> line = text => new XElement("message", new XAttribute("room", room), new XAttribute("text", text));
-			t.other.command("/chat/room_enter", new XElement("room", new XAttribute("id", room)));
+			Func<string, XElement> line = text => new XElement("message", new XAttribute("room", t.id), new XAttribute("text", text));
+			t.other.command("/chat/room_enter", new XElement("room", new XAttribute("id", t.id)));
 			t.other.command("/chat/room_message", line("hello"));
 			t.join(true);
 			t.view.find<RectTransform>("ChatButtonPlace").GetComponentInChildren<Button>().onClick.Invoke();
@@ -139,59 +187,6 @@ public class GameTests
 			Assert.Contains(t.other.take(), p => (string)p.Attribute("path") == "/chat/room_message" && (int)p.Element("message").Attribute("user") == me);
 			t.other.command("/chat/room_message", line("bye"));
 			Assert.True(h.runUntil(() => lines.text.EndsWith(": hi\n: bye\n")));
-		}
-	}
-
-	// J26: two players play Durak from the deal to its end: the server relays every packet to both, the models come to
-	// the same end, the responsible one asks to finish with the results, the other agrees, the server ends the game with
-	// them and both see the loser pay the winner the bet
-	[Fact]
-	public void J26_durakPlayedToTheEnd()
-	{
-		using (Harness h = new Harness())
-		using (DurakTable t = new DurakTable(h, deck: 2))
-		{
-			t.join(false);
-			t.sit();
-			t.begin();
-			LGMDurak m = t.model();
-			string seen1 = null, seen2 = null;
-			XElement end = null;
-			bool asked = false;
-			Assert.True(h.runUntil(() =>
-			{
-				foreach (XElement p in t.other.take())
-				{
-					if (t.verb(p) == "voting_request")
-						t.other.command(t.path + "/voting_accept", new XElement("data", new XAttribute("subject", "finish")));
-					end = t.verb(p) == "game_end" ? p : end;
-				}
-				// a state each seat has moved in already waits for the move to come back
-				string state = string.Join(",", m.m_field.cardCount(), m.takes(), m.current(), m.next(), m.m_deck.cardCount(), t.adapter().m_state,
-					string.Join(",", m.m_places.Select(p => ((LGMDurakPlace)p).m_hand.cardCount())));
-				if (t.adapter().m_state == 2 && state != seen1)
-				{
-					seen1 = state;
-					move(t, 1);
-				}
-				if (t.adapter().m_state == 2 && state != seen2)
-				{
-					seen2 = state;
-					move(t, 2);
-				}
-				// the other is the responsible one: it asks to finish, with the results its model gives
-				if (t.adapter().m_state == 5 && m.current() == 2 && !asked)
-				{
-					asked = true;
-					t.other.command(t.path + "/voting_request", new XElement("data", new XAttribute("subject", "finish"), new XElement("result",
-						m.m_places.Select(p => new XElement("user", new XAttribute("id", p.m_user.m_id), new XAttribute("score", p.m_scoreGame), new XAttribute("win", m.getWinForPlace(p)))))));
-				}
-				return end != null;
-			}, 120));
-			int loser = m.m_places.Single(p => m.getWinForPlace(p) == 0).m_user.m_id;
-			Assert.All(end.Descendants("user"), u => Assert.Equal((int)u.Attribute("id") == loser ? -2500 : 2500, (int)u.Element("result").Attribute("cash")));
-			LGVGameResult result = null;
-			Assert.True(h.runUntil(() => (result = h.root.GetComponentInChildren<LGVGameResult>()) != null));
 		}
 	}
 }
