@@ -18,6 +18,7 @@ namespace GameServer
         {
             m_dispatcher = new Dispatcher(this);
             SessionCommands.register(this);
+            UserCommands.register(this);
         }
 
         public static void log(string msg)

@@ -60,6 +60,7 @@ namespace GameServer
                 await new Connection(hub, await ctx.WebSockets.AcceptWebSocketAsync()).run();
             });
 
+            UserCommands.register(app, hub);
             await app.StartAsync();
             // With port 0 the system picks the port; the locator names the one taken.
             string bound = app.Services.GetService(typeof(IServer)) is IServer server ? server.Features.Get<IServerAddressesFeature>()?.Addresses.FirstOrDefault() : null;

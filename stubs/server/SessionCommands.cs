@@ -163,6 +163,11 @@ namespace GameServer
             User u = c.session().m_user;
             XElement n = c.node("user") ?? throw new Refused(Errors.ProfileSave);
             string login = Wire.urlDecode(Wire.attr(n, "login"));
+            string nick = Wire.urlDecode(Wire.attr(n, "nick"));
+            if (!string.IsNullOrEmpty(nick) && c.m_hub.m_users.find(x => x != u && string.Equals(x.m_nick, nick, System.StringComparison.OrdinalIgnoreCase)) != null)
+            {
+                throw new Refused(Errors.ProfileSave);
+            }
             if (login != null && login != u.m_login)
             {
                 User other = c.m_hub.m_users.findLogin(login);
@@ -173,7 +178,6 @@ namespace GameServer
                 u.m_login = login;
             }
             string password = Wire.urlDecode(Wire.attr(n, "password"));
-            string nick = Wire.urlDecode(Wire.attr(n, "nick"));
             u.m_password = string.IsNullOrEmpty(password) ? u.m_password : password;
             u.m_nick = string.IsNullOrEmpty(nick) ? u.m_nick : nick;
             u.m_birthday = Wire.attr(n, "birthday") ?? u.m_birthday;

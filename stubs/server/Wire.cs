@@ -17,7 +17,7 @@ namespace GameServer
         public const int Unknown = 1;
         /// <summary>Logon refused: wrong login or password, login taken, unknown session (LGMError.errorSessionUserLogon, text errors.error11002).</summary>
         public const int UserLogon = 11002;
-        /// <summary>Profile not saved: the new login is taken (text errors.error11007).</summary>
+        /// <summary>Profile not saved: the new login or nick is taken (text errors.error11007).</summary>
         public const int ProfileSave = 11007;
     }
 
