@@ -1,0 +1,50 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+using SELSALIO.Common.Media;
+using SELSALIO.Models;
+using SELSALIO.Modules;
+using SELSALIO.Modules.Navigator;
+
+public class AvatarTests
+{
+	static readonly Color Red = new Color(1, 0, 0, 1);
+
+	// J34: the profile's take button, "select from album", the gallery plugin hands back a picture: it becomes the
+	// avatar on the server (avatar 0, the user's own); rotate turns it a quarter and uploads it again
+	[Fact]
+	public void AvatarFromTheGalleryIsUploadedAndRotated()
+	{
+		using (Harness h = new Harness())
+		using (Peer me = new Peer("face1", "pw", "Face"))
+		{
+			App.carry("LGSProfile", "profilePrefab", typeof(LGVProfile));
+			new GameObject("OpenGallery").AddComponent<OpenGallery>();
+			App.logon(h, "face1", "pw");
+			App.press(LGVNavigationMessage.NavigationMessageType.profileButtonPress);
+			Assert.True(h.runUntil(() => App.top is LGSProfile && LGMUser.lgMe().m_avatarImage != null));
+			LGVProfile profile = App.view<LGVProfile>();
+
+			Texture2D picture = new Texture2D(16, 16, TextureFormat.ARGB32, false);
+			picture.SetPixel(0, 0, Red);
+			string file = Path.Combine(h.data, "picked.png");
+			File.WriteAllBytes(file, picture.EncodeToPNG());
+			profile.onTakeTouch();
+			LGApplication.app().modalmanager().getModal("LGVPicker2Buttons").GetComponent<LGVPicker2Buttons>().onButton2Touch();
+			OpenGallery.Instance.OnPhotoPick(file);
+			string url = "/photos/" + (me.id % 100).ToString("00") + "/" + me.id.ToString("000000") + ".jpg";
+			Assert.True(h.runUntil(() => LGMUser.lgMe().m_avatar == 0 && pixel(Peer.get(url), 0, 0) == Red));
+
+			profile.onRotateTouch();
+			Assert.True(h.runUntil(() => pixel(Peer.get(url), 0, 15) == Red));
+			Assert.Equal(Red, pixel(File.ReadAllBytes(Path.Combine(h.data, "userData", "avatar.png")), 0, 15));
+		}
+	}
+
+	static Color pixel(byte[] png, int x, int y)
+	{
+		Texture2D t = new Texture2D(1, 1, TextureFormat.ARGB32, false);
+		t.LoadImage(png);
+		return t.GetPixel(x, y);
+	}
+}
