@@ -1,5 +1,6 @@
 using System.IO;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using SELSALIO.Common.Media;
 using SELSALIO.Models;
@@ -22,7 +23,7 @@ public class AvatarTests
 			new GameObject("OpenGallery").AddComponent<OpenGallery>();
 			App.logon(h, "face1", "pw");
 			App.press(LGVNavigationMessage.NavigationMessageType.profileButtonPress);
-			Assert.True(h.runUntil(() => App.top is LGSProfile && LGMUser.lgMe().m_avatarImage != null));
+			Assert.True(h.runUntil(() => App.top is LGSProfile && App.get<InputField>(App.view<LGVProfile>(), "nickInput").text == "Face" && LGMUser.lgMe().m_avatarImage != null));
 			LGVProfile profile = App.view<LGVProfile>();
 
 			Texture2D picture = new Texture2D(16, 16, TextureFormat.ARGB32, false);

@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine.UI;
 using Xunit;
 using SELSALIO.Models;
@@ -46,13 +45,14 @@ public class ProfileTests
 		{
 			System.Environment.SetEnvironmentVariable("SELSALIO_DATA", data);
 			App.carry("LGSProfile", "profilePrefab", typeof(LGVProfile));
+			Assert.True(h.runUntil(() => LGApplication.app()?.navigator()?.LastSceneInStack() is LGSEnter));
+			Assert.False(((LGSEnter)App.top).lastButton.gameObject.activeSelf);
 			App.logon(h, "owner1", "pw");
 			App.press(LGVNavigationMessage.NavigationMessageType.profileButtonPress);
 			Assert.True(h.runUntil(() => App.top is LGSProfile && App.get<InputField>(App.view<LGVProfile>(), "nickInput").text == "Owner2"));
 			LGVProfile profile = App.view<LGVProfile>();
 			Assert.False(App.get<LGVToggle>(profile, "soundToggle").boolValue);
 			Assert.False(App.get<LGVToggle>(profile, "gameOptionToggle").boolValue);
-			Assert.Equal(string.Empty, File.ReadAllText(Path.Combine(data, "userData", "login")));
 		}
 	}
 }
