@@ -17,6 +17,7 @@ public sealed class Peer : IDisposable
 	public readonly int id;
 	public readonly string key;
 	readonly string m_hsh;
+	readonly string m_sid;
 	readonly ClientWebSocket m_socket = new ClientWebSocket();
 	readonly ConcurrentQueue<XElement> m_pushes = new ConcurrentQueue<XElement>();
 	int m_seq;
@@ -31,6 +32,7 @@ public sealed class Peer : IDisposable
 		id = (int)reply.Element("user").Attribute("id");
 		key = (string)reply.Element("session").Attribute("key");
 		m_hsh = (string)reply.Element("session").Attribute("hsh");
+		m_sid = (string)reply.Element("session").Attribute("sid");
 		m_socket.ConnectAsync(new Uri("ws://" + server + "/sock"), CancellationToken.None).Wait();
 		send("<cmd_ctp id=\"0\" path=\"/session/bind\"/>");
 		Task.Run(receive);
@@ -40,6 +42,18 @@ public sealed class Peer : IDisposable
 	public XElement proxy(string path, string children)
 	{
 		return post("/proxy", "<cmd_ctp id=\"1\" path=\"" + path + "\">" + children + "</cmd_ctp>", m_hsh);
+	}
+
+	public void logout()
+	{
+		post("/proxy", "<cmd_ctr id=\"2\" path=\"/session/user/logout\"><session hsh=\"" + m_hsh + "\" sid=\"" + m_sid + "\" key=\"" + key
+			+ "\"/><user id=\"" + id + "\"/></cmd_ctr>", m_hsh);
+	}
+
+	// a server command over the socket (its answer is not kept)
+	public void command(string path, string children)
+	{
+		send("<cmd_cts id=\"" + m_seq + "\" path=\"" + path + "\">" + children + "</cmd_cts>");
 	}
 
 	// the pushes of that path received so far
