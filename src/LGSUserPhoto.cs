@@ -52,8 +52,8 @@ public class LGSUserPhoto : LGVSceneBase {
 	}
 	protected override void onNavbarOption1ButtonPress(){
 		LGVPicker4Buttons picker = LGVModalManager.Button4PickerShow(take, add, del, save);
-		picker.setButton1Label(localizable("profile.profile_album_add","take photo"));
-		picker.setButton2Label(localizable("profile.profile_album_take","select from album"));
+		picker.setButton1Label(localizable("profile.profile_album_take","take photo"));
+		picker.setButton2Label(localizable("profile.profile_album_add","select from album"));
 		picker.setButton3Label(localizable("profile.profile_album_del","select from album"));
 		picker.setButton4Label(localizable("profile.profile_album_save","select from album"));
 	}
@@ -128,13 +128,15 @@ public class LGSUserPhoto : LGVSceneBase {
 		}
 		if (m_PhotoPlaces.Count != m_user.m_photoCount){
 			if(m_PhotoPlaces.Count > m_user.m_photoCount){
-				for (int i = m_PhotoPlaces.Count; i > m_PhotoPlaces.Count; i--) {
+				for (int i = m_PhotoPlaces.Count; i > m_user.m_photoCount; i--) {
 					UnityEngine.Object.Destroy(m_PhotoPlaces[i - 1]);
+					m_PhotoPlaces.RemoveAt(i - 1);
 				}
 			}else if(m_PhotoPlaces.Count < m_user.m_photoCount){
 				for (int i = m_PhotoPlaces.Count; i < m_user.m_photoCount; i++) {
-					GameObject go = UserPhotoCellPrefab.instantiate();
+					GameObject go = UserPhotoPlaceCellPrefab.instantiate();
 					go.transform.SetParent(UserPhotoCellPlace, false);
+					m_PhotoPlaces.Insert(0, go);
 					go.transform.SetAsFirstSibling();
 				}
 			}

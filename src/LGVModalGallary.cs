@@ -36,8 +36,8 @@ public class LGVModalGallary : LGVModal
             yield break;
         }
         
-        int minSize = tex.height;
-        capturedSprite = Sprite.Create(tex, new Rect((tex.width - tex.height) / 2, 0, minSize, minSize), Vector2.zero);
+        int minSize = Mathf.Min(tex.width, tex.height);
+        capturedSprite = Sprite.Create(tex, new Rect((tex.width - minSize) / 2, (tex.height - minSize) / 2, minSize, minSize), Vector2.zero);
 
         onAcceptButtonPress();
     }

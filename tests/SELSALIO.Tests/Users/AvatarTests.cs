@@ -37,8 +37,8 @@ public class AvatarTests
 			Assert.True(h.runUntil(() => LGMUser.lgMe().m_avatar == 0 && pixel(Peer.get(url), 0, 0) == Red));
 
 			profile.onRotateTouch();
-			Assert.True(h.runUntil(() => pixel(Peer.get(url), 0, 15) == Red));
-			Assert.Equal(Red, pixel(File.ReadAllBytes(Path.Combine(h.data, "userData", "avatar.png")), 0, 15));
+			string saved = Path.Combine(h.data, "userData", "avatar.png");
+			Assert.True(h.runUntil(() => pixel(Peer.get(url), 0, 15) == Red && pixel(File.ReadAllBytes(saved), 0, 15) == Red));
 		}
 	}
 
