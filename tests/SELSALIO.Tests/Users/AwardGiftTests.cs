@@ -17,7 +17,6 @@ public class AwardGiftTests
 		using (Peer server = new Peer("judge1", "pw", "Judge"))
 		using (new Peer("winner1", "pw", "Winner"))
 		{
-			App.carry("LGSUserAward", "UserAwardPrefab", typeof(LGVUserAwardList));
 			App.logon(h, "winner1", "pw");
 			LGVNavBarLobby.m_AwardNotify = false;
 			server.give("award", LGMUser.lgMe().m_id, 5);
