@@ -1,11 +1,8 @@
 using System.IO;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using SELSALIO.Common.Media;
-using SELSALIO.Models;
 using SELSALIO.Modules;
-using SELSALIO.Modules.Navigator;
 
 public class AvatarTests
 {
@@ -18,13 +15,12 @@ public class AvatarTests
 	{
 		using (Harness h = new Harness())
 		using (Peer me = new Peer("face1", "pw", "Face"))
+		using (Peer other = new Peer("look1", "pw", "Look"))
 		{
 			App.carry("LGSProfile", "profilePrefab", typeof(LGVProfile));
 			new GameObject("OpenGallery").AddComponent<OpenGallery>();
 			App.logon(h, "face1", "pw");
-			App.press(LGVNavigationMessage.NavigationMessageType.profileButtonPress);
-			Assert.True(h.runUntil(() => App.top is LGSProfile && App.get<InputField>(App.view<LGVProfile>(), "nickInput").text == "Face" && LGMUser.lgMe().m_avatarImage != null));
-			LGVProfile profile = App.view<LGVProfile>();
+			LGVProfile profile = App.profile(h, "Face");
 
 			Texture2D picture = new Texture2D(16, 16, TextureFormat.ARGB32, false);
 			picture.SetPixel(0, 0, Red);
@@ -34,7 +30,8 @@ public class AvatarTests
 			LGApplication.app().modalmanager().getModal("LGVPicker2Buttons").GetComponent<LGVPicker2Buttons>().onButton2Touch();
 			OpenGallery.Instance.OnPhotoPick(file);
 			string url = "/photos/" + (me.id % 100).ToString("00") + "/" + me.id.ToString("000000") + ".jpg";
-			Assert.True(h.runUntil(() => LGMUser.lgMe().m_avatar == 0 && pixel(Peer.get(url), 0, 0) == Red));
+			Assert.True(h.runUntil(() => pixel(Peer.get(url), 0, 0) == Red && (string)other.proxy("/user/info/list", "<user id=\"" + other.id + "\" about=\"" + me.id + "\"/>")
+				.Element("users").Element("user").Attribute("avatar") == "0"));
 
 			profile.onRotateTouch();
 			string saved = Path.Combine(h.data, "userData", "avatar.png");

@@ -21,10 +21,10 @@ public class PhotoTests
 			Texture2D picture = new Texture2D(4, 4, TextureFormat.ARGB32, false);
 			Peer.addPhoto(LGApplication.app().session().key(), picture.EncodeToPNG());
 			Peer.addPhoto(LGApplication.app().session().key(), picture.EncodeToPNG());
-			App.press(LGVNavigationMessage.NavigationMessageType.profileButtonPress);
-			Assert.True(h.runUntil(() => App.top is LGSProfile && App.get<Text>(App.view<LGVProfile>(), "albumButtonLabel").text == "2"));
+			LGVProfile profile = App.profile(h, "Album");
+			Assert.Equal("2", App.get<Text>(profile, "albumButtonLabel").text);
 
-			App.view<LGVProfile>().onAlbumTouch();
+			profile.onAlbumTouch();
 			Assert.True(h.runUntil(() => App.top is LGSUserPhoto && App.view<LGVUserPhotoCell>() != null && LGMUser.lgMe().m_photoList.All(p => p.m_url != null)));
 			App.press(LGVNavigationMessage.NavigationMessageType.option1ButtonPress);
 			int shown = LGMUser.lgMe().m_photoList[0].m_id;

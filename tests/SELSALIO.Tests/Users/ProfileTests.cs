@@ -2,7 +2,6 @@ using UnityEngine.UI;
 using Xunit;
 using SELSALIO.Models;
 using SELSALIO.Modules;
-using SELSALIO.Modules.Navigator;
 
 public class ProfileTests
 {
@@ -20,9 +19,7 @@ public class ProfileTests
 			data = h.data;
 			App.carry("LGSProfile", "profilePrefab", typeof(LGVProfile));
 			App.logon(h, "owner1", "pw");
-			App.press(LGVNavigationMessage.NavigationMessageType.profileButtonPress);
-			Assert.True(h.runUntil(() => App.top is LGSProfile && App.get<InputField>(App.view<LGVProfile>(), "nickInput").text == "Owner"));
-			LGVProfile profile = App.view<LGVProfile>();
+			LGVProfile profile = App.profile(h, "Owner");
 
 			App.get<InputField>(profile, "nickInput").text = "Taken";
 			profile.onSaveTouch();
@@ -48,9 +45,7 @@ public class ProfileTests
 			Assert.True(h.runUntil(() => LGApplication.app()?.navigator()?.LastSceneInStack() is LGSEnter));
 			Assert.False(((LGSEnter)App.top).lastButton.gameObject.activeSelf);
 			App.logon(h, "owner1", "pw");
-			App.press(LGVNavigationMessage.NavigationMessageType.profileButtonPress);
-			Assert.True(h.runUntil(() => App.top is LGSProfile && App.get<InputField>(App.view<LGVProfile>(), "nickInput").text == "Owner2"));
-			LGVProfile profile = App.view<LGVProfile>();
+			LGVProfile profile = App.profile(h, "Owner2");
 			Assert.False(App.get<LGVToggle>(profile, "soundToggle").boolValue);
 			Assert.False(App.get<LGVToggle>(profile, "gameOptionToggle").boolValue);
 		}
