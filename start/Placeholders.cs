@@ -148,17 +148,25 @@ namespace Start
 			if (kind == typeof(GameObject))
 				return child(owner.transform, field.Name);
 			// a prefab the code copies with instantiate(): an entry of its own, outside the prefab, whose prefab carries
-			// the class the code takes from the copy
+			// the class the code takes from the copy, or the kind of it that the field's name says
 			if (kind == typeof(LGVObject) || typeof(DeviceSpecificPrefabBase).IsAssignableFrom(kind))
 			{
-				Type held = Bars.TryGetValue(field.Name, out string bar) ? type(bar) : named(field) ?? taken(field);
+				Type held = Bars.TryGetValue(field.Name, out string bar) ? type(bar) : taken(field);
+				Type name = named(field);
+				held = name != null && (held == null || held.IsAssignableFrom(name)) ? name : held;
 				held = held != null && typeof(Component).IsAssignableFrom(held) && !held.IsAbstract ? held : typeof(LGVObject);
 				DeviceSpecificPrefabBase handle = field.Name == "blueprintType" ? blueprint(owner.GetType()) : entry(held.Name, held);
 				return kind.IsInstanceOfType(handle) ? handle : null;
 			}
+			// a serializable plain class (an event, a settings group): the serializer never leaves it null
+			if (kind.IsClass && !kind.IsAbstract && kind.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(kind) && kind.GetConstructor(Type.EmptyTypes) != null)
+				return Activator.CreateInstance(kind);
 			if (!typeof(Component).IsAssignableFrom(kind) || kind.IsAbstract)
 				return null;
 			Component component = child(owner.transform, field.Name).AddComponent(kind);
+			// a slider as the engine's menu makes one: its fill is an image
+			if (component is UnityEngine.UI.Slider slider)
+				slider.fillRect = child(slider.transform, "Fill").AddComponent<UnityEngine.UI.Image>().rectTransform;
 			fill(component, depth + 1);
 			return component;
 		}
