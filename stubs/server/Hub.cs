@@ -21,6 +21,9 @@ namespace GameServer
             SessionCommands.register(this);
             LobbyCommands.register(this);
             CasinoCommands.register(this);
+            UserCommands.register(this);
+            GameCommands.register(this);
+            ChatCommands.register(this);
         }
 
         public static void log(string msg)

@@ -14,7 +14,7 @@ using SELSALIO.Game.Common.Modal;
 
 public class BuraGameTests
 {
-	[Fact(Skip = "needs the server stand-in's game traffic (branch game-server: stubs/server/GameCommands.cs, start/GameTable.cs)")]
+	[Fact]
 	public void J27_createATableWithAConventionAndPlayAGameToItsEnd()
 	{
 		using (Harness h = new Harness("bura"))

@@ -18,7 +18,7 @@ using SELSALIO.Game.Nardi.Place;
 
 public class NardiGameTests
 {
-	[Fact(Skip = "needs the server stand-in's game traffic (branch game-server: stubs/server/GameCommands.cs, start/GameTable.cs)")]
+	[Fact]
 	public void J28_createATableWithAConventionAndPlayAGameFromTheOpeningRollToItsEnd()
 	{
 		using (Harness h = new Harness("nardi"))
