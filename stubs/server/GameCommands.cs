@@ -142,7 +142,7 @@ namespace GameServer
             return new[] { xml(table(c, out _)) };
         }
 
-        /// <summary>&lt;place pid/&gt;: the seat pid (1..), any free one for -1; null when it is not free.</summary>
+        /// <summary>&lt;place pid/&gt;: the index of seat pid (1..), of the first free one for -1; refused when it is not free.</summary>
         static int seat(Table t, Command c)
         {
             int pid = Wire.toInt(c.m_cmd, "place.pid");
