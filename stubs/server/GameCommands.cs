@@ -451,6 +451,11 @@ namespace GameServer
                 int before = u.m_rating;
                 u.m_rating += Math.Sign(money);
                 u.m_balance += money;
+                if (!u.m_stats.TryGetValue(t.m_gameId, out int[] stat))
+                {
+                    u.m_stats.Add(t.m_gameId, stat = new int[3]);
+                }
+                stat[money > 0 ? 0 : money == 0 ? 1 : 2]++;
                 users.Add(Wire.el("user", "id", r.Key).add(Wire.el("result", "cash", money, "rate_before", before, "rate_after", u.m_rating,
                     "result", result, "reason", r.Key == loser ? reason ?? string.Empty : string.Empty)));
                 Session s = hub.m_sessions.ofUser(r.Key);

@@ -1,4 +1,5 @@
 // Plain stand-in for the game server: the session commands (logon, register, logout, wake, poll, profile, balance).
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -121,6 +122,7 @@ namespace GameServer
             {
                 u.place(place);
             }
+            u.m_enter = DateTime.UtcNow;
             Session s = c.m_hub.m_sessions.open(u);
             return new[] { Wire.el("session", "sid", s.m_sid, "key", s.m_key, "hsh", s.m_hsh), u.profile(), u.location() };
         }

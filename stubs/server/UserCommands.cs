@@ -78,7 +78,7 @@ namespace GameServer
             Dispatcher d = hub.m_dispatcher;
             d.proxy("/user/info/short", c => infos(c, "user", (u, n) => n.Add(
                 attrs("nick", Wire.urlEncode(u.m_nick), "award_count", of(s_awards, u).Count(), "gift_count", of(s_gifts, u).Count(),
-                    "photo_count", s_photos.Count(p => p.m_user == u.m_id), "game_count", 0, "stat_count", 0))));
+                    "photo_count", s_photos.Count(p => p.m_user == u.m_id), "game_count", u.m_stats.Values.Sum(s => s.Sum()), "stat_count", u.m_stats.Count))));
             d.proxy("/user/info/list", c => infos(c, "user", (u, n) => n.Add(
                 attrs("nick", Wire.urlEncode(u.m_nick), "avatar", u.m_avatar, "country", u.m_country, "place_country", u.m_placeCountry,
                     "auth_project", 0, "birthday", u.m_birthday, "gender", u.m_gender, "status", u.m_status,
@@ -87,8 +87,9 @@ namespace GameServer
                 attrs("nick", Wire.urlEncode(u.m_nick), "avatar", u.m_avatar, "birthday", u.m_birthday, "gender", u.m_gender, "status", u.m_status,
                     "online", online(c, u), "rate_fun", u.m_rating, "country", u.m_country, "place_country", u.m_placeCountry,
                     "language", u.m_language, "place_language", u.m_placeLanguage, "color", u.m_color, "reg_project", 0, "auth_project", 0,
-                    "register", date(u.m_register), "last_enter", date(u.m_register), "place_city", u.m_placeCity, "place_city_ru", string.Empty, "place_city_en", string.Empty))));
-            d.proxy("/user/info/stat", c => infos(c, "user", (u, n) => n.Add(new XElement("games"))));
+                    "register", date(u.m_register), "last_enter", date(u.m_enter), "place_city", u.m_placeCity, "place_city_ru", string.Empty, "place_city_en", string.Empty))));
+            d.proxy("/user/info/stat", c => infos(c, "user", (u, n) => n.Add(new XElement("games", u.m_stats.Select(s =>
+                Wire.el("game", "id", s.Key, "rate", u.m_rating, "win", s.Value[0], "draw", s.Value[1], "loss", s.Value[2]))))));
             d.proxy("/user/info/personal", c => infos(c, "user", (u, n) => n.Add(
                 attrs("name", string.Empty, "address", string.Empty, "hobby", string.Empty, "credo", string.Empty, "meet", string.Empty))));
             d.proxy("/user/award/list", c => infos(c, "users", (u, n) => n.Add(new XElement("awards", of(s_awards, u).Select(a => Wire.el("award", "id", a.m_id))))));

@@ -9,6 +9,10 @@ namespace GameServer
     {
         public readonly int m_id;
         public readonly DateTime m_register = DateTime.UtcNow;
+        /// <summary>The last logon's time.</summary>
+        public DateTime m_enter = DateTime.UtcNow;
+        /// <summary>The games finished, by game id: wins, draws, losses (one who left lost).</summary>
+        public readonly Dictionary<int, int[]> m_stats = new Dictionary<int, int[]>();
         public string m_login;
         public string m_password;
         public string m_nick;

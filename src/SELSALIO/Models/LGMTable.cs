@@ -36,9 +36,7 @@ namespace SELSALIO.Models
         /// </summary>
         public static class LGMTableJoinType
         {
-            public const int LGMTableJoinTypeNone = 0;
             public const int LGMTableJoinTypePlayer = 1;
-            public const int LGMTableJoinTypeWatcher = 2;
         }
 
         public LGMTable() : base()

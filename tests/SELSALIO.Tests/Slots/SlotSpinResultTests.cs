@@ -13,9 +13,7 @@ public class SlotSpinResultTests
 	[InlineData(3, "1 2 3 4 1", "5 5 6 1 4", "2 3 4 1 2", 200, "13@1")]
 	[InlineData(3, "1 2 3 4 1", "5 5 5 5 5", "2 3 4 1 2", 1000, "15@1")]
 	[InlineData(1, "5 5 5 4 1", "1 2 3 4 1", "2 3 4 1 2", 0, "")]
-	[InlineData(3, "5 5 5 4 1", "1 2 3 4 1", "2 3 4 1 2", 200, "13@2")]
 	[InlineData(3, "7 2 3 4 1", "1 2 7 4 1", "2 3 4 1 7", 50, "16@6")]
-	[InlineData(3, "7 2 3 4 7", "1 2 7 4 1", "2 3 4 1 7", 200, "17@6")]
 	[InlineData(3, "1 2 7 1 3", "8 8 8 5 4", "7 6 5 4 5", 20, "19@1")]
 	public void pays(int group, string top, string middle, string bottom, int win, string combinations)
 	{

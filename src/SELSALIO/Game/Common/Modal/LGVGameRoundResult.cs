@@ -108,6 +108,7 @@ namespace SELSALIO.Game.Common.Modal
 			}
 			
 			i = 0;
+			m_order = new int[places2.Length];
 			for (; i < places2.Length; ++i)
 			{
 				m_order[i] = places2[i];
