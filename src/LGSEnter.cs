@@ -1,12 +1,16 @@
 using UnityEngine;
 using UnityEngine.UI;
+using SELSALIO.Common.Events;
+using SELSALIO.Models;
 using SELSALIO.Modules;
 using SELSALIO.Modules.Navigator;
+using SELSALIO.Modules.Session;
 using SELSALIO.Common.File;
 
 /// <summary>
-/// Entry screen after the splash and after a session closes: its buttons open the logon scenes.
-/// A successful logon is followed by the session itself, so this screen never leaves on its own.
+/// Entry screen after the splash and after a session closes: its buttons open the logon scenes
+/// and the enter modal (guest, modal logon and register). A successful logon is followed by the
+/// session itself, so this screen never leaves on its own.
 /// </summary>
 public class LGSEnter : LGVSceneBase {
     // ASSETS
@@ -19,6 +23,30 @@ public class LGSEnter : LGVSceneBase {
 	public Button lastButton;
 
     // LOGIC
+	/// <summary>
+	/// The logons of the modals over this screen, which wait for no result themselves: a refused
+	/// one goes to the error screens as in LGSLogon.
+	/// </summary>
+	void onSessionOpen(LGEvent e)
+	{
+		app().modalmanager().modalWaitHide(true);
+		if (e.m_error == LGMError.errorSessionUserLogon)
+			m_navigator.gotoScene("LGSError", "errors.error11002");
+		else if (e.m_error == LGMError.errorSessionEmergency)
+			m_navigator.gotoScene("LGSError");
+		else if (e.m_error == LGMError.errorSessionVersion)
+			m_navigator.gotoScene("LGSUpdate");
+		else if (e.m_error == LGMError.errorSessionConnection)
+			m_navigator.gotoScene("LGSError", "errors.error11002");
+		else if (e.m_error > 0)
+			m_navigator.gotoScene("LGSError");
+	}
+
+	public void onEnterButtonPress()
+	{
+		app().modalmanager().modalShow("LGVModalEnter", true);
+	}
+
 	public void onQuickButtonPress()
 	{
 		m_navigator.gotoScene("LGSLogonQuick");
@@ -106,5 +134,13 @@ public class LGSEnter : LGVSceneBase {
 		base.OnLGSceneShowBegin();
 		// Read on every show: a closed session returns here after the files may have changed.
 		lastButton.gameObject.SetActive(loadLast());
+		// Listens only while shown: a logon scene above handles its own result.
+		eventSign(LGSession.eventOpen, onSessionOpen);
+	}
+
+	protected override void OnLGSceneHideBegin()
+	{
+		base.OnLGSceneHideBegin();
+		eventUnsign(LGSession.eventOpen, onSessionOpen);
 	}
 }

@@ -16,35 +16,53 @@ public class LogonTests
 		h.until<LGSEnter>();
 	}
 
-	// J15 modal: register through the enter modal; J10: log on again through the login modal; J9: the logon scene
-	// leaves a too-short login be, maps a wrong password to the error scene with its text (J5) and logs on with the
-	// right one
+	// J15 modal: register through the entry scene's enter modal, and a taken login is refused with the error's text,
+	// the wait overlay gone and back free; J10: the login modal maps a wrong password to the error scene and logs on
+	// with the right one; J9: the logon scene leaves a too-short login be, maps a wrong password to the error scene
+	// with its text (J5) and logs on with the right one
 	[Fact]
 	public void RegisterAndLogOnWithLoginAndPassword()
 	{
 		using (Harness h = new Harness())
 		{
-			h.until<LGSEnter>();
-			app().modalmanager().modalShow("LGVModalEnter", true);
-			h.modal<LGVModalEnter>().onRegisterPress();
-			LGVModalRegister register = h.modal<LGVModalRegister>();
 			string login = "logon" + DateTime.Now.Ticks + "@mail.example";
-			register.Login.text = login;
-			register.Password.text = "secret";
-			register.onLoginValueChange(login);
-			register.onAgreeChange(true);
-			Assert.True(register.registerButton.interactable);
-			register.onRegisterButtonPress();
-			h.until<LGSLobby>();
-			Assert.Equal(login, LGMUser.lgMe().m_login);
-			logout(h);
+			for (int i = 0; i < 2; i++)
+			{
+				h.until<LGSEnter>().onEnterButtonPress();
+				h.modal<LGVModalEnter>().onRegisterPress();
+				LGVModalRegister register = h.modal<LGVModalRegister>();
+				register.Login.text = login;
+				register.Password.text = "secret";
+				register.onLoginValueChange(login);
+				register.onAgreeChange(true);
+				Assert.True(register.registerButton.interactable);
+				register.onRegisterButtonPress();
+				if (i == 0)
+				{
+					h.until<LGSLobby>();
+					Assert.Equal(login, LGMUser.lgMe().m_login);
+					logout(h);
+				}
+			}
+			Assert.Equal("errors.error11002", h.until<LGSError>().errorText.text);
+			Assert.False(app().modalmanager().isModalWaitShow());
+			Assert.False(app().isBackButtonLock());
+			Screens.navigator().sceneBack();
 
-			app().modalmanager().modalShow("LGVModalEnter", true);
-			h.modal<LGVModalEnter>().onLoginPress();
-			LGVModalLogin modal = h.modal<LGVModalLogin>();
-			modal.login.text = login;
-			modal.password.text = "secret";
-			modal.onLogonButtonPress();
+			foreach (string password in new[] { "wrong", "secret" })
+			{
+				h.until<LGSEnter>().onEnterButtonPress();
+				h.modal<LGVModalEnter>().onLoginPress();
+				LGVModalLogin modal = h.modal<LGVModalLogin>();
+				modal.login.text = login;
+				modal.password.text = password;
+				modal.onLogonButtonPress();
+				if (password == "wrong")
+				{
+					Assert.Equal("errors.error11002", h.until<LGSError>().errorText.text);
+					Screens.navigator().sceneBack();
+				}
+			}
 			h.until<LGSLobby>();
 			logout(h);
 
@@ -77,8 +95,7 @@ public class LogonTests
 	{
 		using (Harness h = new Harness())
 		{
-			h.until<LGSEnter>();
-			app().modalmanager().modalShow("LGVModalEnter", true);
+			h.until<LGSEnter>().onEnterButtonPress();
 			h.modal<LGVModalEnter>().onGuestPress();
 			h.until<LGSLobby>();
 			Assert.True(app().session().isGuest());
