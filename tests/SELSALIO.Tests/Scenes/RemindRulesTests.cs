@@ -61,4 +61,34 @@ public class RemindRulesTests
 			Assert.Equal(1, app().modalmanager().modalCount());
 		}
 	}
+
+	// J17: the Info button of the login, register and reminder modals, reached from the entry scene, shows the help,
+	// whose back closes it
+	[Fact]
+	public void HelpFromTheModals()
+	{
+		using (Harness h = new Harness())
+		{
+			void closeHelp()
+			{
+				h.modal<LGVModalHelp>().onBackPress();
+				Assert.Equal(0, app().modalmanager().modalCount());
+				Assert.False(app().isBackButtonLock());
+			}
+			LGSEnter enter = h.until<LGSEnter>();
+			enter.onEnterButtonPress();
+			h.modal<LGVModalEnter>().onLoginPress();
+			h.modal<LGVModalLogin>().onInfoButtonPress();
+			closeHelp();
+			enter.onEnterButtonPress();
+			h.modal<LGVModalEnter>().onRegisterPress();
+			h.modal<LGVModalRegister>().onInfoButtonPress();
+			closeHelp();
+			enter.onEnterButtonPress();
+			h.modal<LGVModalEnter>().onLoginPress();
+			h.modal<LGVModalLogin>().onRemindButtonPress();
+			h.modal<LGVModalRemind>().onInfoButtonPress();
+			closeHelp();
+		}
+	}
 }
