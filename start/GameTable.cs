@@ -3,7 +3,8 @@
 // go in: deck, trump and its suit, trash, field, the local player's hand, Bura's turner, each holding a "card" of a
 // card's size), the seat views the templates name (the game's <view>PlaceMy and <view>Place, a board game's the common
 // ones), and the card storage with the
-// prefabs of a card, a deck, a trump, a trash, a trick, a field and the hands. No art.
+// prefabs of a card, a deck, a trump, a trash, a trick, a field and the hands; and the seats of a lobby's tables (the big
+// table's, the table cells'). No art.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -73,6 +74,33 @@ namespace Start
 			// the layer the moving cards are brought to the front in
 			RectTransform layer = (RectTransform)view.GetType().GetField("m_gameLayer").GetValue(view);
 			layer.gameObject.AddComponent(p.type("LGVGameObject"));
+		}
+
+		/// <summary>The seats of a lobby's tables, 2 to 10: the big table's seat groups as its prefab's hierarchy holds them
+		/// ("Places/Places N/Place k", read by its own findPlaces) and the user view a seat shows; the table cells' seat
+		/// groups, one a seat count, of LGVQuickUserPlace seats.</summary>
+		public static void lobby(Placeholders p, Transform holder)
+		{
+			Type big = p.type("LGVBigTable"), seat = p.type("LGVQuickUserPlace");
+			Component table = p.entry(big.Name, big).defaultPrefab.GetComponent(big);
+			Transform places = Placeholders.child(((GameObject)big.GetField("m_places", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(table)).transform, "Places").transform;
+			LGVObject[] groups = new LGVObject[9];
+			for (int n = 2; n <= 10; n++)
+			{
+				Transform group = Placeholders.child(places, "Places " + n).transform;
+				GameObject cell = Placeholders.child(holder, "Places " + n);
+				for (int k = 1; k <= n; k++)
+				{
+					Placeholders.child(group, "Place " + k);
+					p.prefab(cell.transform, "Place " + k, seat);
+				}
+				groups[n - 2] = cell.AddComponent<LGVObject>();
+			}
+			big.GetMethod("findPlaces", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(table, null);
+			foreach (string corner in new[] { "TLprefab", "TRprefab", "BLprefab", "BRprefab" })
+				Placeholders.set(table, corner, p.entry("LGVUser", p.type("LGVUser")));
+			foreach (string cell in new[] { "LGVQuickTableCell", "LGVTableTableCell" })
+				Placeholders.set(p.entry(cell, p.type(cell)).defaultPrefab.GetComponent(p.type(cell)), "placesPrefab", groups);
 		}
 
 		// a seat view (an entry, so it is made once), with the spot its hand of cards goes to

@@ -24,9 +24,11 @@ namespace Start
 		static readonly string[,] Named = {
 			{ "LGVWait", "LGVModalWait" }, { "LGVPickerString", "LGVSinglePicker" },
 			{ "LGVPickerCountry", "LGVSinglePicker" }, { "LGVPickerDate", "LGVDatePicker" } };
-		// prefab fields whose copy the code asks for a bar (LGVSceneBlueprintNavbar*, LGVGameWindow)
+		// prefab fields whose copy the code asks for a bar (LGVSceneBlueprintNavbar*, LGVGameWindow), and the pickers' row
+		// that a cell holder builds and hands the item's key and value (LGVSinglePicker, LGVDatePicker)
 		static readonly Dictionary<string, string> Bars = new Dictionary<string, string> {
-			{ "navbarType", "LGVNavBarLobby" }, { "navbarTypeGame", "LGVNavBarGame" }, { "toolbarType", "LGVToolBarLobby" } };
+			{ "navbarType", "LGVNavBarLobby" }, { "navbarTypeGame", "LGVNavBarGame" }, { "toolbarType", "LGVToolBarLobby" },
+			{ "CellPrefab", "LGVPickerItemString" } };
 		// LGVSpecificLobby takes the prefab whose name holds the project name (LGConfig's project keys)
 		static readonly string[,] Lobbies = {
 			{ "durak", "LGSLobbyDurak" }, { "bura", "LGSLobbyBura" }, { "nardi", "LGSLobbyNardi" },
@@ -75,6 +77,7 @@ namespace Start
 			sprites.projectUnknown = child(m_holder, "projectUnknown").AddComponent<DeviceSpecificSpriteBase>();
 
 			module.m_gameStorage.games = games().ToArray();
+			GameTable.lobby(this, m_holder);
 			// the card storage is a module of the default one
 			module.modules = new[] { (LGModule)GameTable.shared(this, module.transform) };
 		}
@@ -136,7 +139,7 @@ namespace Start
 		}
 
 		// the serialized fields (public or [SerializeField], not hidden) the class leaves empty, but the views it sets
-		// itself, and the children its code looks up by name
+		// itself, the children its code looks up by name and a grid's cell size
 		void fill(Component component, int depth)
 		{
 			if (component == null || depth >= Depth)
@@ -151,6 +154,9 @@ namespace Start
 				foreach (MethodInfo m in t.GetMethods(Declared))
 					found(m, component.transform);
 			}
+			// a grid's cells as a layout sizes them: as large as the grid, a page of one table
+			if (component.GetType().GetField("cellSize") is FieldInfo cell && cell.FieldType == typeof(Vector2))
+				cell.SetValue(component, ((RectTransform)component.transform).rect.size);
 		}
 
 		// the children a method looks up by a constant name (find<Text>("Title"), skinFind(skin, "XWhite"),
@@ -163,6 +169,9 @@ namespace Start
 			for (int i = 5; il != null && i + 4 < il.Length; i++)
 			{
 				MethodInfo call = il[i] == 0x28 || il[i] == 0x6F ? member(method, il, i) as MethodInfo : null;
+				// an engine component the class gets from its own object (its grid's GridLayoutGroup)
+				if (call?.Name == "GetComponent" && call.IsGenericMethod && il[i - 1] == 0x02 && !method.IsStatic)
+					component(owner.gameObject, call.GetGenericArguments()[0]);
 				if (call == null || call.IsStatic || !(call.Name == "find" || call.Name.EndsWith("Find", StringComparison.Ordinal) || call.Name == "FindChild"))
 					continue;
 				Type kind = call.IsGenericMethod && call.GetGenericArguments()[0].Assembly != typeof(LGVObject).Assembly ? call.GetGenericArguments()[0] : null;
@@ -171,12 +180,15 @@ namespace Start
 					: Enumerable.Range(i - 32, 27).Where(j => j >= 0 && il[j] == 0x72).Select(j => text(method, il, j)).LastOrDefault(f => f != null && f.Contains("{0}"));
 				foreach (string n in format != null ? Enumerable.Range(0, Numbered).Select(k => string.Format(format, k)) : new[] { name })
 					if (n != null)
-					{
-						Transform child = owner.Find(n) ?? Placeholders.child(owner, n).transform;
-						if (kind != null && typeof(Component).IsAssignableFrom(kind) && !kind.IsAbstract && child.GetComponent(kind) == null)
-							child.gameObject.AddComponent(kind);
-					}
+						component((owner.Find(n) ?? Placeholders.child(owner, n).transform).gameObject, kind);
 			}
+		}
+
+		// the engine's component of that kind on the object, added if missing
+		static void component(GameObject go, Type kind)
+		{
+			if (kind != null && kind.Assembly != typeof(LGVObject).Assembly && typeof(Component).IsAssignableFrom(kind) && !kind.IsAbstract && go.GetComponent(kind) == null)
+				go.AddComponent(kind);
 		}
 
 		// the string an ldstr at i loads, or null
@@ -220,12 +232,13 @@ namespace Start
 			if (kind == typeof(GameObject))
 				return copied(field) || taken(field, true) != null ? entry(copyClass(field).Name, copyClass(field)).defaultPrefab : child(owner.transform, field.Name);
 			// a prefab the code copies with instantiate(): an entry of its own, outside the prefab, whose prefab carries
-			// the class the code takes from the copy, or the kind of it that the field's name says
+			// the class the field's name says, unless the code takes a kind of it from the copy or a view holding one (a
+			// table info, its big table), else the class the code takes
 			if (kind == typeof(LGVObject) || typeof(DeviceSpecificPrefabBase).IsAssignableFrom(kind))
 			{
 				Type held = Bars.TryGetValue(field.Name, out string bar) ? type(bar) : taken(field);
 				Type name = named(field);
-				held = name != null && (held == null || held.IsAssignableFrom(name)) ? name : held;
+				held = name != null && (held == null || !name.IsAssignableFrom(held) && held.GetFields(Declared).All(f => f.FieldType != name)) ? name : held;
 				held = held != null && typeof(Component).IsAssignableFrom(held) && !held.IsAbstract ? held : typeof(LGVObject);
 				DeviceSpecificPrefabBase handle = field.Name == "blueprintType" ? blueprint(owner.GetType()) : entry(held.Name, held);
 				return kind.IsInstanceOfType(handle) ? handle : null;
@@ -233,13 +246,18 @@ namespace Start
 			// a serializable plain class (an event, a settings group): the serializer never leaves it null
 			if (kind.IsClass && !kind.IsAbstract && kind.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(kind) && kind.GetConstructor(Type.EmptyTypes) != null)
 				return Activator.CreateInstance(kind);
+			// an abstract engine graphic (a MaskableGraphic) is an image
+			if (kind.IsAbstract && typeof(UnityEngine.UI.Graphic).IsAssignableFrom(kind) && kind.IsAssignableFrom(typeof(UnityEngine.UI.Image)))
+				kind = typeof(UnityEngine.UI.Image);
 			// a game's view is the one the window holds: other objects only point at it
 			if (!typeof(Component).IsAssignableFrom(kind) || kind.IsAbstract || type("LGVGame").IsAssignableFrom(kind))
 				return null;
 			Component component = child(owner.transform, field.Name).AddComponent(kind);
-			// a slider as the engine's menu makes one: its fill is an image
+			// a slider as the engine's menu makes one: its fill is an image; a scroll view: its content
 			if (component is UnityEngine.UI.Slider slider)
 				slider.fillRect = child(slider.transform, "Fill").AddComponent<UnityEngine.UI.Image>().rectTransform;
+			if (component is UnityEngine.UI.ScrollRect scroll)
+				scroll.content = (RectTransform)child(scroll.transform, "Content").transform;
 			fill(component, depth + 1);
 			return component;
 		}
@@ -274,7 +292,7 @@ namespace Start
 				for (int i = 0; il != null && i + 4 < il.Length; i++)
 					if (il[i] == 0x7B && member(method, il, i) == (MemberInfo)field)
 					{
-						Type t = built(method, il, i, field) ?? (handed ? null : got(method, il, i + 5, i + 64));
+						Type t = built(method, il, i, field) ?? (handed ? null : got(method, il, i + 5, i + 96));
 						if (t != null)
 							return t;
 					}
@@ -297,14 +315,14 @@ namespace Start
 			return null;
 		}
 
-		// the first GetComponent<T>() or `as T` between the offsets
+		// the first GetComponent<T>() or `as T` of a component or an interface between the offsets
 		static Type got(MethodInfo method, byte[] il, int from, int to)
 		{
 			for (int j = from; j + 4 < il.Length && j < to; j++)
 			{
 				MemberInfo next = il[j] == 0x75 || il[j] == 0x28 || il[j] == 0x6F ? member(method, il, j) : null;
 				Type t = il[j] == 0x75 ? next as Type : next is MethodInfo m && m.Name == "GetComponent" && m.IsGenericMethod ? m.GetGenericArguments()[0] : null;
-				if (t != null)
+				if (t != null && (t.IsInterface || typeof(Component).IsAssignableFrom(t)))
 					return t;
 			}
 			return null;

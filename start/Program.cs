@@ -1,11 +1,13 @@
 // The start: what the engine does for the program and no more. It builds the objects the first scene holds (the
 // default module with its storages and placeholder prefabs, the root with LGVRoot, an event system, the analytics
-// object, a camera), then runs frames until Application.Quit. LGVRoot.Awake creates the application itself.
+// object, the gallery plugin's object, a camera), then runs frames until Application.Quit. LGVRoot.Awake creates the
+// application itself.
 using System;
 using System.Globalization;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using SELSALIO.Common;
+using SELSALIO.Common.Media;
 using SELSALIO.Modules.Prefab;
 
 namespace Start
@@ -38,6 +40,8 @@ namespace Start
 			new GameObject("EventSystem", typeof(EventSystem));
 			Camera camera = new GameObject("Main Camera").AddComponent<Camera>();
 			GoogleAnalyticsV3 analytics = new GameObject("GAv3").AddComponent<GoogleAnalyticsV3>();
+			// the gallery plugin's object, which hands a picked photo to the application
+			new GameObject("OpenGallery").AddComponent<OpenGallery>();
 
 			// the default module: inactive until its storages are filled, so its Awake publishes them complete
 			GameObject modules = new GameObject("Modules");
