@@ -95,8 +95,10 @@ namespace GameServer
             m_private = Wire.toInt(c, "private") != 0;
             m_observe = c.Attribute("watch") == null || Wire.toInt(c, "watch") != 0;
             m_teamplay = Wire.toInt(c, "teamplay");
-            string mars = Wire.attr(c, "mars");
-            m_custom = Wire.attr(c, "custom") ?? Wire.attr(c, "deck") ?? (mars != null ? mars + "," + (Wire.attr(c, "color") ?? "0") : string.Empty);
+            string mars = Wire.attr(c, "mars"), deck = Wire.attr(c, "deck");
+            // Durak's deck code as the count of cards the client reads back: 2 is 24, 3 is 52, any other 36
+            m_custom = Wire.attr(c, "custom") ?? (deck == null ? null : deck == "2" ? "24" : deck == "3" ? "52" : "36")
+                ?? (mars != null ? mars + "," + (Wire.attr(c, "color") ?? "0") : string.Empty);
         }
 
         /// <summary>The rules the lobby shows: custom, teamplay, then the game's own convention attributes

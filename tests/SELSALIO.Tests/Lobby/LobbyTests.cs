@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
-using System.Reflection;
 using System.Text;
 using System.Xml.Linq;
 using UnityEngine;
@@ -15,7 +14,6 @@ using SELSALIO.Game.Common;
 using SELSALIO.Models;
 using SELSALIO.Modules;
 using SELSALIO.Modules.Navigator;
-using SELSALIO.Modules.Prefab;
 
 public class LobbyTests
 {
@@ -57,7 +55,7 @@ public class LobbyTests
 		int id = (int)c.command("/lobby/table_create", new XElement("table", new XAttribute("room", 1), new XAttribute("handle", handle))).Element("table").Attribute("id");
 		c.command("/" + handle + "/1/" + id + "/apply_convention", new XElement("convention", new XAttribute("places", places), new XAttribute("bet", bet),
 			new XAttribute("time_turn", 30), new XAttribute("time_game", 300), new XAttribute("key", key), new XAttribute("private", key.Length > 0 ? 1 : 0),
-			new XAttribute("watch", 1), new XAttribute("teamplay", 0), new XAttribute("deck", 36)));
+			new XAttribute("watch", 1), new XAttribute("teamplay", 0), new XAttribute("deck", 1)));
 		return id;
 	}
 
@@ -75,42 +73,6 @@ public class LobbyTests
 		LGSRoomQuick room = Assert.IsType<LGSRoomQuick>(top());
 		Assert.True(h.runUntil(() => room.GetComponentInChildren<LGVQuickCollection>().m_filters.Count > 0));
 		return room;
-	}
-
-	// a prefab the room's prefab holds in a field
-	static GameObject held(string field)
-	{
-		Component room = LGVPrefabStorage.current.m_scenes["lgsroom"].defaultPrefab.GetComponent<LGSRoomQuick>();
-		return ((DeviceSpecificPrefabBase)typeof(LGSRoomQuick).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(room)).defaultPrefab;
-	}
-
-	// the room's table grid as a layout could have it: cells as large as the grid, a page of one table
-	static void onePerPage()
-	{
-		GameObject grid = held("CellCollectionPrefab");
-		grid.GetComponent<LGVQuickCollection>().cellSize = grid.GetComponent<RectTransform>().rect.size;
-	}
-
-	// LOCAL: until the start's placeholders carry them, the big table's seats: the layout as its prefab's hierarchy
-	// holds it ("Places/Places N/Place k" for 2 to 10 seats), read by the prefab's own editor helper (findPlaces), and
-	// the user view its seat prefabs hold (the one the table info's watcher rows hold)
-	static void bigTableSeats()
-	{
-		const BindingFlags Field = BindingFlags.NonPublic | BindingFlags.Instance;
-		LGVBigTable table = held("BigTablePrefab").GetComponent<LGVBigTable>();
-		object user = typeof(LGSTableInfo).GetField("tableInfoUserCellPrefab", Field).GetValue(LGVPrefabStorage.current.m_scenes["lgstableinfo"].defaultPrefab.GetComponent<LGSTableInfo>());
-		foreach (string corner in new[] { "TLprefab", "TRprefab", "BLprefab", "BRprefab" })
-			typeof(LGVBigTable).GetField(corner, Field).SetValue(table, user);
-		Transform places = new GameObject("Places", typeof(RectTransform)).transform;
-		places.SetParent(((GameObject)typeof(LGVBigTable).GetField("m_places", Field).GetValue(table)).transform, false);
-		for (int n = 2; n <= 10; n++)
-		{
-			Transform group = new GameObject("Places " + n, typeof(RectTransform)).transform;
-			group.SetParent(places, false);
-			for (int k = 1; k <= n; k++)
-				new GameObject("Place " + k, typeof(RectTransform)).transform.SetParent(group, false);
-		}
-		typeof(LGVBigTable).GetMethod("findPlaces", Field).Invoke(table, null);
 	}
 
 	// the ids of the tables the room lists, page by page
@@ -177,6 +139,28 @@ public class LobbyTests
 		}
 	}
 
+	// the web project: the lobby's category, its room tile, the web room enters the room and lists its tables, live
+	[Fact]
+	public void J20_webRoomEntersTheRoomAndListsItsTables()
+	{
+		using (Harness h = new Harness("web"))
+		using (PlainClient other = new PlainClient())
+		{
+			logon(h);
+			int old = create(other, "durak2_dozavala", 2, 2500);
+			int before = users(other, "durak2_dozavala.1");
+			LGVCategoryCollectionCategoryCell category = null;
+			Assert.True(h.runUntil(() => (category = top().GetComponentsInChildren<LGVCategoryCollectionCategoryCell>().FirstOrDefault(c => c.m_category.m_name == "durak")) != null));
+			category.onButtonPress();
+			top().GetComponentsInChildren<LGVCategoryCollectionRoomCell>().First(r => r.m_room.path(".") == "durak2_dozavala.1").onButtonPress();
+			LGVTableCollection tables = Assert.IsType<LGSRoomWeb>(top()).GetComponentInChildren<LGVTableCollection>();
+			Assert.True(h.runUntil(() => tables.m_tables.Any(t => t.m_id == old)));
+			Assert.Equal(before + 1, users(other, "durak2_dozavala.1"));
+			int made = create(other, "durak2_dozavala", 4, 2500);
+			Assert.True(h.runUntil(() => tables.m_tables.Any(t => t.m_id == made)));
+		}
+	}
+
 	[Fact]
 	public void J21_roomPagesAndFiltersItsTables()
 	{
@@ -184,7 +168,6 @@ public class LobbyTests
 		using (PlainClient other = new PlainClient())
 		{
 			logon(h);
-			onePerPage();
 			int two = create(other, "durak2_perevodnoy", 2, 2500);
 			int four = create(other, "durak2_perevodnoy", 4, 10000);
 			LGSRoomQuick room = enter(h, "durak2_perevodnoy.1");
@@ -211,7 +194,6 @@ public class LobbyTests
 		using (PlainClient watcher = new PlainClient())
 		{
 			logon(h);
-			bigTableSeats();
 			int id = create(owner, "durak2_teams_p", 4, 10000);
 			LGSRoomQuick room = enter(h, "durak2_teams_p.1");
 			LGVQuickCollection cells = room.GetComponentInChildren<LGVQuickCollection>();

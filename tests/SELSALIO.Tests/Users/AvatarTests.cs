@@ -17,8 +17,6 @@ public class AvatarTests
 		using (Peer me = new Peer("face1", "pw", "Face"))
 		using (Peer other = new Peer("look1", "pw", "Look"))
 		{
-			App.carry("LGSProfile", "profilePrefab", typeof(LGVProfile));
-			new GameObject("OpenGallery").AddComponent<OpenGallery>();
 			App.logon(h, "face1", "pw");
 			LGVProfile profile = App.profile(h, "Face");
 

@@ -43,7 +43,6 @@ public class AwardGiftTests
 		using (Peer friend = new Peer("giver1", "pw", "Giver"))
 		using (new Peer("taker1", "pw", "Taker"))
 		{
-			App.carry("LGSUserGift", "UserGiftPrefab", typeof(LGVUserGiftList));
 			App.logon(h, "taker1", "pw");
 			LGVNavBarLobby.m_GiftNotify = false;
 			friend.give("gift", LGMUser.lgMe().m_id, 2);

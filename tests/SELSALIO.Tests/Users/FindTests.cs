@@ -22,7 +22,6 @@ public class FindTests
 			two.proxy("/session/user/profile/common/save", "<user gender=\"1\" country=\"7\"/>");
 			three.proxy("/session/user/profile/common/save", "<user gender=\"2\" country=\"5\"/>");
 			two.logout();
-			App.carry("LGSUserFind", "UserFindPrefab", typeof(LGVUserFind));
 			App.logon(h, "finder1", "pw");
 			LGApplication.app().navigator().gotoScene("LGSUserFind");
 			Assert.True(h.runUntil(() => App.top is LGSUserFind && App.view<LGVUserFind>() != null && App.get<bool>(App.view<LGVUserFind>(), "m_started")));

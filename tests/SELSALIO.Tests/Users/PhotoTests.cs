@@ -16,7 +16,6 @@ public class PhotoTests
 		using (Harness h = new Harness())
 		using (Peer me = new Peer("album1", "pw", "Album"))
 		{
-			App.carry("LGSProfile", "profilePrefab", typeof(LGVProfile));
 			App.logon(h, "album1", "pw");
 			Texture2D picture = new Texture2D(4, 4, TextureFormat.ARGB32, false);
 			Peer.addPhoto(LGApplication.app().session().key(), picture.EncodeToPNG());

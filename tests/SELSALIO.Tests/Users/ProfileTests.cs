@@ -17,7 +17,6 @@ public class ProfileTests
 		using (new Peer("owner1", "pw", "Owner"))
 		{
 			data = h.data;
-			App.carry("LGSProfile", "profilePrefab", typeof(LGVProfile));
 			App.logon(h, "owner1", "pw");
 			LGVProfile profile = App.profile(h, "Owner");
 
@@ -41,7 +40,6 @@ public class ProfileTests
 		using (Harness h = new Harness())
 		{
 			System.Environment.SetEnvironmentVariable("SELSALIO_DATA", data);
-			App.carry("LGSProfile", "profilePrefab", typeof(LGVProfile));
 			Assert.True(h.runUntil(() => LGApplication.app()?.navigator()?.LastSceneInStack() is LGSEnter));
 			Assert.False(((LGSEnter)App.top).lastButton.gameObject.activeSelf);
 			App.logon(h, "owner1", "pw");
