@@ -60,6 +60,12 @@ public sealed class DurakTable : IDisposable
 		LGMTable table = new LGMTable(Handle, 1, id);
 		table.m_wantToWatch = watch;
 		LGApplication.app().navigator().gotoScene("LGSGame", table);
+		came(watch);
+	}
+
+	/// <summary>The game scene shows the game it joined, with the user watching or in a seat.</summary>
+	public void came(bool watch)
+	{
 		Assert.True(m_h.runUntil(() => (view = top().GetComponentInChildren<LGVDurak>()) != null && view.m_model != null
 			&& (watch ? adapter().m_joinType == 2 : view.m_model.placeMy() != null)));
 	}

@@ -9,8 +9,10 @@ using UnityEngine.UI;
 using Xunit;
 using SELSALIO.Game.Common.Card;
 using SELSALIO.Game.Common.Modal;
+using SELSALIO.Game.Common.Place;
 using SELSALIO.Game.Durak;
 using SELSALIO.Game.Durak.Place;
+using SELSALIO.Models;
 using SELSALIO.Modules;
 using SELSALIO.Modules.Chat;
 
@@ -58,16 +60,28 @@ public class GameTests
 			t.view.onButtonGreenTouch(null);
 	}
 
-	// J24: the window creates the game for the table it joined: the user sits down in the free seat, the other sees
-	// it, and the game shows both; from the game's menu the user gets up to watch, the other sees that too
+	// J24: from the room's list the user comes to watch the table the other sits at: the game scene joins it and shows
+	// the game; the user sits down with the free seat's join button, in that seat, and the other sees it; from the
+	// game's menu the user gets up to watch, the other sees that too
 	[Fact]
-	public void J24_userSitsDownThenWatches()
+	public void J24_userWatchesSitsDownThenWatches()
 	{
 		using (Harness h = new Harness())
 		using (DurakTable t = new DurakTable(h))
 		{
 			t.sit(ready: false);
-			t.join(false);
+			LGApplication.app().navigator().gotoScene("LGSRoom", new LGMRoom(DurakTable.Handle + ".1"));
+			LGVQuickCollection cells = DurakTable.top().GetComponentInChildren<LGVQuickCollection>();
+			LGMTable table = null;
+			Assert.True(h.runUntil(() => (table = cells.m_tablesBefore.Concat(cells.m_tables).Concat(cells.m_tablesAfter).FirstOrDefault(c => c.m_id == t.id)) != null));
+			cells.onCellWatchTouch(table);
+			Assert.IsType<LGSGame>(DurakTable.top());
+			t.came(true);
+			// the other took seat 1; seat 2, free, shows the watcher its join button
+			Button join = ((Component)t.model().placeById(2).m_view).GetComponentInChildren<LGVGamePlaceBase>().m_joinButton;
+			Assert.True(join.gameObject.activeSelf);
+			join.onClick.Invoke();
+			Assert.True(h.runUntil(() => t.model().placeMy() == t.model().placeById(2)));
 			int me = LGApplication.app().session().id();
 			Assert.Contains(t.other.take(), p => t.verb(p) == "table_update" && (int?)p.Element("player_add")?.Element("user").Attribute("id") == me
 				&& (int)p.Element("player_add").Element("user").Attribute("places") == 2);

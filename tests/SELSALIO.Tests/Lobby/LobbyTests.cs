@@ -1,4 +1,4 @@
-// J18-J25: the lobby, rooms and tables, through the start's bootstrap, the real session and the scenes' own handlers,
+// J18-J23, J25: the lobby, rooms and tables, through the start's bootstrap, the real session and the scenes' own handlers,
 // against the server stand-in; other users are plain protocol clients. The server lives through all tests, so a test
 // looks at its own tables and at counts relative to what the server said before.
 using System;
@@ -255,32 +255,6 @@ public class LobbyTests
 			password.onEnterTouch();
 			Assert.True(h.runUntil(() => owner.pushed("/durak2_teams/1/" + id + "/table_update", e => e.Name == "waiter_add")));
 			Assert.IsType<LGSGame>(top());
-		}
-	}
-
-	[Fact]
-	public void J24_joinAsWatcherThenAsPlayer()
-	{
-		using (Harness h = new Harness())
-		using (PlainClient owner = new PlainClient())
-		{
-			LGApplication app = logon(h);
-			int id = create(owner, "durak2_podkidnoy", 2, 2500);
-			LGSRoomQuick room = enter(h, "durak2_podkidnoy.1");
-			LGVQuickCollection cells = room.GetComponentInChildren<LGVQuickCollection>();
-			Assert.True(h.runUntil(() => listed(room).Contains(id)));
-			string update = "/durak2_podkidnoy/1/" + id + "/table_update";
-			Func<XElement, bool> me = e => (int)e.Element("user").Attribute("id") == app.session().id();
-			// the join's reply starts the game in the game scene: its view comes
-			cells.onCellWatchTouch(cells.m_tables.First(t => t.m_id == id));
-			LGSGame game = Assert.IsType<LGSGame>(top());
-			Assert.True(h.runUntil(() => owner.pushed(update, e => e.Name == "watcher_add" && me(e))));
-			Assert.True(h.runUntil(() => game.GetComponentsInChildren<MonoBehaviour>().OfType<ILGVGame>().Any()));
-			app.navigator().sceneBack();
-			Assert.True(h.runUntil(() => owner.pushed(update, e => e.Name == "watcher_del" && me(e)) && listed(room).Contains(id)));
-			cells.onCellPlayTouch(cells.m_tables.First(t => t.m_id == id));
-			Assert.IsType<LGSGame>(top());
-			Assert.True(h.runUntil(() => owner.pushed(update, e => e.Name == "waiter_add" && me(e))));
 		}
 	}
 

@@ -598,10 +598,10 @@ namespace SELSALIO.Game.Common.Place
 
 		private void join()
 		{
-			// The seat index is read from the object name after its first five characters, so seat
-			// objects must be named with a five-character prefix followed by the number.
+			// The seat id is the model's: the view's name holds its on-screen index, placed relative
+			// to the user.
 			m_game.gamePlayerEnterToPlace(
-				LGCommon.stringToInt(gameObject.name.Substring(5))
+				m_model.m_id
 			);
 		}
 		
