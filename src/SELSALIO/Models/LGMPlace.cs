@@ -28,16 +28,17 @@ namespace SELSALIO.Models
         }
 
         /// <summary>
-        /// The time left never goes below 0, so a spent clock reads exactly 0.
+        /// The adapter's tick takes away the milliseconds passed, while the clocks are set and
+        /// read in seconds. The time left never goes below 0, so a spent clock reads exactly 0.
         /// </summary>
         public void reduceCurrentTurnTimer(int time)
         {
-            m_currentTurnTime = System.Math.Max(0, m_currentTurnTime - time);
+            m_turnTimeLeft = System.Math.Max(0, m_turnTimeLeft - time);
         }
 
         public void reduceCurrentGameTimer(int time)
         {
-            m_currentGameTime = System.Math.Max(0, m_currentGameTime - time);
+            m_gameTimeLeft = System.Math.Max(0, m_gameTimeLeft - time);
         }
 
         public void clearAllTimers()
@@ -60,8 +61,25 @@ namespace SELSALIO.Models
 
         public int m_gameTime;
 
-        public int m_currentTurnTime;
+        /// <summary>
+        /// The seconds begun of the time left: 20 seconds read 20 until one has passed, and 0 only
+        /// once all are spent.
+        /// </summary>
+        public int m_currentTurnTime
+        {
+            get { return (m_turnTimeLeft + 999) / 1000; }
+            set { m_turnTimeLeft = value * 1000; }
+        }
 
-        public int m_currentGameTime;
+        public int m_currentGameTime
+        {
+            get { return (m_gameTimeLeft + 999) / 1000; }
+            set { m_gameTimeLeft = value * 1000; }
+        }
+
+        // the time left in milliseconds
+        private int m_turnTimeLeft;
+
+        private int m_gameTimeLeft;
     }
 }

@@ -2,6 +2,7 @@
 // server stand-in; the other player is a plain protocol client (DurakTable).
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Xml.Linq;
 using UnityEngine;
@@ -143,9 +144,10 @@ public class GameTests
 		}
 	}
 
-	// J30: a game ends by a vote the other asks for or when the other leaves: the seat to move has its clock
-	// running down; the other asks for a draw, the user's game agrees, the server closes the vote and ends the game, the
-	// results show a draw; the user plays again, the other leaves during the game and the user wins its bet
+	// J30: a game ends by a vote the other asks for or when the other leaves: the seat to move has its clock running
+	// down a second a second, on its timer too; the other asks for a draw, the user's game agrees, the server closes
+	// the vote and ends the game, the results show a draw and stay when the next game is offered; the user plays
+	// again, the other leaves during the game and the user wins its bet
 	[Fact]
 	public void J30_voteAndLeaveEndTheGame()
 	{
@@ -156,13 +158,19 @@ public class GameTests
 			t.sit();
 			t.begin();
 			LGADurak a = t.adapter();
-			SELSALIO.Models.LGMPlace seat = t.model().placeById(t.model().current()).m_place;
-			int time = a.gameCurrentTurnTimeForPlace(seat);
-			Assert.True(a.gameIsTimerRunningForPlace(seat) && h.runUntil(() => a.gameCurrentTurnTimeForPlace(seat) < time));
+			LGMGamePlace seat = t.model().placeById(t.model().current());
+			Text clock = ((Component)seat.m_view).GetComponentsInChildren<Transform>(true).Single(c => c.name == "placeTimerTurnPlace")
+				.GetComponentsInChildren<LGVGamePlaceTimer>(true)[0].transform.Find("m_label").GetComponent<Text>();
+			int time = a.gameCurrentTurnTimeForPlace(seat.m_place);
+			Stopwatch passed = Stopwatch.StartNew();
+			Assert.True(a.gameIsTimerRunningForPlace(seat.m_place) && h.runUntil(() => clock.text == "00:" + (time - 3).ToString("00")));
+			Assert.InRange(passed.Elapsed.TotalSeconds, 2, 4);
 			t.other.command(t.path + "/voting_request", new XElement("data", new XAttribute("subject", "draw"), new XElement("result",
 				t.model().m_places.Select(p => new XElement("user", new XAttribute("id", p.m_user.m_id), new XAttribute("score", 0), new XAttribute("win", 0))))));
 			Assert.True(h.runUntil(() => results(h).SequenceEqual(new[] { "0.00", "0.00" })));
 			Assert.Contains(t.other.take(), p => t.verb(p) == "voting_accept");
+			// the next game's offer comes to the results shown: they offer to play again or to leave
+			Assert.True(h.runUntil(() => h.root.GetComponentInChildren<LGVGameResult>().GetComponentsInChildren<Button>().Any(b => b.name == "exitButton2")));
 			t.other.command(t.path + "/game_accept");
 			h.root.GetComponentInChildren<LGVGameResult>().onButtonPlayAgainTouch();
 			Assert.True(h.runUntil(() => a.m_state == 2));
