@@ -40,8 +40,13 @@ public class LGVUser : LGVObject
 		m_user = user;
 		if (m_user == null)
 			return;
-		// A user whose data has not come yet has no nick.
-		m_nickLabel.text = m_user.m_nick == null ? string.Empty : m_user.m_nick.Replace("#", string.Empty);
+		// A user whose data has not come yet has no nick: it is asked for and shown when it comes.
+		showNick();
+		if (m_user.m_nick == null)
+		{
+			eventSign(m_user.eventShort, onUserShort);
+			m_user.queryShort();
+		}
 		if (m_user.m_avatarImage != null)
 		{
 			m_avatar.setImage(m_user.m_avatarImage.image());
@@ -52,6 +57,17 @@ public class LGVUser : LGVObject
 			m_avatar.showIndicator();
 			m_user.avatarDownload();
 		}
+	}
+
+	private void showNick()
+	{
+		m_nickLabel.text = m_user.m_nick == null ? string.Empty : m_user.m_nick.Replace("#", string.Empty);
+	}
+
+	private void onUserShort(LGEvent e)
+	{
+		eventUnsign(m_user.eventShort, onUserShort);
+		showNick();
 	}
 
 	private void onAvatarDownload(LGEvent e)
@@ -66,7 +82,10 @@ public class LGVUser : LGVObject
 	public void reset()
 	{
 		if (m_user != null)
+		{
 			eventUnsign(m_user.eventAvatarDownloaded, onAvatarDownload);
+			eventUnsign(m_user.eventShort, onUserShort);
+		}
 		m_user = null;
 		m_nickLabel.text = string.Empty;
 		m_avatar.setImage(null);

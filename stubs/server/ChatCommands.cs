@@ -40,18 +40,19 @@ namespace GameServer
             return Enumerable.Empty<XElement>();
         }
 
-        /// <summary>&lt;room id/&gt; → &lt;messages&gt;&lt;message room user text/&gt;…&lt;/messages&gt;, oldest first.</summary>
+        /// <summary>&lt;room id/&gt; → &lt;messages&gt;&lt;message room user nick text/&gt;…&lt;/messages&gt;, oldest first.</summary>
         static IEnumerable<XElement> info(Command c)
         {
             Table t = table(c, "room.id", out _);
             return new[] { new XElement("messages", s_lines.TryGetValue(t.m_id, out List<XElement> lines) ? lines.Select(l => new XElement(l)) : null) };
         }
 
-        /// <summary>&lt;message room text/&gt;: the line, with its writer, to those in the room.</summary>
+        /// <summary>&lt;message room text/&gt;: the line, with its writer and the writer's nick, to those in the room.</summary>
         static IEnumerable<XElement> message(Command c)
         {
             Table t = table(c, "message.room", out int user);
-            XElement line = Wire.el("message", "room", t.m_id, "user", user, "text", c.attr("message.text") ?? string.Empty);
+            XElement line = Wire.el("message", "room", t.m_id, "user", user, "nick", Wire.urlEncode(c.session().m_user.m_nick),
+                "text", c.attr("message.text") ?? string.Empty);
             if (!s_lines.TryGetValue(t.m_id, out List<XElement> lines))
             {
                 lines = new List<XElement>();

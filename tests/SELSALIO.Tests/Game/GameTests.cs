@@ -146,8 +146,8 @@ public class GameTests
 
 	// J30: a game ends by a vote the other asks for or when the other leaves: the seat to move has its clock running
 	// down a second a second, on its timer too; the other asks for a draw, the user's game agrees, the server closes
-	// the vote and ends the game, the results show a draw and stay when the next game is offered; the user plays
-	// again, the other leaves during the game and the user wins its bet
+	// the vote and ends the game, the results show a draw, both players by name, and stay when the next game is
+	// offered; the user plays again, the other leaves during the game and the user wins its bet
 	[Fact]
 	public void J30_voteAndLeaveEndTheGame()
 	{
@@ -167,7 +167,8 @@ public class GameTests
 			Assert.InRange(passed.Elapsed.TotalSeconds, 2, 4);
 			t.other.command(t.path + "/voting_request", new XElement("data", new XAttribute("subject", "draw"), new XElement("result",
 				t.model().m_places.Select(p => new XElement("user", new XAttribute("id", p.m_user.m_id), new XAttribute("score", 0), new XAttribute("win", 0))))));
-			Assert.True(h.runUntil(() => results(h).SequenceEqual(new[] { "0.00", "0.00" })));
+			string me = "guest" + LGApplication.app().session().id() + " ", other = "guest" + t.other.user + " ";
+			Assert.True(h.runUntil(() => results(h).OrderBy(r => r).SequenceEqual(new[] { me + "0.00", other + "0.00" }.OrderBy(r => r))));
 			Assert.Contains(t.other.take(), p => t.verb(p) == "voting_accept");
 			// the next game's offer comes to the results shown: they offer to play again or to leave
 			Assert.True(h.runUntil(() => h.root.GetComponentInChildren<LGVGameResult>().GetComponentsInChildren<Button>().Any(b => b.name == "exitButton2")));
@@ -175,19 +176,20 @@ public class GameTests
 			h.root.GetComponentInChildren<LGVGameResult>().onButtonPlayAgainTouch();
 			Assert.True(h.runUntil(() => a.m_state == 2));
 			t.other.command("/lobby/table_leave", new XElement("table", new XAttribute("id", t.id), new XAttribute("room", 1), new XAttribute("handle", DurakTable.Handle)));
-			Assert.True(h.runUntil(() => results(h).SequenceEqual(new[] { "25.00", "-25.00" })));
+			Assert.True(h.runUntil(() => results(h).SequenceEqual(new[] { me + "25.00", other + "-25.00" })));
 		}
 	}
 
-	// the cash of each row of the results shown, the highest first
+	// each row of the results shown, the highest first: the name and the cash
 	static IEnumerable<string> results(Harness h)
 	{
 		LGVGameResult shown = h.root.GetComponentInChildren<LGVGameResult>();
-		return shown == null ? new string[0] : shown.GetComponentsInChildren<LGVGameResultElement>().Select(e => e.CashWin.text).Where(c => c.Length > 0);
+		return shown == null ? new string[0] : shown.GetComponentsInChildren<LGVGameResultElement>().Where(e => e.CashWin.text.Length > 0).Select(e => e.Nick.text + " " + e.CashWin.text);
 	}
 
-	// J31: the table's chat: a line the other wrote before shows when the user comes to watch and opens the chat; the
-	// user's line goes to the other and comes back to the user's chat; the other's next line shows at once
+	// J31: the table's chat: a line the other wrote before shows, by the other's name, when the user comes to watch and
+	// opens the chat; the user's line goes to the other and comes back to the user's chat; the other's next line shows
+	// at once
 	[Fact]
 	public void J31_tableChat()
 	{
@@ -201,14 +203,15 @@ public class GameTests
 			t.view.find<RectTransform>("ChatButtonPlace").GetComponentInChildren<Button>().onClick.Invoke();
 			LGVChat chat = h.root.GetComponentInChildren<LGVChat>();
 			Text lines = chat.transform.Find("m_lines").GetComponent<Text>();
-			Assert.True(h.runUntil(() => lines.text.EndsWith(": hello\n")));
+			string other = "guest" + t.other.user;
+			Assert.True(h.runUntil(() => lines.text.EndsWith(other + ": hello\n")));
 			chat.transform.Find("m_input").GetComponent<InputField>().text = "hi";
 			chat.onSendTouch();
 			int me = LGApplication.app().session().id();
-			Assert.True(h.runUntil(() => lines.text.EndsWith(": hello\nguest" + me + ": hi\n")));
+			Assert.True(h.runUntil(() => lines.text.EndsWith(other + ": hello\nguest" + me + ": hi\n")));
 			Assert.Contains(t.other.take(), p => (string)p.Attribute("path") == "/chat/room_message" && (int)p.Element("message").Attribute("user") == me);
 			t.other.command("/chat/room_message", line("bye"));
-			Assert.True(h.runUntil(() => lines.text.EndsWith(": hi\n: bye\n")));
+			Assert.True(h.runUntil(() => lines.text.EndsWith(": hi\n" + other + ": bye\n")));
 		}
 	}
 }

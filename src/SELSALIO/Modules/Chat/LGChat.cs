@@ -9,9 +9,9 @@ namespace SELSALIO.Modules.Chat
 	/// <summary>
 	/// The chat of the table being played (one at a time). Over the socket: "/chat/room_enter"
 	/// and "/chat/room_info" with &lt;room id/&gt; (the info reply lists &lt;messages&gt;&lt;message
-	/// room user text/&gt;...), "/chat/room_message" with &lt;message room text/&gt; to write; the
+	/// room user nick text/&gt;...), "/chat/room_message" with &lt;message room text/&gt; to write; the
 	/// server pushes every line written in the room, the writer's own too, as a
-	/// "/chat/room_message" command with &lt;message room user text/&gt;. Each line is kept and
+	/// "/chat/room_message" command with &lt;message room user nick text/&gt;. Each line is kept and
 	/// sent as an LGChatMessage under eventName().
 	/// </summary>
 	public class LGChat : LGObject
@@ -112,7 +112,9 @@ namespace SELSALIO.Modules.Chat
 
 		private void add(LGData message)
 		{
-			LGChatMessage m = new LGChatMessage(LGChatMessage.typeRoomMessage, LGMUser.lgUser(message.attrInt("user")), message.attrStr("text"));
+			LGMUser user = LGMUser.lgUser(message.attrInt("user"));
+			user.m_nick = LGCommon.urlDecode(message.attrStr("nick"));
+			LGChatMessage m = new LGChatMessage(LGChatMessage.typeRoomMessage, user, message.attrStr("text"));
 			m_messages.Add(m);
 
 			eventSend(eventName(), m);
