@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using SELSALIO.Models;
 using SELSALIO.Modules;
@@ -34,8 +35,8 @@ public class AwardGiftTests
 		}
 	}
 
-	// J38: a gift raises the gift notification; the gift button lists the user's gifts, each with its sender and the
-	// catalogue gift
+	// J38: a gift raises the gift notification; the gift button lists the user's gifts, each with its sender by name
+	// and the catalogue gift
 	[Fact]
 	public void GiftsAreNotifiedAndListedWithTheirSender()
 	{
@@ -56,6 +57,7 @@ public class AwardGiftTests
 			Assert.True(h.runUntil(() => gift.m_gift != null));
 			Assert.Equal(2, gift.m_gift.m_id);
 			Assert.Equal(friend.id, gift.m_userFrom.m_id);
+			Assert.True(h.runUntil(() => App.view<LGVUserGiftList>().GetComponentsInChildren<LGVUser>().Any(u => App.get<Text>(u, "m_nickLabel").text == "Giver")));
 		}
 	}
 

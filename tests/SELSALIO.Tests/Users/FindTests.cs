@@ -8,7 +8,7 @@ using SELSALIO.Modules;
 public class FindTests
 {
 	// J36: the lobby's find tile opens the search; a part of the nick, then gender, country, then online only narrow
-	// the users found
+	// the users found, shown by their nicks
 	[Fact]
 	public void UsersAreFoundByNickGenderCountryAndOnline()
 	{
@@ -38,6 +38,8 @@ public class FindTests
 			find.onCountryChange("", "0");
 			find.onOnlineChange(true);
 			Assert.True(found(h, find, one, three));
+			// each row shows the user found by its nick
+			Assert.True(h.runUntil(() => find.GetComponentsInChildren<LGVUser>().Select(u => App.get<Text>(u, "m_nickLabel").text).SequenceEqual(new[] { "Zed One", "Zed Three" })));
 		}
 	}
 
