@@ -2,6 +2,7 @@
 // server stand-in; the other player is a plain protocol client (DurakTable).
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Xml.Linq;
 using UnityEngine;
@@ -9,8 +10,10 @@ using UnityEngine.UI;
 using Xunit;
 using SELSALIO.Game.Common.Card;
 using SELSALIO.Game.Common.Modal;
+using SELSALIO.Game.Common.Place;
 using SELSALIO.Game.Durak;
 using SELSALIO.Game.Durak.Place;
+using SELSALIO.Models;
 using SELSALIO.Modules;
 using SELSALIO.Modules.Chat;
 
@@ -58,16 +61,28 @@ public class GameTests
 			t.view.onButtonGreenTouch(null);
 	}
 
-	// J24: the window creates the game for the table it joined: the user sits down in the free seat, the other sees
-	// it, and the game shows both; from the game's menu the user gets up to watch, the other sees that too
+	// J24: from the room's list the user comes to watch the table the other sits at: the game scene joins it and shows
+	// the game; the user sits down with the free seat's join button, in that seat, and the other sees it; from the
+	// game's menu the user gets up to watch, the other sees that too
 	[Fact]
-	public void J24_userSitsDownThenWatches()
+	public void J24_userWatchesSitsDownThenWatches()
 	{
 		using (Harness h = new Harness())
 		using (DurakTable t = new DurakTable(h))
 		{
 			t.sit(ready: false);
-			t.join(false);
+			LGApplication.app().navigator().gotoScene("LGSRoom", new LGMRoom(DurakTable.Handle + ".1"));
+			LGVQuickCollection cells = DurakTable.top().GetComponentInChildren<LGVQuickCollection>();
+			LGMTable table = null;
+			Assert.True(h.runUntil(() => (table = cells.m_tablesBefore.Concat(cells.m_tables).Concat(cells.m_tablesAfter).FirstOrDefault(c => c.m_id == t.id)) != null));
+			cells.onCellWatchTouch(table);
+			Assert.IsType<LGSGame>(DurakTable.top());
+			t.came(true);
+			// the other took seat 1; seat 2, free, shows the watcher its join button
+			Button join = ((Component)t.model().placeById(2).m_view).GetComponentInChildren<LGVGamePlaceBase>().m_joinButton;
+			Assert.True(join.gameObject.activeSelf);
+			join.onClick.Invoke();
+			Assert.True(h.runUntil(() => t.model().placeMy() == t.model().placeById(2)));
 			int me = LGApplication.app().session().id();
 			Assert.Contains(t.other.take(), p => t.verb(p) == "table_update" && (int?)p.Element("player_add")?.Element("user").Attribute("id") == me
 				&& (int)p.Element("player_add").Element("user").Attribute("places") == 2);
@@ -129,9 +144,10 @@ public class GameTests
 		}
 	}
 
-	// J30: a game ends by a vote the other asks for or when the other leaves: the seat to move has its clock
-	// running down; the other asks for a draw, the user's game agrees, the server closes the vote and ends the game, the
-	// results show a draw; the user plays again, the other leaves during the game and the user wins its bet
+	// J30: a game ends by a vote the other asks for or when the other leaves: the seat to move has its clock running
+	// down a second a second, on its timer too; the other asks for a draw, the user's game agrees, the server closes
+	// the vote and ends the game, the results show a draw, both players by name, and stay when the next game is
+	// offered; the user plays again, the other leaves during the game and the user wins its bet
 	[Fact]
 	public void J30_voteAndLeaveEndTheGame()
 	{
@@ -142,30 +158,38 @@ public class GameTests
 			t.sit();
 			t.begin();
 			LGADurak a = t.adapter();
-			SELSALIO.Models.LGMPlace seat = t.model().placeById(t.model().current()).m_place;
-			int time = a.gameCurrentTurnTimeForPlace(seat);
-			Assert.True(a.gameIsTimerRunningForPlace(seat) && h.runUntil(() => a.gameCurrentTurnTimeForPlace(seat) < time));
+			LGMGamePlace seat = t.model().placeById(t.model().current());
+			Text clock = ((Component)seat.m_view).GetComponentsInChildren<Transform>(true).Single(c => c.name == "placeTimerTurnPlace")
+				.GetComponentsInChildren<LGVGamePlaceTimer>(true)[0].transform.Find("m_label").GetComponent<Text>();
+			int time = a.gameCurrentTurnTimeForPlace(seat.m_place);
+			Stopwatch passed = Stopwatch.StartNew();
+			Assert.True(a.gameIsTimerRunningForPlace(seat.m_place) && h.runUntil(() => clock.text == "00:" + (time - 3).ToString("00")));
+			Assert.InRange(passed.Elapsed.TotalSeconds, 2, 4);
 			t.other.command(t.path + "/voting_request", new XElement("data", new XAttribute("subject", "draw"), new XElement("result",
 				t.model().m_places.Select(p => new XElement("user", new XAttribute("id", p.m_user.m_id), new XAttribute("score", 0), new XAttribute("win", 0))))));
-			Assert.True(h.runUntil(() => results(h).SequenceEqual(new[] { "0.00", "0.00" })));
+			string me = "guest" + LGApplication.app().session().id() + " ", other = "guest" + t.other.user + " ";
+			Assert.True(h.runUntil(() => results(h).OrderBy(r => r).SequenceEqual(new[] { me + "0.00", other + "0.00" }.OrderBy(r => r))));
 			Assert.Contains(t.other.take(), p => t.verb(p) == "voting_accept");
+			// the next game's offer comes to the results shown: they offer to play again or to leave
+			Assert.True(h.runUntil(() => h.root.GetComponentInChildren<LGVGameResult>().GetComponentsInChildren<Button>().Any(b => b.name == "exitButton2")));
 			t.other.command(t.path + "/game_accept");
 			h.root.GetComponentInChildren<LGVGameResult>().onButtonPlayAgainTouch();
 			Assert.True(h.runUntil(() => a.m_state == 2));
 			t.other.command("/lobby/table_leave", new XElement("table", new XAttribute("id", t.id), new XAttribute("room", 1), new XAttribute("handle", DurakTable.Handle)));
-			Assert.True(h.runUntil(() => results(h).SequenceEqual(new[] { "25.00", "-25.00" })));
+			Assert.True(h.runUntil(() => results(h).SequenceEqual(new[] { me + "25.00", other + "-25.00" })));
 		}
 	}
 
-	// the cash of each row of the results shown, the highest first
+	// each row of the results shown, the highest first: the name and the cash
 	static IEnumerable<string> results(Harness h)
 	{
 		LGVGameResult shown = h.root.GetComponentInChildren<LGVGameResult>();
-		return shown == null ? new string[0] : shown.GetComponentsInChildren<LGVGameResultElement>().Select(e => e.CashWin.text).Where(c => c.Length > 0);
+		return shown == null ? new string[0] : shown.GetComponentsInChildren<LGVGameResultElement>().Where(e => e.CashWin.text.Length > 0).Select(e => e.Nick.text + " " + e.CashWin.text);
 	}
 
-	// J31: the table's chat: a line the other wrote before shows when the user comes to watch and opens the chat; the
-	// user's line goes to the other and comes back to the user's chat; the other's next line shows at once
+	// J31: the table's chat: a line the other wrote before shows, by the other's name, when the user comes to watch and
+	// opens the chat; the user's line goes to the other and comes back to the user's chat; the other's next line shows
+	// at once
 	[Fact]
 	public void J31_tableChat()
 	{
@@ -179,14 +203,15 @@ public class GameTests
 			t.view.find<RectTransform>("ChatButtonPlace").GetComponentInChildren<Button>().onClick.Invoke();
 			LGVChat chat = h.root.GetComponentInChildren<LGVChat>();
 			Text lines = chat.transform.Find("m_lines").GetComponent<Text>();
-			Assert.True(h.runUntil(() => lines.text.EndsWith(": hello\n")));
+			string other = "guest" + t.other.user;
+			Assert.True(h.runUntil(() => lines.text.EndsWith(other + ": hello\n")));
 			chat.transform.Find("m_input").GetComponent<InputField>().text = "hi";
 			chat.onSendTouch();
 			int me = LGApplication.app().session().id();
-			Assert.True(h.runUntil(() => lines.text.EndsWith(": hello\nguest" + me + ": hi\n")));
+			Assert.True(h.runUntil(() => lines.text.EndsWith(other + ": hello\nguest" + me + ": hi\n")));
 			Assert.Contains(t.other.take(), p => (string)p.Attribute("path") == "/chat/room_message" && (int)p.Element("message").Attribute("user") == me);
 			t.other.command("/chat/room_message", line("bye"));
-			Assert.True(h.runUntil(() => lines.text.EndsWith(": hi\n: bye\n")));
+			Assert.True(h.runUntil(() => lines.text.EndsWith(": hi\n" + other + ": bye\n")));
 		}
 	}
 }
