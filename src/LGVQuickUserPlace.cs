@@ -45,9 +45,12 @@ public class LGVQuickUserPlace : LGVObject
   public void setUser(LGMUser user, bool brut = false)
   {
   
-    // A null user returns early, so an empty seat keeps the widgets from the last user set on it,
-    // or hidden if none was ever set.
-    if(user == null)  return;
+    if(user == null)
+    {
+      m_relation.gameObject.SetActive(false);
+      m_rating.gameObject.SetActive(false);
+      return;
+    }
 
 
     m_relation.gameObject.SetActive(true);

@@ -45,7 +45,7 @@ namespace GameServer
             Room r = room(c);
             r.m_present.Add(c.session().m_user.m_id);
             counted(c.m_hub, r);
-            return new[] { new XElement("tables", r.m_tables.Values.Select(t => t.record())) };
+            return new[] { new XElement("tables", r.shown().Select(t => t.record())) };
         }
 
         /// <summary>&lt;room id handle/&gt; → &lt;room id handle&gt;&lt;tables&gt;…&lt;/tables&gt;&lt;/room&gt;.</summary>
@@ -53,7 +53,7 @@ namespace GameServer
         {
             Room r = room(c);
             XElement e = Wire.el("room", "id", r.m_id, "handle", r.m_handle);
-            e.Add(new XElement("tables", r.m_tables.Values.Select(t => t.record())));
+            e.Add(new XElement("tables", r.shown().Select(t => t.record())));
             return new[] { e };
         }
 
@@ -75,7 +75,7 @@ namespace GameServer
         }
 
         /// <summary>&lt;table room handle version/&gt; → &lt;table id/&gt;: a new table, the sender waiting at it for the
-        /// game's convention (&lt;table&gt;/apply_convention).</summary>
+        /// game's convention (&lt;table&gt;/apply_convention); the room hears of it with its convention.</summary>
         static IEnumerable<XElement> tableCreate(Command c)
         {
             Room r = c.m_hub.m_tables.room(c.attr("table.handle") ?? string.Empty, Wire.toInt(c.m_cmd, "table.room")) ?? throw new Refused(Errors.Unknown);
@@ -171,15 +171,21 @@ namespace GameServer
             {
                 hub.m_sessions.ofUser(watcher)?.push("/lobby/table_drop", Wire.el("table", "id", t.m_id));
             }
-            roomUpdate(hub, t.m_room, sender, new XElement("table_del", Wire.el("table", "id", t.m_id)));
+            if (t.m_convention != null)
+            {
+                roomUpdate(hub, t.m_room, sender, new XElement("table_del", Wire.el("table", "id", t.m_id)));
+            }
             counted(hub, t.m_room);
         }
 
         /// <summary>The table changed (users, seats, rules): its record goes to the room's other clients
-        /// (room_update table_set) and the room's counter to the lobbies.</summary>
+        /// (room_update table_set) once its convention is applied, and the room's counter to the lobbies.</summary>
         public static void changed(Hub hub, Table t, Session sender)
         {
-            roomUpdate(hub, t.m_room, sender, new XElement("table_set", t.record()));
+            if (t.m_convention != null)
+            {
+                roomUpdate(hub, t.m_room, sender, new XElement("table_set", t.record()));
+            }
             counted(hub, t.m_room);
         }
 

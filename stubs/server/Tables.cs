@@ -178,6 +178,13 @@ namespace GameServer
             return "/" + m_handle + "/" + m_id;
         }
 
+        /// <summary>The tables the room's clients are told of: those whose convention is applied (the client builds a
+        /// table's cell from the first record it hears).</summary>
+        public IEnumerable<Table> shown()
+        {
+            return m_tables.Values.Where(t => t.m_convention != null);
+        }
+
         /// <summary>"durak2_podkidnoy.1:3,2": users in the room or at its tables, then tables.</summary>
         public string point()
         {

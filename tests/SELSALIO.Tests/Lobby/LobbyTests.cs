@@ -82,6 +82,22 @@ public class LobbyTests
 		return c.m_tablesBefore.Concat(c.m_tables).Concat(c.m_tablesAfter).Select(t => t.m_id).ToList();
 	}
 
+	// a table cell made when the room heard of the table (4 seats, bet 500): its own seats and bet; its creator sits
+	// down, the first seat shows taken, the creator gets up, the seat shows free
+	static void seats(Harness h, PlainClient creator, int id, Component cell)
+	{
+		LGVQuickUserPlace[] places = cell.GetComponentsInChildren<LGVQuickUserPlace>();
+		Assert.Equal(4, places.Length);
+		Assert.Equal("500", text(cell, "m_betLabel"));
+		GameObject relation = places[0].GetComponentsInChildren<LGVRelation>(true).Single().gameObject,
+			rating = places[0].GetComponentsInChildren<LGVRating>(true).Single().gameObject;
+		string path = "/durak2_dozavala/1/" + id;
+		creator.command(path + "/waiter_to_player", new XElement("place", new XAttribute("pid", 1)));
+		Assert.True(h.runUntil(() => relation.activeSelf && rating.activeSelf));
+		creator.command(path + "/player_to_watcher");
+		Assert.True(h.runUntil(() => !relation.activeSelf && !rating.activeSelf));
+	}
+
 	[Fact]
 	public void J18_lobbyCountersFollowTheRooms()
 	{
@@ -130,12 +146,19 @@ public class LobbyTests
 			logon(h);
 			int old = create(first, "durak2_dozavala", 2, 2500);
 			LGSRoomQuick room = enter(h, "durak2_dozavala.1");
+			LGVQuickCollection cells = room.GetComponentInChildren<LGVQuickCollection>();
 			Assert.True(h.runUntil(() => listed(room).Contains(old)));
-			int made = create(second, "durak2_dozavala", 4, 2500);
-			Assert.True(h.runUntil(() => listed(room).Contains(made)));
+			// to the old table's page: its leaving frees the slot that the table made next is shown in
+			while (cells.m_tablesAfter.Count > 0 && !cells.m_tables.Any(t => t.m_id == old))
+				room.onRightScrollButtonTouch();
 			first.command("/lobby/table_leave", new XElement("table", new XAttribute("id", old), new XAttribute("room", 1), new XAttribute("handle", "durak2_dozavala")));
 			Assert.True(h.runUntil(() => !listed(room).Contains(old)));
-			Assert.Contains(made, listed(room));
+			int made = create(second, "durak2_dozavala", 4, 50000);
+			// its cell, the one shown once the page turned away has faded
+			LGVQuickTableCell[] shown = null;
+			Assert.True(h.runUntil(() => cells.m_tables.Any(t => t.m_id == made)
+				&& (shown = cells.GetComponentsInChildren<LGVQuickTableCell>().Where(c => c.state == LGVQuickTableCell.QuickTableCellState.Places).ToArray()).Length == 1));
+			seats(h, second, made, shown[0]);
 		}
 	}
 
@@ -156,8 +179,10 @@ public class LobbyTests
 			LGVTableCollection tables = Assert.IsType<LGSRoomWeb>(top()).GetComponentInChildren<LGVTableCollection>();
 			Assert.True(h.runUntil(() => tables.m_tables.Any(t => t.m_id == old)));
 			Assert.Equal(before + 1, users(other, "durak2_dozavala.1"));
-			int made = create(other, "durak2_dozavala", 4, 2500);
-			Assert.True(h.runUntil(() => tables.m_tables.Any(t => t.m_id == made)));
+			int made = create(other, "durak2_dozavala", 4, 50000);
+			LGMTable table = null;
+			Assert.True(h.runUntil(() => (table = tables.m_tables.FirstOrDefault(t => t.m_id == made)) != null));
+			seats(h, other, made, tables.transform.GetChild(tables.m_presentedTables[table]).GetComponentInChildren<LGVTableTableCell>());
 		}
 	}
 
@@ -252,6 +277,10 @@ public class LobbyTests
 			string update = "/durak2_dozavala/1/room_update";
 			room.onCreateTouch();
 			Assert.IsType<LGSGame>(top());
+			// the convention view's create button: the room hears of the table with its rules
+			LGVDurakConvention convention = null;
+			Assert.True(h.runUntil(() => (convention = top().GetComponentInChildren<LGVDurakConvention>()) != null));
+			convention.onCreateTouch();
 			Assert.True(h.runUntil(() => other.pushed(update, e => e.Name == "table_set" && !known.Contains((int)e.Element("table").Attribute("id")))));
 			// leaving the new table before any other came removes it
 			app.navigator().sceneBack();
