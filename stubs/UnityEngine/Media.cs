@@ -1,6 +1,7 @@
 // Plain stand-in for the engine (UnityEngine): the types and members the project's code calls.
 // Media are data: textures are pixel buffers in memory (PNG read and written for real), sound and animation only
-// keep their state, there is no camera device, no asset bundle, and the AndroidJava* classes do nothing (no Java VM).
+// keep their state, the two cameras give frames of a plain colour, there is no asset bundle, and the AndroidJava*
+// classes do nothing (no Java VM).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -242,19 +243,33 @@ namespace UnityEngine
         }
     }
     public enum TextureFormat { ARGB32 = 5, RGB24 = 3}
-    // there is no camera: no devices, and a texture that never plays keeps the engine's 16x16 blank frame
+    // two cameras, each giving, once played, a landscape frame of its own size in a plain colour of its own; a texture
+    // that never played keeps the engine's 16x16 blank frame
     public sealed class WebCamTexture : Texture
     {
+        static readonly (string name, int width, int height, Color colour)[] s_cameras = {
+            ("Back Camera", 64, 48, new Color(0, 0, 1, 1)), ("Front Camera", 48, 27, new Color(0, 1, 0, 1)) };
+        int m_camera = -1;
         public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight, int requestedFPS) { this.deviceName = deviceName; m_width = 16; m_height = 16; }
-        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight) => new Color[Math.Max(0, blockWidth * blockHeight)];
-        public static WebCamDevice[] devices => new WebCamDevice[0];
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            var px = new Color[Math.Max(0, blockWidth * blockHeight)];
+            if (isPlaying) Array.Fill(px, s_cameras[m_camera].colour);
+            return px;
+        }
+        public static WebCamDevice[] devices => Array.ConvertAll(s_cameras, c => new WebCamDevice(c.name));
         public string deviceName { get; set; }
         public int videoRotationAngle => 0;
-        public bool isPlaying => false;
-        public void Play() { }
-        public void Stop() { }
+        public bool isPlaying => m_camera >= 0;
+        // a name that is no camera's plays nothing
+        public void Play()
+        {
+            m_camera = Array.FindIndex(s_cameras, c => c.name == deviceName);
+            if (isPlaying) { m_width = s_cameras[m_camera].width; m_height = s_cameras[m_camera].height; }
+        }
+        public void Stop() { m_camera = -1; }
     }
-    public struct WebCamDevice { public string name { get; } }
+    public struct WebCamDevice { internal WebCamDevice(string name) { this.name = name; } public string name { get; } }
     public class Material : Object { public Texture mainTexture { get; set; } public Color color { get; set; } = Color.white; }
     // no asset bundles exist here
     public class AssetBundle : Object
