@@ -71,9 +71,11 @@ namespace Start
 			foreach (string back in new[] { "back22P", "back22W" })
 				if (view.GetType().GetField(back, BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(view) is GameObject go)
 					go.name = "B" + back.Substring(1);
-			// the layer the moving cards are brought to the front in
+			// the layer the moving cards are brought to the front in: the view's own object, as a game's prefab holds it, so
+			// the view's clear of its table takes the cards and keeps the layer; the blank child made for the field goes
 			RectTransform layer = (RectTransform)view.GetType().GetField("m_gameLayer").GetValue(view);
-			layer.gameObject.AddComponent(p.type("LGVGameObject"));
+			UnityEngine.Object.DestroyImmediate(layer.gameObject);
+			Placeholders.set(view, "m_gameLayer", view.transform);
 		}
 
 		/// <summary>The seats of a lobby's tables, 2 to 10: the big table's seat groups as its prefab's hierarchy holds them

@@ -62,8 +62,8 @@ public class GameTests
 	}
 
 	// J24: from the room's list the user comes to watch the table the other sits at: the game scene joins it and shows
-	// the game; the user sits down with the free seat's join button, in that seat, and the other sees it; from the
-	// game's menu the user gets up to watch, the other sees that too
+	// the game; the user sits down with the free seat's join button, in that seat, and the other sees it; both are dealt;
+	// from the game's menu the user gets up to watch, the other sees that too
 	[Fact]
 	public void J24_userWatchesSitsDownThenWatches()
 	{
@@ -87,6 +87,10 @@ public class GameTests
 			Assert.Contains(t.other.take(), p => t.verb(p) == "table_update" && (int?)p.Element("player_add")?.Element("user").Attribute("id") == me
 				&& (int)p.Element("player_add").Element("user").Attribute("places") == 2);
 			Assert.Equal(new[] { t.other.user, me }, t.model().m_places.Select(p => p.m_user.m_id));
+			// both want the game: the user who sat is dealt with the other
+			t.other.command(t.path + "/game_ready");
+			t.begin();
+			Assert.True(h.runUntil(() => t.model().m_places.All(p => ((LGMDurakPlace)p).m_hand.cardCount() == 6)));
 			t.view.openGameMenu();
 			h.root.GetComponentInChildren<LGVGameMenu>().onButtonWatchTouch();
 			Assert.True(h.runUntil(() => t.adapter().m_joinType == 2 && t.model().placeMy() == null));
