@@ -55,7 +55,8 @@ namespace Start
 		{
 			Component view = viewPrefab.GetComponent<LGVObject>();
 			string name = view.GetType().Name;
-			// a board game's view has no seat views of its own: the common ones, the other player on the right (DR)
+			// a board game's view has no seat views of its own: the common ones, the other player on the right (DR); a watcher
+			// sees the first player on the left (DL)
 			Type mine = p.type(name + "PlaceMy") ?? p.type("LGVGamePlaceMy"), other = p.type(name + "Place") ?? p.type("LGVGamePlace");
 			string across = p.type(name + "Place") != null ? "top" : "dr";
 			if (p.entry(name + "Place_MY", null) != null)
@@ -63,9 +64,10 @@ namespace Start
 			Component my = seat(p, holder, name + "Place_MY", mine), top = seat(p, holder, name + "Place_" + across.ToUpper(), other);
 			// the local seat's base holds its buttons
 			Placeholders.set(my, "placeBasePrefab", p.entry("LGVGamePlaceBaseMy", p.type("LGVGamePlaceBaseMy")).defaultPrefab);
-			Placeholders.set(view, "placeViewPrefabs", new LGVObject[] { (LGVObject)my, (LGVObject)top });
-			Placeholders.set(view, "placePPrefabs", Array.ConvertAll(Layouts, n => layout(holder, name + "P_" + n, n, true, across)));
-			Placeholders.set(view, "placeWPrefabs", Array.ConvertAll(Layouts, n => layout(holder, name + "W_" + n, n, false, across)));
+			Placeholders.set(view, "placeViewPrefabs", across == "top" ? new LGVObject[] { (LGVObject)my, (LGVObject)top }
+				: new LGVObject[] { (LGVObject)my, (LGVObject)top, (LGVObject)seat(p, holder, name + "Place_DL", other) });
+			Placeholders.set(view, "placePPrefabs", Array.ConvertAll(Layouts, n => layout(holder, name + "P_" + n, n, "my", across)));
+			Placeholders.set(view, "placeWPrefabs", Array.ConvertAll(Layouts, n => layout(holder, name + "W_" + n, n, across == "top" ? across : "dl", across)));
 			Placeholders.set(view, "gameChatModalPrefab", p.entry("LGVGameChatModal", null));
 			// the team tables' backgrounds, which the view keeps when it clears the table (by these names)
 			foreach (string back in new[] { "back22P", "back22W" })
@@ -113,14 +115,14 @@ namespace Start
 			return go.GetComponent(type);
 		}
 
-		// a layout of a player (whose seat is Place0, the local one) or of a watcher
-		static LGVObject layout(Transform holder, string name, int count, bool player, string across)
+		// a layout of a player (whose seat is Place0, the local one) or of a watcher, Place0's context first, the others' across
+		static LGVObject layout(Transform holder, string name, int count, string first, string across)
 		{
 			GameObject go = Placeholders.child(holder, name);
 			for (int i = 0; i < (count == 22 ? 4 : count); i++)
 			{
 				GameObject place = Placeholders.child(go.transform, "Place" + i);
-				place.AddComponent<SELSALIO.Game.Common.LGVTemplate>().context = player && i == 0 ? "my" : across;
+				place.AddComponent<SELSALIO.Game.Common.LGVTemplate>().context = i == 0 ? first : across;
 				card(place.transform);
 			}
 			foreach (string spot in Spots)
