@@ -168,8 +168,8 @@ namespace SELSALIO.Game.Nardi
 		protected override sealed void onEnterAsWatcher() {	enter(); }
 		protected override sealed void onLeaveAsWatcher() {	onDestroy(); }
 		/// <summary>
-		/// Releases every view made in enter; each field is nulled so a second call, or a later
-		/// enter, starts clean.
+		/// Releases every view made in enter, and the window enterAs* made with its seat views; each
+		/// field is nulled so a second call, or a later enter, starts clean.
 		/// </summary>
 		protected override sealed void onDestroy()
 		{
@@ -178,6 +178,7 @@ namespace SELSALIO.Game.Nardi
 			if (m_dice1 != null) { m_dice1.destroy(); m_dice1 = null; }
 			if (m_dice2 != null) { m_dice2.destroy(); m_dice2 = null; }
 			if (m_panel != null) { m_panel.destroy(); m_panel = null; }
+			if (m_window != null) { DestroyImmediate(m_window); m_window = null; }
 		}
 
 		public void hideDices()
