@@ -198,12 +198,12 @@ namespace GameServer
             return new[] { xml(t) };
         }
 
-        /// <summary>A player gets up to watch → the table; a game it was in ends as left.</summary>
+        /// <summary>A player gets up to watch → the table; a game it was in ends as left, and it reads the end first.</summary>
         static IEnumerable<XElement> playerToWatcher(Command c)
         {
             Table t = seated(c, out int user);
             int i = Array.IndexOf(t.m_seats, user);
-            leaving(c.m_hub, t, user);
+            leaving(c.m_hub, t, user, c.m_session);
             t.m_seats[i] = 0;
             t.m_watchers.Add(user);
             moved(c, t, user, new XElement("player_del", Wire.el("user", "id", user, "places", i + 1)), new XElement("watcher_add", Wire.el("user", "id", user)));
@@ -435,8 +435,9 @@ namespace GameServer
         /// <summary>The game ends: each player's result (cash in hundredths, the fee taken from a gain; win, lose, draw,
         /// or leave), the rating and money it moves (balance_update), game_end &lt;users&gt;&lt;user id&gt;&lt;result cash
         /// rate_before rate_after result reason/&gt;&lt;/user&gt;&lt;/users&gt; to everyone at the table; then a new game is offered.
-        /// A loser by surrender is lose with that reason; one who left is leave.</summary>
-        static void end(Hub hub, Table t, Dictionary<int, int> cash, int loser, string reason)
+        /// A loser by surrender is lose with that reason; one who left is leave. The session ahead (the one who got up)
+        /// reads the end before its command's reply.</summary>
+        static void end(Hub hub, Table t, Dictionary<int, int> cash, int loser, string reason, Session ahead = null)
         {
             Play p = play(t);
             p.m_running = false;
@@ -461,13 +462,14 @@ namespace GameServer
                 Session s = hub.m_sessions.ofUser(r.Key);
                 s?.push("/bankerfun/balance_update", Wire.el("user", "id", r.Key, "balance", Wire.balanceEncode(u.m_balance, s.m_key)));
             }
-            push(hub, t, "game_end", t.users(), users);
+            push(hub, t, "game_end", t.users().Where(u => u != ahead?.m_user.m_id), users);
+            ahead?.pushAhead(t.path() + "/game_end", users);
             offer(hub, t);
         }
 
         /// <summary>The user leaves its seat (to watch, or the table): it wants no more games, an offer open fails, and
         /// a game running ends with the user as the one who left (its bet to the others).</summary>
-        public static void leaving(Hub hub, Table t, int user)
+        public static void leaving(Hub hub, Table t, int user, Session ahead = null)
         {
             if (!s_plays.TryGetValue(t, out Play p) || !t.m_seats.Contains(user))
             {
@@ -477,7 +479,7 @@ namespace GameServer
             p.m_accepted = null;
             if (p.m_running)
             {
-                end(hub, t, forfeit(players(t).ToArray(), user, t.m_bet), user, null);
+                end(hub, t, forfeit(players(t).ToArray(), user, t.m_bet), user, null, ahead);
             }
         }
 
