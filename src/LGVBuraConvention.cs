@@ -171,9 +171,17 @@ public class LGVBuraConvention : LGVGameConvention {
 	}
 	public void onTimeTurnTouch()
 	{
+		LGVSinglePicker modal = LGVModalManager.StringPickerShow("LGVPickerString",
+			new Dictionary<string, string>(){
+				{"Normal",localizable("game.game_speed_normal", "Normal")},{"Blitz",localizable("game.game_speed_blitz", "Blitz")},{"Superblitz",localizable("game.game_speed_superblitz", "Superblitz")}
+			},
+			onTimeChange);
+		m_timeSelected = m_model.m_timeTurn == 100 ? "Normal" : m_model.m_timeTurn == 60 ? "Blitz" : m_model.m_timeTurn == 20 ? "Superblitz" : m_timeSelected;
+		modal.selectedItem = m_timeSelected;
 	}
 	public void onTimeGameTouch()
 	{
+		onTimeTurnTouch();
 	}
 	// gametype
 	public void onGameTypeChange(string value, string num){

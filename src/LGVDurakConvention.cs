@@ -196,10 +196,18 @@ public class LGVDurakConvention : LGVGameConvention
 
     public void onTimeTurnTouch()
     {
+        Dictionary<string, string> items = new Dictionary<string, string>();
+            items.Add("Normal", localizable("game.game_speed_normal", "Normal"));
+            items.Add("Blitz", localizable("game.game_speed_blitz", "Blitz"));
+            items.Add("Superblitz", localizable("game.game_speed_superblitz", "Superblitz"));
+        LGVSinglePicker picker = LGVModalManager.StringPickerShow("LGVPickerString", items, onTimeChange);
+        m_timeSelected = m_model.m_timeTurn == 100 ? "Normal" : m_model.m_timeTurn == 60 ? "Blitz" : m_model.m_timeTurn == 20 ? "Superblitz" : m_timeSelected;
+        picker.selectedItem = m_timeSelected;
     }
 
     public void onTimeGameTouch()
     {
+        onTimeTurnTouch();
     }
 
     public void onGameTypeChange(string value, string num)

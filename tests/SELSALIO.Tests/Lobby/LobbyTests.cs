@@ -280,8 +280,12 @@ public class LobbyTests
 			// the convention view's create button: the room hears of the table with its rules
 			LGVDurakConvention convention = null;
 			Assert.True(h.runUntil(() => (convention = top().GetComponentInChildren<LGVDurakConvention>()) != null));
+			// the turn time's picker: Normal, 100 s a turn and 300 a game
+			convention.onTimeTurnTouch();
+			app.modalmanager().getModal("LGVPickerString").GetComponent<LGVSinglePicker>().onPickerItemChanged(0);
 			convention.onCreateTouch();
-			Assert.True(h.runUntil(() => other.pushed(update, e => e.Name == "table_set" && !known.Contains((int)e.Element("table").Attribute("id")))));
+			Assert.True(h.runUntil(() => other.pushed(update, e => e.Name == "table_set" && !known.Contains((int)e.Element("table").Attribute("id"))
+				&& ((string)e.Element("table").Attribute("desc2")).Contains(":turn_time=100:game_time=300:"))));
 			// leaving the new table before any other came removes it
 			app.navigator().sceneBack();
 			Assert.True(h.runUntil(() => other.pushed(update, e => e.Name == "table_del" && !known.Contains((int)e.Element("table").Attribute("id")))));
