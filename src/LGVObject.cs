@@ -140,8 +140,10 @@ public class LGVObject : MonoBehaviour
 		view.transform.SetAsLastSibling();
 	}
 
+	// the child goes off at once (no more Update this frame) and is destroyed at the frame's end
 	public void removeChild(LGVObject view)
 	{
+		view.gameObject.SetActive(false);
 		Destroy(view.gameObject);
 	}
 
