@@ -31,6 +31,6 @@ public class LGSDownloading : LGVSceneBase
 	private void Update()
 	{
         string curl = LGAssetStorage.m_progress;
-		errorText.text = localizable("enter.downloading","Content is loading, wait please - "+curl+"%") ;
+		errorText.text = localizable("enter.downloading","Content is loading, wait please - 0%").Replace("0%", curl + "%") ;
 	}
 }
