@@ -73,7 +73,7 @@ public class LGSLobbyWeb : LGSCategory
             {
                 LGMCategory cat = new LGMCategory(absl);
                 cat.m_icon = icon;
-                cat.m_path = virt[1];
+                cat.m_path = virt[virt.Length - 1];
 
                 if (virt.Length == 2)
                 {
@@ -108,7 +108,7 @@ public class LGSLobbyWeb : LGSCategory
                 // Unknown types are treated like "point" categories.
                 LGMCategory cat = new LGMCategory(absl);
                 cat.m_icon = icon;
-                cat.m_path = virt[1];
+                cat.m_path = virt[virt.Length - 1];
 
                 if (virt.Length == 2)
                 {
@@ -149,7 +149,6 @@ public class LGSLobbyWeb : LGSCategory
         LGEvent evt = (LGEvent)o;
         LGSessionRequest request = (LGSessionRequest)evt.m_data;
 
-        // On error the wait modal shown by onWake stays up.
         if (request.isError())
             return;
 
