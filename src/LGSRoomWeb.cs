@@ -537,6 +537,7 @@ public class LGSRoomWeb : LGVSceneBase, ILGNavbarSegue
     //-----------------------------------------------------------------
     private void onRoomInfo(object o)
     {
+        LGApplication.app().modalmanager().modalWaitHide(true);
         LGEvent ev = (LGEvent)o;
         LGSessionRequest req = (LGSessionRequest)ev.m_data;
         if(req.isError())

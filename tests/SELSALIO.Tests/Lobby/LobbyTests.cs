@@ -186,6 +186,31 @@ public class LobbyTests
 		}
 	}
 
+	// J8 in the web room: the app goes to the background and comes back; the room asks for its tables again, and its
+	// wait screen goes once they come
+	[Fact]
+	public void J20_webRoomIsFreeAgainAfterTheBackground()
+	{
+		using (Harness h = new Harness("web"))
+		using (PlainClient other = new PlainClient())
+		{
+			LGApplication app = logon(h);
+			int id = create(other, "durak2_dozavala", 2, 2500);
+			LGVCategoryCollectionCategoryCell category = null;
+			Assert.True(h.runUntil(() => (category = top().GetComponentsInChildren<LGVCategoryCollectionCategoryCell>().FirstOrDefault(c => c.m_category.m_name == "durak")) != null));
+			category.onButtonPress();
+			top().GetComponentsInChildren<LGVCategoryCollectionRoomCell>().First(r => r.m_room.path(".") == "durak2_dozavala.1").onButtonPress();
+			LGSRoomWeb room = Assert.IsType<LGSRoomWeb>(top());
+			LGVTableCollection tables = room.GetComponentInChildren<LGVTableCollection>();
+			Assert.True(h.runUntil(() => tables.m_tables.Any(t => t.m_id == id) && !app.modalmanager().isModalWaitShow()));
+			PlayerLoop.SendApplicationPause(true);
+			h.wait(0.6);
+			PlayerLoop.SendApplicationPause(false);
+			Assert.True(h.runUntil(() => !app.session().isPause() && app.session().isOpen() && !app.modalmanager().isModalWaitShow()));
+			Assert.Same(room, top());
+		}
+	}
+
 	[Fact]
 	public void J21_roomPagesAndFiltersItsTables()
 	{
