@@ -362,6 +362,7 @@ public class LGSTableInfo : LGVSceneBase, ILGNavbarSegue
 			{
 				m_table.updateTableModelByStringData(rec.attr("desc"));
 			}
+			m_convention = m_table.m_convention.toDictionaryFromHandle(m_table.m_handle);
 			reload();
 			return;
 		}
@@ -408,17 +409,26 @@ public class LGSTableInfo : LGVSceneBase, ILGNavbarSegue
 
 	void reloadConvention()
 	{
-		// The convention section is filled once per scene instance.
+		// The convention section is created once per scene instance and refilled on each reload.
 		if (m_conventionCell != null)
 		{
-			return;
+			for (int i = m_conventionCell.CellPlace.childCount - 1; i >= 0; i--)
+			{
+				Transform childT = m_conventionCell.CellPlace.GetChild(i);
+				if (childT.GetComponent<LGVTableInfoCell>() != null)
+				{
+					DestroyImmediate(childT.gameObject);
+				}
+			}
 		}
+		else
+		{
+			GameObject go = tableInfoSectionCellPrefab.instantiate() as GameObject;
+			go.transform.SetParent(tableInfoPlace, false);
 
-		GameObject go = tableInfoSectionCellPrefab.instantiate() as GameObject;
-		go.transform.SetParent(tableInfoPlace, false);
-
-		m_conventionCell = go.GetComponent<LGVTableInfoSectionCell>();
-		m_conventionCell.setCaption(localizable("tableinfo.convention"));
+			m_conventionCell = go.GetComponent<LGVTableInfoSectionCell>();
+			m_conventionCell.setCaption(localizable("tableinfo.convention"));
+		}
 
 		if (m_convention != null)
 		{

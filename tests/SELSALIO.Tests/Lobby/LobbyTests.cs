@@ -262,6 +262,27 @@ public class LobbyTests
 		}
 	}
 
+	// the table's owner changes its rules while its info is open: the info shows the new rules
+	[Fact]
+	public void J22_tableInfoFollowsChangedRules()
+	{
+		using (Harness h = new Harness())
+		using (PlainClient owner = new PlainClient())
+		{
+			logon(h);
+			int id = create(owner, "durak2_teams_p", 4, 10000);
+			LGSRoomQuick room = enter(h, "durak2_teams_p.1");
+			LGVQuickCollection cells = room.GetComponentInChildren<LGVQuickCollection>();
+			Assert.True(h.runUntil(() => listed(room).Contains(id)));
+			cells.onCellTouch(cells.m_tables.First(t => t.m_id == id));
+			room.onTableInfoTouch();
+			LGSTableInfo info = Assert.IsType<LGSTableInfo>(top());
+			Assert.True(h.runUntil(() => info.m_isInTableInfo));
+			owner.command("/durak2_teams_p/1/" + id + "/apply_convention", new XElement("convention", new XAttribute("places", 2)));
+			Assert.True(h.runUntil(() => info.GetComponentsInChildren<LGVTableInfoCell>().Any(c => text(c, "Caption") == "durak.durak_full_info_places" && text(c, "Value") == "2")));
+		}
+	}
+
 	[Fact]
 	public void J23_privateTableWantsItsPassword()
 	{
