@@ -158,7 +158,7 @@ public class LGSUserPhoto : LGVSceneBase {
 	}
 
 	public void onPhotoList(LGEvent e){
-		if(e.isError()) return;
+		if(e.isError()){ LGApplication.app().modalmanager().modalWaitHide(false); return; }
 		// The counter is reset before any request is sent, so onReady waits for a full round of
 		// info replies for this list.
 		photocounter = 0;foreach(LGMUserPhoto p in m_user.m_photoList){
@@ -201,7 +201,7 @@ public class LGSUserPhoto : LGVSceneBase {
 				go.transform.SetAsFirstSibling();
 			}
 			// An already loaded list is shown at once; otherwise the wait modal stays up until
-			// onReady hides it.
+			// onReady, or a failed list request, hides it.
 			if(m_user.m_photoList!=null){
 				onReady();
 			}else{
