@@ -12,6 +12,8 @@ public class LGVAwardIcon : LGVImage {
 
 	protected LGMAward m_award;
 
+	private LGImage m_pendingIma;
+
 	protected LGVAwardIcon() {
 	}
 
@@ -21,6 +23,7 @@ public class LGVAwardIcon : LGVImage {
 	/// </summary>
 	public void awardDownloadfromHttp(LGMAward award) {
 		m_award=award;
+		m_pendingIma=null;
 
 		string url=award.m_icon;
 
@@ -37,6 +40,7 @@ public class LGVAwardIcon : LGVImage {
 		} else {
 
 			LGImage ima=new LGImage();
+			m_pendingIma=ima;
 			ima.fromHttp(url,onAvatarDownload,new Vector2(128,128));
 		}
 
@@ -47,6 +51,10 @@ public class LGVAwardIcon : LGVImage {
 	/// network, then shows it.
 	/// </summary>
 	protected override void onAvatarDownloaded(LGImage ima) {
+		if (ima!=m_pendingIma) {
+			return;
+		}
+		m_pendingIma=null;
 		
 		LGFileImage imgF=new LGFileImage();
 		imgF.contentImageSet(ima.image());
