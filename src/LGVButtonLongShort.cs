@@ -34,6 +34,8 @@ public class LGVButtonLongShort : Button
 	/// </summary>
 	protected long	clickStart=0;
 
+	private bool	longPressFired=false;
+
 	public long	longPressDelay=1000;
 
 	protected LGVButtonLongShort()
@@ -44,6 +46,8 @@ public class LGVButtonLongShort : Button
 	public override void OnPointerClick(PointerEventData eventData)
 	{
 		if(eventData.button!=PointerEventData.InputButton.Left)
+			return;
+		if(!IsActive() || !IsInteractable() || longPressFired)
 			return;
 		
 		// A click that ends a hold past the delay counts as a long press; otherwise it is a normal
@@ -62,6 +66,7 @@ public class LGVButtonLongShort : Button
 		base.OnPointerDown(eventData);
 
 		clickStart=LGCommon.now();
+		longPressFired=false;
 	}
 
 	public override void OnPointerUp(UnityEngine.EventSystems.PointerEventData eventData)
@@ -78,6 +83,7 @@ public class LGVButtonLongShort : Button
 		if(clickStart>0 && (LGCommon.now()-clickStart)>longPressDelay) {
 			onLongPress.Invoke();
 			clickStart=0;
+			longPressFired=true;
 		}
 	}
 }

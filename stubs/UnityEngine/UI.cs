@@ -184,6 +184,7 @@ namespace UnityEngine.UI
         [SerializeField] SpriteState m_SpriteState;
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
         public SpriteState spriteState { get => m_SpriteState; set => m_SpriteState = value; }
+        public virtual bool IsInteractable() { return m_Interactable; }
         // a press with the left button selects the object in the current event system
         public virtual void OnPointerDown(PointerEventData eventData)
         {
