@@ -274,7 +274,7 @@ public class LGVGameWindow : LGVObject, ILGVGameWindow
         LGEvent e = (LGEvent)o;
         LGSessionRequest r = e.m_data as LGSessionRequest;
 
-        if (r.isError())
+        if (r.isError() || r.msg().isError() || r.msg().node (0).isName("error"))
         {
             return;
         }
