@@ -12,6 +12,8 @@ public class LGVGiftIcon : LGVImage {
 
 	protected LGMGift m_gift;
 
+	private LGImage m_pendingImage;
+
 	protected LGVGiftIcon() {
 	}
 
@@ -21,6 +23,7 @@ public class LGVGiftIcon : LGVImage {
 	/// </summary>
 	public void presentDownloadfromHttp(LGMGift gift) {
 		m_gift=gift;
+		m_pendingImage=null;
 
 		string url=gift.m_icon;
 
@@ -37,6 +40,7 @@ public class LGVGiftIcon : LGVImage {
 		} else {
 
 			LGImage ima=new LGImage();
+			m_pendingImage=ima;
 			ima.fromHttp(url,onAvatarDownload,new Vector2(128,128));
 		}
 
@@ -47,6 +51,10 @@ public class LGVGiftIcon : LGVImage {
 	/// network, then shows it.
 	/// </summary>
 	protected override void onAvatarDownloaded(LGImage ima) {
+		if (ima!=m_pendingImage) {
+			return;
+		}
+		m_pendingImage=null;
 
 		LGFileImage imgF=new LGFileImage();
 		imgF.contentImageSet(ima.image());
