@@ -15,7 +15,7 @@ public class LGVImageBase : Image {
 		base.SetAllDirty();
 
 		if(sprite==null) {
-			oldalpha=color.a;
+			if(color.a!=0f) oldalpha=color.a;
 			color = new Color(color.r,color.g,color.b,0f);
 		}
 		else
