@@ -318,7 +318,7 @@ public class LGVProfile:LGVObject
 		{
             m_avatar.setImage(l_sprite.texture);
             Debug.LogWarning("onImagePicked2 11");
-            rotateButton.interactable = m_user.m_avatarImage.image().height == m_user.m_avatarImage.image().width;
+            rotateButton.interactable = l_sprite.texture.height == l_sprite.texture.width;
             Debug.LogWarning("onImagePicked2 12");
             var l_image = new LGImage();
             Debug.LogWarning("onImagePicked2 13");
