@@ -623,9 +623,8 @@ public class LGVQuickCollection : LGVObject
 	public bool restoreSelection(bool jumpToSelectedItem)
 	{
 		string path = m_room.m_path;	
-		// Casting the Hashtable value throws if nothing was ever remembered for this room; 0 means
-		// no selection.
-		int id = (int)m_idSelectedTableForRoom[path];
+		// A room with nothing remembered is treated as 0; 0 means no selection.
+		int id = m_idSelectedTableForRoom[path] != null ? (int)m_idSelectedTableForRoom[path] : 0;
 
 		if(id == 0) {
 			return false;
@@ -745,8 +744,9 @@ public class LGVQuickCollection : LGVObject
 				
 		
 		if(places[pos].transform.childCount != 0) {
-			LGVQuickTableCell oldcell = places[pos].GetComponentInChildren<LGVQuickTableCell>();
-			// Only a Destroyed placeholder may be replaced; a live cell aborts the insert.
+			LGVQuickTableCell oldcell = places[pos].transform.GetChild(places[pos].transform.childCount - 1).GetComponent<LGVQuickTableCell>();
+			// Only a Destroyed placeholder may be replaced; a live cell aborts the insert. The last
+			// child is checked, since a cell destroyed this frame may still sit before it.
 			if(oldcell.state == LGVQuickTableCell.QuickTableCellState.Destroyed) {
 				UnityEngine.Object.Destroy(oldcell.gameObject);
 			}
