@@ -35,9 +35,12 @@ public class LGVSimpleImage : LGVObject {
 
 	protected void onAvatarDownload(LGEvent e) {
 
-		// Unity's this != null is false once the object is destroyed, so a late callback falls
-		// through to setImage(null).
-		if (this != null && e.m_data != null) {
+		// Unity's this != null is false once the object is destroyed, so a late callback
+		// returns without touching the image.
+		if (this == null) {
+			return;
+		}
+		if (e.m_data != null) {
 			LGImage ima = e.m_data as LGImage;
 
 			if (ima != null && ima.image() != null) {
