@@ -165,7 +165,7 @@ public class LGVSvipeGestureRecognizer : LGObject
                     {
                         
                         //it's an up or down swipe
-                        if (startTouchPosition1.y<p.y)
+                        if (startTouchPosition1.y>p.y)
                         {
                             logMsg("swipe down");
                             return 1;
