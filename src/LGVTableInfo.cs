@@ -190,6 +190,7 @@ public class LGVTableInfo : LGVObject
 				m_table.updateTableModelByStringData(rec.attr("desc"));
 			}
 
+			m_convention = m_table.m_convention.toDictionaryFromHandle(m_table.m_handle);
 			reload();
 			return;
 		}
@@ -238,18 +239,24 @@ public class LGVTableInfo : LGVObject
 
 	void reloadConvention()
 	{
-		// The convention section is built only once, so later convention changes are not shown
-		// until the view is rebuilt.
-		if (m_conventionCell != null)
+		// The convention section is built once; its rows are rebuilt on every reload.
+		if (m_conventionCell == null)
 		{
-			return;
+			GameObject go = tableInfoSectionCellPrefab.instantiate() as GameObject;
+			go.transform.SetParent(tableInfoPlace, false);
+
+			m_conventionCell = go.GetComponent<LGVTableInfoSectionCell>();
+			m_conventionCell.setCaption(localizable("tableinfo.convention"));
 		}
 
-		GameObject go = tableInfoSectionCellPrefab.instantiate() as GameObject;
-		go.transform.SetParent(tableInfoPlace, false);
-
-		m_conventionCell = go.GetComponent<LGVTableInfoSectionCell>();
-		m_conventionCell.setCaption(localizable("tableinfo.convention"));
+		for (int i = m_conventionCell.CellPlace.childCount - 1; i >= 0; i--)
+		{
+			Transform childT = m_conventionCell.CellPlace.GetChild(i);
+			if (childT.GetComponent<LGVTableInfoCell>() != null)
+			{
+				DestroyImmediate(childT.gameObject);
+			}
+		}
 
 		if (m_convention != null)
 		{
