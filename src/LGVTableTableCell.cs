@@ -50,6 +50,7 @@ public class LGVTableTableCell : LGVObject
 
 	protected TableCellState m_state;
 	protected LGVQuickUserPlace[] m_cellPlaces;
+	private GameObject m_placesLayout;
 
 	/// <summary>
 	/// Building the place layout is tied to a non-null table; a null table clears the model but
@@ -246,11 +247,18 @@ public class LGVTableTableCell : LGVObject
 		// Prefab slot k holds the layout for k + 2 places, so with 4 prefabs only tables of 2 to 5
 		// places get a layout; other counts add nothing.
 		if(placesPrefab.Length < 2) return;
+		if(m_placesLayout != null)
+		{
+			GameObject.Destroy(m_placesLayout);
+			m_placesLayout = null;
+			m_cellPlaces = null;
+		}
 		if(num > 1 && num < placesPrefab.Length + 2)
 		{
-			// Each call adds a new layout child, and m_cellPlaces then points only at the place
-			// views of that newest one.
+			// Each call replaces the previous layout child, and m_cellPlaces then points only at
+			// the place views of the new one.
 			GameObject obj = placesPrefab[num - 2].instantiate();
+			m_placesLayout = obj;
 			obj.transform.SetParent(parent, false);
 			(obj.transform as RectTransform).anchorMin = Vector2.zero;
 			(obj.transform as RectTransform).anchorMax = Vector2.one;
