@@ -149,7 +149,7 @@ public class Picker : ScrollRect, IPointerClickHandler
 		}
 		else if (0f - localPoint.y > base.viewRect.rect.height * 2f / 3f)
 		{
-			gotoPos = curSelected + 1;
+			SetElement(curSelected + 1);
 		}
 	}
 
