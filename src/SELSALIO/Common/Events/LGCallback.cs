@@ -97,9 +97,9 @@ namespace SELSALIO.Common.Events
 		/// <returns>true - удачный запуск, false - метод не вызван.</returns>
 		public bool execute()
 		{
-			// A null receiver blocks the call even when a handler is set. Nothing runs and false
-			// is returned.
-			if(m_receiver == null || (m_method == null && m_action == null))
+			// A null receiver does not block the call; false is returned only when no handler
+			// is set.
+			if(m_method == null && m_action == null)
 
 			{
 				return false;
@@ -129,7 +129,7 @@ namespace SELSALIO.Common.Events
 		{
 			// Same rules as execute(), but the argument is passed instead of m_data, and m_data
 			// stays unchanged.
-			if(m_receiver == null || (m_method == null && m_action == null))
+			if(m_method == null && m_action == null)
 			{
 				return false;
 			}
@@ -153,7 +153,7 @@ namespace SELSALIO.Common.Events
 		/// <param name="data">Дополнительне данные обратного вызова (если требуются).</param>
 		public bool execute(string name, object data, bool store)
 		{
-			if(m_receiver == null || (m_method == null && m_action == null))
+			if(m_method == null && m_action == null)
 			{
 				return false;
 			}
