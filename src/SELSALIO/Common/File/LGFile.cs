@@ -21,9 +21,8 @@ namespace SELSALIO.Common.File {
 			
 			path = UnityEngine.Application.persistentDataPath+"/"+path;
 			
-			// After prefixing persistentDataPath the path always contains '/', so this branch
-			// always runs.
-			if(path.Contains("/")) {								// extract path
+			// Only a path with a folder component below persistentDataPath deletes anything.
+			if(path.LastIndexOf('/') > UnityEngine.Application.persistentDataPath.Length) {								// extract path
 				int index = path.LastIndexOf('/');
 				var newpath = path.Remove(index);
 					
