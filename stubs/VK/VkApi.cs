@@ -50,12 +50,10 @@ namespace com.playGenesis.VkUnityPlugin
             return token != null && !string.IsNullOrEmpty(token.access_token) && token.m_expires > DateTime.Now;
         }
 
-        // seconds the current token stays valid, 0 without one
-        public static int TokenValidFor()
+        // seconds this token stays valid
+        public int TokenValidFor()
         {
-            if (VkApi.CurrentToken == null)
-                return 0;
-            return (int)Math.Max(0, (VkApi.CurrentToken.m_expires - DateTime.Now).TotalSeconds);
+            return (int)Math.Max(0, (m_expires - DateTime.Now).TotalSeconds);
         }
     }
 

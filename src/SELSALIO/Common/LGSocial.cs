@@ -471,7 +471,7 @@ namespace SELSALIO.Common
 			
 			// Reached even when the login check above failed; a token valid for under 120 seconds
 			// triggers a fresh login instead of being used.
-			if(VKToken.TokenValidFor() < 120) 
+			if(VkApi.CurrentToken.TokenValidFor() < 120) 
 			{
 				m_vkApi.Login();
 				
