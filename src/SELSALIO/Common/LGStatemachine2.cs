@@ -10,9 +10,9 @@ namespace SELSALIO.Common
 		public LGStateMachine2(string name)
 		{
 			m_name = name;
-			// The counter is static and shared by all machines. Generated event names read its
-			// value when they are formatted, not the value at this machine's construction.
-			g_stateMachineId++;
+			// The counter is static and shared by all machines. Each machine keeps the value it
+			// got at construction, and generated event names use that value.
+			m_stateMachineId = ++g_stateMachineId;
 		}
 
 		/// <summary>
@@ -142,6 +142,19 @@ namespace SELSALIO.Common
 				m_historyConditionError = 0;
 				m_historyPathPrev = null;
 				m_historyPathFailed = null;
+
+				if( m_pathCurrent != null ) {
+					string name = string.Format(
+						"{0}_{1}_{2}_path_timeout",
+						m_name,
+						m_stateMachineId,
+						m_pathCurrent.m_name
+					);
+
+					eventUnsign( name, pathTimeout );
+					eventUnschedule( name );
+					conditionsUnschedule();
+				}
 
 				m_stateCurrent = state;
 				clear();
@@ -304,7 +317,7 @@ namespace SELSALIO.Common
 				eventName = string.Format(
 					"{0}_{1}_{2}",
 					m_name,
-					g_stateMachineId,
+					m_stateMachineId,
 					condition
 				);
 			}
@@ -331,7 +344,7 @@ namespace SELSALIO.Common
 				eventName = string.Format(
 					"{0}_{1}_{2}",
 					m_name,
-					g_stateMachineId,
+					m_stateMachineId,
 					condition
 				);
 			}
@@ -342,7 +355,7 @@ namespace SELSALIO.Common
 				m_timeOut
 			);
 			// The Default source lets a later call to defaultTimeout replace this m_timeOut. Until
-			// defaultTimeout is called, reset() leaves the value at -1, so no timer is set.
+			// defaultTimeout is called, the value is -1, so no timer is set.
 			condition_.m_timeOutSource = LGConditionTimeoutSource.LGConditionTimeoutSourceDefault;
 
 			m_conditionsLibrary.Add( condition_ );
@@ -435,11 +448,11 @@ namespace SELSALIO.Common
 					string name = string.Format(
 						"{0}_{1}_{2}_condition_timeout",
 						m_name,
-						g_stateMachineId,
+						m_stateMachineId,
 						condition.m_name
 					);
 
-					// The timer name is built from the machine name, the static counter and the
+					// The timer name is built from the machine name, this machine's id and the
 					// condition name. conditionDone and conditionFail rebuild the same string to
 					// cancel it.
 					eventSign( name, conditionTimeout );
@@ -508,7 +521,7 @@ namespace SELSALIO.Common
 			string name = string.Format(
 				"{0}_{1}_{2}_condition_timeout",
 				m_name,
-				g_stateMachineId,
+				m_stateMachineId,
 				condition_.m_name
 			);
 
@@ -553,7 +566,7 @@ namespace SELSALIO.Common
 				string name = string.Format(
 					"{0}_{1}_{2}_condition_timeout",
 					m_name,
-					g_stateMachineId,
+					m_stateMachineId,
 					condition_.m_name
 				);
 
@@ -754,7 +767,7 @@ namespace SELSALIO.Common
 				eventBegin = string.Format(
 					"{0}_{1}_{2}_begin",
 					m_name,
-					g_stateMachineId,
+					m_stateMachineId,
 					path
 				);
 			}
@@ -763,7 +776,7 @@ namespace SELSALIO.Common
 				eventEnd = string.Format(
 					"{0}_{1}_{2}_end",
 					m_name,
-					g_stateMachineId,
+					m_stateMachineId,
 					path
 				);
 			}
@@ -802,7 +815,7 @@ namespace SELSALIO.Common
 				eventBegin = string.Format(
 					"{0}_{1}_{2}_begin",
 					m_name,
-					g_stateMachineId,
+					m_stateMachineId,
 					path
 				);
 			}
@@ -811,7 +824,7 @@ namespace SELSALIO.Common
 				eventEnd = string.Format(
 					"{0}_{1}_{2}_end",
 					m_name,
-					g_stateMachineId,
+					m_stateMachineId,
 					path
 				);
 			}
@@ -1018,7 +1031,7 @@ namespace SELSALIO.Common
 				string name = string.Format(
 					"{0}_{1}_{2}_path_timeout",
 					m_name,
-					g_stateMachineId,
+					m_stateMachineId,
 					path_.m_name
 				);
 
@@ -1068,13 +1081,13 @@ namespace SELSALIO.Common
 			string pathEventBeginName = string.Format(
 				"{0}_{1}_{2}_begin",
 				m_name,
-				g_stateMachineId,
+				m_stateMachineId,
 				pathName
 			);
 			string pathEventEndName = string.Format(
 				"{0}_{1}_{2}_end",
 				m_name,
-				g_stateMachineId,
+				m_stateMachineId,
 				pathName
 			);
 
@@ -1237,12 +1250,13 @@ namespace SELSALIO.Common
 			string name = string.Format(
 				"{0}_{1}_{2}_path_timeout",
 				m_name,
-				g_stateMachineId,
+				m_stateMachineId,
 				m_pathCurrent.m_name
 			);
 
 			eventUnsign( name, pathTimeout );
 			eventUnschedule( name );
+			conditionsUnschedule();
 
 			// The machine is cleared before the end event goes out. A handler of that event
 			// therefore sees no running path and may begin a new one.
@@ -1250,6 +1264,27 @@ namespace SELSALIO.Common
 
 			if( event_ != null ) {
 				eventSend( event_, data, error );
+			}
+		}
+
+		private void conditionsUnschedule()
+		{
+			foreach(List<LGCondition> handlers in m_conditionsInPathCurrent) {
+				foreach(LGCondition handler in handlers) {
+					if( handler.m_timeOut >= 0 && (
+						handler.m_status == LGConditionStatus.LGConditionStatusRun ||
+						handler.m_status == LGConditionStatus.LGConditionStatusWork ) ) {
+						string name = string.Format(
+							"{0}_{1}_{2}_condition_timeout",
+							m_name,
+							m_stateMachineId,
+							handler.m_name
+						);
+
+						eventUnsign( name, conditionTimeout );
+						eventUnschedule( name );
+					}
+				}
 			}
 		}
 
@@ -1300,7 +1335,7 @@ namespace SELSALIO.Common
 			string name = string.Format(
 				"{0}_{1}_{2}_path_timeout",
 				m_name,
-				g_stateMachineId,
+				m_stateMachineId,
 				m_pathCurrent.m_name
 			);
 
@@ -1455,8 +1490,9 @@ namespace SELSALIO.Common
 
 		static private int g_stateMachineId = 0;
 
+		private int m_stateMachineId;
 		private string m_name;
-		private int m_timeOut;
+		private int m_timeOut = -1;
 		private string m_stateDefault;
 		private List<string> m_statesLibrary = new List<string>();
 		private List<LGCondition> m_conditionsLibrary = new List<LGCondition>();
