@@ -180,10 +180,11 @@ namespace SELSALIO.Common.Media
 			
 			if(rotAngle == 180)
 			{
-				// Row i of the crop is written to row newSize-1-i.
+				// Row i of the crop is written, reversed, to row newSize-1-i.
 				for(int i = 0; i < newSize; i++)
 				{
 					Color[] pix = webcamTexture.GetPixels(newOffsetW, newOffsetH + i, newSize, 1);
+					System.Array.Reverse(pix);
 					tex.SetPixels(0, newSize - 1 - i, newSize, 1, pix);
 				}
 			}
