@@ -74,6 +74,11 @@ namespace SELSALIO.Game.Bura.Place
                 return;
             }
             
+            if (data.node("RecoverData").node("gameInfo").node("deckInfo") == null)
+            {
+                return;
+            }
+            
             // The trump suit comes from the card whose id is in "kozyr"; this runs before the user
             // node check, so the trump is set even when this seat has no hand data.
             int id = data.node("RecoverData").node("gameInfo").node("deckInfo").attrInt("kozyr");
