@@ -17,10 +17,10 @@ namespace SELSALIO.Game.Common.Board
             set { 
                 if (_m_model == value) { return; }
                 var oldVal = _m_model;
-                _m_model = value;
                 // Replacing the model tears down the view through destroy, which also detaches it
                 // from its board.
                 if (oldVal != null) { destroy(); }
+                _m_model = value;
                 if(_m_model != null) { 
                     _m_model.m_view = this;
                     create();
@@ -72,7 +72,7 @@ namespace SELSALIO.Game.Common.Board
                 if(this.Equals(m_model.m_view)) {
                     m_model.m_view = null;
                 }
-                m_model = null;
+                _m_model = null;
             }
             // unlink itself from parent board
             if(m_owner != null) {				
