@@ -3,13 +3,16 @@
 // takes from the program's own model (in a distributed game every client knows the whole deal).
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Xml.Linq;
+using UnityEngine;
 using Xunit;
 using SELSALIO.Models;
 using SELSALIO.Modules;
 using SELSALIO.Modules.Navigator;
 using SELSALIO.Game.Bura;
 using SELSALIO.Game.Bura.Place;
+using SELSALIO.Game.Common.Card;
 using SELSALIO.Game.Common.Modal;
 
 public class BuraGameTests
@@ -57,6 +60,39 @@ public class BuraGameTests
 				Assert.True(h.runUntil(() => (ended = other.ended()) || table() != before, 30), before);
 			}
 			Assert.True(ended);
+		}
+	}
+
+	// J27 on a field narrower than a card: the first card played is laid out on the field
+	[Fact]
+	public void J27_aCardPlayedComesToAFieldNarrowerThanACard()
+	{
+		using (Harness h = new Harness("bura"))
+		{
+			Assert.True(h.runUntil(() => LGApplication.app() != null && LGApplication.app().session().isConfig()));
+			LGApplication.app().session().loginGuest();
+			Assert.True(h.runUntil(() => LGApplication.app().navigator().LastSceneInStack() is LGSLobby));
+			LGApplication.app().navigator().gotoScene("LGSGame", new LGMTable("bura", 1, 0));
+			LGVBuraConvention convention = null;
+			Assert.True(h.runUntil(() => (convention = h.root.GetComponentInChildren<LGVBuraConvention>()) != null));
+			convention.onCreateTouch();
+			LGVBura view = null;
+			Assert.True(h.runUntil(() => (view = h.root.GetComponentInChildren<LGVBura>()) != null && view.m_model?.placeMy() != null));
+			view.find<RectTransform>("Field").sizeDelta = new Vector2(60, 140);
+			LGMBura bura = (LGMBura)view.m_model;
+			using OtherPlayer other = new OtherPlayer(h, bura.m_convention.m_table, "bura");
+			LGVGameVoteBegin vote = null;
+			Assert.True(h.runUntil(() => (vote = h.root.GetComponentInChildren<LGVGameVoteBegin>()) != null));
+			vote.onButtonOkTouch();
+			Assert.True(h.runUntil(() => ((LGABura)bura.m_adapterHelper).m_state == 2));
+			if (bura.next() == other.seat)
+				other.command("game", new XElement("data", new XElement("Turn", new XAttribute("place", other.seat),
+					new XAttribute("cards", ((LGMBuraPlace)bura.placeById(other.seat)).m_hand.cards()[0].m_id))));
+			else
+				view.onButtonRedTouch(view.placeMy());
+			// the frames run apart, so that a layout that never ends fails the test
+			Task<bool> laid = Task.Run(() => h.runUntil(() => view.m_field.cards().Any(c => c != null && ((LGVCard)c).placed)));
+			Assert.True(laid.Wait(System.TimeSpan.FromSeconds(30)) && laid.Result);
 		}
 	}
 }

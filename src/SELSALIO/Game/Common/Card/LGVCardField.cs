@@ -115,7 +115,7 @@ namespace SELSALIO.Game.Common.Card
             // step 80 fits (300-80)/80+1 = 3 columns.
             if (fieldWidth < wCardaTemplate + (eCols - 1) * sizes)
             {
-                visibleCols = (int)Mathf.Floor((fieldWidth - wCardaTemplate) / sizes) + 1;
+                visibleCols = Mathf.Max(1, (int)Mathf.Floor((fieldWidth - wCardaTemplate) / sizes) + 1);
             }
             else
             {
