@@ -146,6 +146,11 @@ namespace SELSALIO.Game.Common.Card
 
             m_owner.onSwipe(m_currentCard, LGSwipeInterface.LGSW_DOWN);
 
+            if (m_currentCard == null)
+            {
+                return;
+            }
+
             if (m_currentCard.m_model.location() != locationBefore)
             {
                 m_currentCard = null;
@@ -166,6 +171,11 @@ namespace SELSALIO.Game.Common.Card
             var locationBefore = m_currentCard.m_model.location();
 
             m_owner.onSwipe(m_currentCard, LGSwipeInterface.LGSW_LEFT);
+
+            if (m_currentCard == null)
+            {
+                return;
+            }
 
 
             if (m_currentCard.m_model.location() != locationBefore)
@@ -188,6 +198,11 @@ namespace SELSALIO.Game.Common.Card
             var locationBefore = m_currentCard.m_model.location();
 
             m_owner.onSwipe(m_currentCard, LGSwipeInterface.LGSW_RIGHT);
+
+            if (m_currentCard == null)
+            {
+                return;
+            }
 
             if (m_currentCard.m_model.location() != locationBefore)
             {
