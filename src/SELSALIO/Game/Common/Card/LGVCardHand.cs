@@ -133,7 +133,7 @@ namespace SELSALIO.Game.Common.Card {
                 LGVCard other = m_cards[i] as LGVCard;
                 if (c.m_gap && other != null)
                 {
-                    m_cards.Add(null);
+                    m_cards.Insert(i, null);
                 }
                 else if (!c.m_gap && other == null)
                 {
