@@ -162,6 +162,9 @@ namespace SELSALIO.Game.Common.Card {
 			}
 			LGMCardCollection before = m_currentCard.m_model.location ( );
 			m_owner.onSwipe ( m_currentCard, 1 );
+			if ( m_currentCard == null ){
+				return;
+			}
 			if ( m_currentCard.m_model.location ( ) != before ){
 				m_currentCard = null;
 			} else {
@@ -176,6 +179,9 @@ namespace SELSALIO.Game.Common.Card {
 			
 			LGMCardCollection before = m_currentCard.m_model.location ( );
 			m_owner.onSwipe ( m_currentCard, 3 );
+			if ( m_currentCard == null ){
+				return;
+			}
 			if ( m_currentCard.m_model.location ( ) != before ){
 				m_currentCard = null;
 			} else {
@@ -189,6 +195,9 @@ namespace SELSALIO.Game.Common.Card {
 			}
 			LGMCardCollection before = m_currentCard.m_model.location ( );
 			m_owner.onSwipe ( m_currentCard, 4 );
+			if ( m_currentCard == null ){
+				return;
+			}
 			if ( m_currentCard.m_model.location ( ) != before ){
 				m_currentCard = null;
 			} else {
