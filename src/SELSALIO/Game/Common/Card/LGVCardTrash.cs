@@ -76,10 +76,9 @@ namespace SELSALIO.Game.Common.Card
 				{
 					card.highlighted		= false;
 					card.onAlphaEnd			= onDestroyCard;
-					// This path adds the template's local x to this pile's local x but uses world
-					// y for both, unlike the local-only target in Animate2, so the two paths may
-					// land cards in different places.
-					card.moveTo				( m_cardTemplate.transform.localPosition.x + transform.localPosition.x, m_cardTemplate.transform.position.y + transform.position.y, card.m_animationDuration, 0.0f );
+					// This path targets the template's local position, the same as Animate2, so
+					// both paths land cards in the same place.
+					card.moveTo				( m_cardTemplate.transform.localPosition.x, m_cardTemplate.transform.localPosition.y, card.m_animationDuration, 0.0f );
 					// Scale is the template's size over the card's own rect, e.g. a 60 wide
 					// template and a 120 wide card give 0.5 on x.
 					card.scaleTo			( m_cardTemplate.rect.width / card.GetComponent<RectTransform>().rect.width, m_cardTemplate.rect.height / card.GetComponent<RectTransform>().rect.height, card.m_animationDuration, 0.0f );
