@@ -203,7 +203,7 @@ namespace SELSALIO.Game.Common {
 			{
 				skin.setAlpha (1);
 			}
-			else
+			else if (m_state == null || !m_states.ContainsKey(m_state) || !(m_states[m_state] as Hashtable).ContainsKey(name))
 			{
 				skin.setAlpha (0);
 			}
