@@ -36,7 +36,7 @@ namespace SELSALIO.Game.Common.Place
 			// The empty button acts as the marker for the whole button set; when it is absent no
 			// button or label is copied and no listener is added, so every button field stays
 			// null.
-			if (m_placeBaseMy.m_buttonEmpty != null)
+			if (m_placeBaseMy != null && m_placeBaseMy.m_buttonEmpty != null)
 			{
 				m_buttonEmpty = m_placeBaseMy.m_buttonEmpty;
 				m_buttonWhite = m_placeBaseMy.m_buttonWhite;
