@@ -312,8 +312,8 @@ namespace SELSALIO.Game {
 			m_gameId = 0;
 			m_table = null;
 			m_view = null;
-			// The machines are nulled, so after destroy only createGame and destroy (which check
-			// them for null) can be called; other members would throw.
+			// The machines are nulled, so after destroy only createGame, destroy and isDestroyed
+			// (which check them for null) can be called; other members would throw.
 			m_adapterMachine = null;
 			m_connectionMachine = null;
 
@@ -325,7 +325,7 @@ namespace SELSALIO.Game {
 
 		public bool isDestroyed()
 		{
-			return m_adapterMachine.checkState(state_adapter_game_drop);
+			return m_adapterMachine == null || m_adapterMachine.checkState(state_adapter_game_drop);
 		}
 
 		private bool isDistributedGame()
@@ -429,6 +429,11 @@ namespace SELSALIO.Game {
 			var stateTurnMake = m_adapterMachine.addStableStateToLibrary(
 				state_adapter_turn_make,
 	            LGCallback.lgCallback(this, action));
+
+			action = o => sendGamePacket(o as List<object>);
+			m_adapterMachine.addStableStateToLibrary(
+				state_adapter_game_packet,
+				LGCallback.lgCallback(this, action));
 
 			var stateError = m_adapterMachine.addStableStateToLibrary(state_adapter_error);
 
