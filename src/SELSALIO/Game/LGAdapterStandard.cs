@@ -308,6 +308,10 @@ namespace SELSALIO.Game
 
         public bool isDestroyed()
         {
+            if(m_adapterMachine == null) {
+                return true;
+            }
+
             return m_adapterMachine.checkState(LGAdapterStandard.state_adapter_game_drop);
         }
 
