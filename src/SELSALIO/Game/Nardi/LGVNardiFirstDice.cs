@@ -367,9 +367,9 @@ namespace SELSALIO.Game.Nardi
 		
 		public void setLowPriorityDiceWithValue(int value, LGMGamePlace place)
 		{
-			// Only the LowPriorityTurn flag is set, so the timer then animates die 2 if die 1 has
+			// Only the LowPriorityTurn flag is added, so the timer then animates die 2 if die 1 has
 			// already stopped.
-			setLastState(LGNardiFirstDiceState.LGNardiFirstDiceStateLowPriorityTurn);
+			addToLastState(LGNardiFirstDiceState.LGNardiFirstDiceStateLowPriorityTurn);
 			
 			logMsg ("<color=brown><b>setLowPriorityDiceWithValue " + GetType ().ToString () + "</b></color> m_nardi.m_animate = " + m_nardi.m_animate + " value = " + value );
 
