@@ -27,9 +27,9 @@ namespace SELSALIO.Game.Nardi
 				
 				_m_model = value;
 				
-				// Swapping out an existing model detaches this view from its owner and clears
-				// m_owner, before a new model is linked and its states are built.
-				if ( temp != null ) destroy();
+				// Clearing an existing model detaches this view from its owner and clears
+				// m_owner; a new model is linked and its states are built.
+				if ( temp != null && _m_model == null ) destroy();
 				
 				if ( _m_model != null ) 
 				{
