@@ -661,6 +661,7 @@ namespace SELSALIO.Game
                 }
 
                 m_isNormalWinList.Insert(0, (win() >= m_model.betCurrent()));
+                m_isUniqueWinList.Insert(0, false);
 
                 m_wins.Insert(0, win());
                 m_bets.Insert(0, m_model.betCurrent());
