@@ -60,8 +60,8 @@ namespace SELSALIO.Game.Slots
 
         protected SlotModel m_model;
         /// <summary>
-        /// Static, so it is shared by every instance. After the first initBonus, Start on any later
-        /// instance skips initialization and leaves its cached components null.
+        /// Static, so it is shared by every instance. Start on a later instance still initializes
+        /// when its own cached components are null.
         /// </summary>
         protected static bool m_start = false;
 
@@ -69,7 +69,7 @@ namespace SELSALIO.Game.Slots
         void Start()
         {
             Debug.Log("Start m_start="+m_start);
-            if (m_start == false)
+            if (m_start == false || m_animatorIlya == null)
                 initBonus();
         }
 
