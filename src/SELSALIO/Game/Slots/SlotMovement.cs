@@ -290,7 +290,7 @@ public class SlotMovement : MonoBehaviour
         {   //проверка на допустимость запуска остановки     
             // A reel may begin stopping only when it sits near x 0, y 180, and only when it is
             // this reel's turn.
-            if (transform.eulerAngles.x > -2f && transform.eulerAngles.x < 2f
+            if ((transform.eulerAngles.x > 358f || transform.eulerAngles.x < 2f)
              && transform.eulerAngles.y > 178f && transform.eulerAngles.y < 182f
              && id == idStop)
             {
