@@ -923,7 +923,7 @@ namespace SELSALIO.Game.Slots
             }            
             
             //проверить денег
-            if(m_model.betCurrent() > balancePoints())
+            if(!m_model.isActionRound() && m_model.betCurrent() > balancePoints())
             {
                 // show popup
                 m_controls.popupShow(LGApplication.app().localizable("errors.error9001005","Error"));
