@@ -127,9 +127,8 @@ namespace SELSALIO.Modules.Modal
         /// <param name="force">Если true, то закрывает текущее и следующие окна. Если false закрывает только текущее окно</param>
         public int modalWaitHide(bool force)
         {
-            // The non-forced branch removes index 0, the oldest screen, and re-activates the new
-            // index 0. Screens hidden by modalWaitShow are therefore not the ones shown again when
-            // the stack has three or more entries.
+            // The non-forced branch removes the newest screen, the last entry, and re-activates the
+            // new last entry, the screen hidden by modalWaitShow.
             if (m_modalsWait.Count > 0)
             {
                 if (force)
@@ -147,14 +146,14 @@ namespace SELSALIO.Modules.Modal
                 }
                 else
                 {
-                    LGVModal wait = m_modalsWait[0];
+                    LGVModal wait = m_modalsWait[m_modalsWait.Count - 1];
                     
                     MonoBehaviour.Destroy(wait.gameObject);
                     
-                    m_modalsWait.RemoveAt(0);
+                    m_modalsWait.RemoveAt(m_modalsWait.Count - 1);
                     
                     if (m_modalsWait.Count > 0)
-                        m_modalsWait[0].gameObject.SetActive(true);
+                        m_modalsWait[m_modalsWait.Count - 1].gameObject.SetActive(true);
                     else if (m_modals.Count == 0)
                         LGApplication.app().unlockBackButton();
                 }
@@ -178,10 +177,13 @@ namespace SELSALIO.Modules.Modal
         
         /// <summary>
         /// With unique set, an already open modal of the same name is returned and no new instance
-        /// is created. DSP must not be null on this path.
+        /// is created. A null DSP shows nothing and returns null.
         /// </summary>
         public LGVModal modalShow(LGVObject DSP, object context, bool unique)
         {
+            if (DSP == null)
+                return null;
+            
             if (unique)
             {
                 for (int m = 0; m < m_modals.Count; m++)
