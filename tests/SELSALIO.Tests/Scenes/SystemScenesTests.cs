@@ -29,4 +29,25 @@ public class SystemScenesTests
 			Assert.IsType<LGSEnter>(Screens.top());
 		}
 	}
+
+	// J1: the navigator's jumps: a pop to the scene on top keeps it; the session's location of the lobby, with a scene
+	// above the lobby, brings the lobby back into view
+	[Fact]
+	public void PopToTheTopSceneAndLocationOfTheLobbyBelow()
+	{
+		using (Harness h = new Harness())
+		{
+			LGSEnter enter = h.until<LGSEnter>();
+			Screens.navigator().scenePopTo(new[] { "LGSEnter" });
+			Assert.Same(enter, h.until<LGSEnter>());
+			Assert.True(h.runUntil(() => LGApplication.app().session().isConfig()));
+			LGApplication.app().session().loginGuest();
+			LGSLobby lobby = h.until<LGSLobby>();
+			Screens.navigator().gotoScene("LGSRules");
+			h.until<LGSRules>();
+			Screens.navigator().location("/lobby");
+			Assert.Same(lobby, h.until<LGSLobby>());
+			Assert.True(lobby.gameObject.activeInHierarchy);
+		}
+	}
 }

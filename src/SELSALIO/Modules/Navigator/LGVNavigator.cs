@@ -228,6 +228,9 @@ namespace SELSALIO.Modules.Navigator
     {
       eventUnsign(LGAssetStorage.eventLoad, onSceneAssetLoad);
 
+      if (sceneStack.Peek().name != LGVPrefabStorage.current.sceneDownloading.name)
+        return;
+
       if(pendingMethod == 1)
       {
         backSceneNoAnimInternal();
@@ -590,7 +593,7 @@ namespace SELSALIO.Modules.Navigator
         }
       }
 
-      if (found) {
+      if (found && sceneStack.Peek().name != scene_sub) {
         LGVSceneBlueprint sc_cur = sceneStack.Pop();
         // Count > 1 stops the unwinding at the bottom scene even if the name were never met.
         while (sceneStack.Peek().name != scene_sub && sceneStack.Count > 1) {
@@ -625,7 +628,10 @@ namespace SELSALIO.Modules.Navigator
         }
       }
 
-      if (found) {
+      if (found && sceneStack.Peek().name == scene_sub) {
+        gotoScene(sceneToPush, content);
+      }
+      else if (found) {
         LGVSceneBlueprint sc_cur = sceneStack.Pop();
         while (sceneStack.Peek().name != scene_sub && sceneStack.Count > 1) {
           backSceneSilentInternal();
@@ -673,9 +679,12 @@ namespace SELSALIO.Modules.Navigator
             }
 
             if (found) {
+        LGVSceneBlueprint sc_cur = sceneStack.Pop();
         while (sceneStack.Peek().name != lobby && sceneStack.Count > 1) {
           backSceneSilentInternal();
         }
+        sceneStack.Push(sc_cur);
+        sceneBack();
             }
             else {
         gotoScene("LGSLobby");
