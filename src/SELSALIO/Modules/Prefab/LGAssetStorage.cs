@@ -265,6 +265,7 @@ namespace SELSALIO.Modules.Prefab
                 if (www.error != null)
                 {
                     eventSend("event/assetstorage/load", www.error, 1);
+                    yield break;
                 }
 
                 AssetBundle bundle = www.assetBundle;
@@ -297,6 +298,8 @@ namespace SELSALIO.Modules.Prefab
             if (m_www.error != null)
             {
                 eventSend("event/assetstorage/load", m_www.error, 1);
+                m_www = null;
+                yield break;
             }
 
             AssetBundle bundle = m_www.assetBundle;
@@ -391,14 +394,15 @@ namespace SELSALIO.Modules.Prefab
                     }
                 }
 
-                if(m_downloadQueue.Count == 0)
-                    eventDelay(eventLoad, BundleURL, 0);
-                else
-                {
-                    string game = m_downloadQueue[0];
-                    m_downloadQueue.Remove(game);
-                    downloadGame(game);
-                }
+            }
+
+            if(m_downloadQueue.Count == 0)
+                eventDelay(eventLoad, BundleURL, 0);
+            else
+            {
+                string game = m_downloadQueue[0];
+                m_downloadQueue.Remove(game);
+                downloadGame(game);
             }
         }
 
