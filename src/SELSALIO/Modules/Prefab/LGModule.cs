@@ -74,13 +74,13 @@ namespace SELSALIO.Modules.Prefab
                 LGVSpriteStorage.current.projectUnknown = m_spriteStorage.projectUnknown;
 
             foreach (DeviceSpecificPrefabBase p in m_prefabStorage.m_scenes.Values)
-                LGVPrefabStorage.current.m_scenes.Add(p.name.ToLower(), p);
+                LGVPrefabStorage.current.m_scenes[p.name.ToLower()] = p;
 
             foreach (DeviceSpecificPrefabBase p in m_prefabStorage.m_modals.Values)
                 LGVPrefabStorage.current.m_modals.Add(p.name.ToLower(), p);
 
             foreach (LGGameDescription gd in m_gameStorage.m_games.Values)
-                LGVGameStorage.current.m_games.Add(gd.gameName.ToLower(), gd);
+                LGVGameStorage.current.m_games[gd.gameName.ToLower()] = gd;
 
             foreach (DeviceSpecificSpriteBase sp in m_spriteStorage.m_flags.Values)
                 LGVSpriteStorage.current.m_flags.Add(sp.name.ToLower(), sp);
