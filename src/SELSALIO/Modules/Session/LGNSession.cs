@@ -2197,7 +2197,7 @@ namespace SELSALIO.Modules.Session
 				return;
 			}
 			
-			LGData root															= http.requestData();
+			LGData root															= http.responseData();
 			if(root == null)
 			{
 				m_state.														conditionFail(m_ctLastQuery, (int) LGMError.errorUnknown);
@@ -2340,7 +2340,7 @@ namespace SELSALIO.Modules.Session
 		}
 		protected		bool				registrationQuery(LGData registration)
 		{
-			if(!registration.isNode("registration"))
+			if(!registration.isName("registration"))
 			{
 				return false;
 			}
@@ -2365,9 +2365,9 @@ namespace SELSALIO.Modules.Session
 			session.															attrAdd("version",  LGApplication.app().version());
 			
 			LGData user															= data.nodeAdd("user");
-			user.																attrAdd("login",	LGCommon.urlEncode(m_login));
-			user.																attrAdd("password",	LGCommon.urlEncode(m_password));
-			user.																attrAdd("nick",		LGCommon.urlEncode(m_nick));
+			user.																attrAdd("login",	LGCommon.urlEncode(registration.attrStr("login")));
+			user.																attrAdd("password",	LGCommon.urlEncode(registration.attrStr("password")));
+			user.																attrAdd("nick",		LGCommon.urlEncode(registration.attrStr("nick")));
 			
 			data.																nodeAdd("code");
 			data.																attrAddStr("code.check",	"0");
