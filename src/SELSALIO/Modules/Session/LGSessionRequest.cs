@@ -380,7 +380,7 @@ namespace SELSALIO.Modules.Session {
 		/// <returns>更新状态</returns>
 		public bool cmdSet(LGData cmd) {
 			m_id = cmd.attrInt("id");
-			m_name = cmd.attrStr("name");
+			m_name = cmd.name();
 			m_path = cmd.attrStr("path");
 			m_cmd = cmd;
 			return true;
@@ -433,9 +433,9 @@ namespace SELSALIO.Modules.Session {
 		/// <param name="data">数据</param>
 		/// <returns>更新状态</returns>
 		public bool msgSet(int id, string name, string path, LGData data) {
-			m_msg = LGData.lgData(m_name);
-			m_msg.attrAdd("id", m_id);
-			m_msg.attrAdd("path", m_path);
+			m_msg = LGData.lgData(name);
+			m_msg.attrAdd("id", id);
+			m_msg.attrAdd("path", path);
 			if(data != null) {
 				for(int i = 0; i < data.nodeCount(); i++) {
 					m_msg.nodeAdd(data.node(i));
