@@ -68,10 +68,11 @@ public sealed class Peer : IDisposable
 		post("/stand-in/" + what, "<" + what + " user=\"" + user + "\" from=\"" + this.id + "\" " + what + "_id=\"" + id + "\"/>", m_hsh);
 	}
 
-	// a photo into the album of this peer's session user (the album script)
-	public static void addPhoto(string key, byte[] png)
+	// a photo into the album of this peer's session user (the album script): its id
+	public static int addPhoto(string key, byte[] png)
 	{
-		s_http.PostAsync("http://" + server + "/tools/adduserpic.php?AddUserpic&key=" + key + "&type=0", new ByteArrayContent(png)).Result.EnsureSuccessStatusCode();
+		HttpResponseMessage r = s_http.PostAsync("http://" + server + "/tools/adduserpic.php?AddUserpic&key=" + key + "&type=0", new ByteArrayContent(png)).Result.EnsureSuccessStatusCode();
+		return (int)XElement.Parse(r.Content.ReadAsStringAsync().Result).Element("photo").Attribute("id");
 	}
 
 	public static byte[] get(string path)

@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using SELSALIO.Common;
 using SELSALIO.Models;
 using SELSALIO.Modules;
 using SELSALIO.Modules.Navigator;
@@ -31,6 +32,15 @@ public class PhotoTests
 			Assert.True(h.runUntil(() => LGMUser.lgMe().m_photoList.Count == 1 && LGMUser.lgMe().m_photoCount == 1));
 			Assert.DoesNotContain(shown, me.proxy("/user/photo/list", "<users user=\"" + me.id + "\" about=\"" + me.id + "\"/>")
 				.Descendants("photo").Select(p => (int)p.Attribute("id")));
+
+			// the info of a photo deleted meanwhile (the album script) brings the server's error to whoever waits for it
+			string key = LGApplication.app().session().key();
+			int gone = Peer.addPhoto(key, picture.EncodeToPNG());
+			Peer.get("/tools/adduserpic.php?DelUserpic&images=" + gone + "&key=" + key);
+			long error = 0;
+			new LGObject().eventSign(LGMUserPhoto.lgPhoto(gone).eventInfoName(), e => error = e.m_error);
+			LGApplication.app().storage().userPhotoInfo(gone);
+			Assert.True(h.runUntil(() => error > 0));
 		}
 	}
 }

@@ -79,7 +79,7 @@ namespace SELSALIO.Modules.Storage
 			m_awards = new Hashtable();
 			m_gifts = new Hashtable();
 			m_photos = new Hashtable();
-			// m_userPhotos is not created here, which is why userPhoto(int) checks it for null.
+			m_userPhotos = new Hashtable();
 			m_finds = new Hashtable();
 			
 			//create queues
@@ -235,8 +235,7 @@ namespace SELSALIO.Modules.Storage
 		}		
 		
 		/// <summary>
-		/// m_userPhotos is never given a value in this class, so unless another member sets it,
-		/// this always returns null.
+		/// Photos cached by index in m_userPhotos, filled by onUserPhotoInfoEnd; null when absent.
 		/// </summary>
 		public LGMUserPhoto userPhoto(int index)
 		{
@@ -1220,8 +1219,7 @@ namespace SELSALIO.Modules.Storage
 		
 		/// <summary>
 		/// Reads the photo index back from the sent command. The error branch tests r.error() &gt;
-		/// 0 and calls u.eventInfoName() on whatever userPhoto(about) returned, which is null when
-		/// m_userPhotos was never filled.
+		/// 0 and sends the error on the photo of that number when userPhoto(about) has none cached.
 		/// </summary>
 		protected void onUserPhotoInfoEnd(LGEvent e)
 		{
@@ -1230,6 +1228,7 @@ namespace SELSALIO.Modules.Storage
 			int about = r.cmd().attrInt("photos.about");
 			LGMUserPhoto u = userPhoto(about);
 			if (r.error() > 0) {
+				if (u == null) u = LGMUserPhoto.lgPhoto(about);
 				eventSend(u.eventInfoName(), u, r.error());
 				return;
 			}
@@ -1239,6 +1238,7 @@ namespace SELSALIO.Modules.Storage
 			// from the cache lookup.
 			u = LGMUserPhoto.photoFromData(item);
 			u.m_user.photoAdd(u, false);
+			m_userPhotos[about] = u;
 			eventSend(u.eventInfoName(), u);
 		}
 		
@@ -1373,7 +1373,7 @@ namespace SELSALIO.Modules.Storage
 				{
 					int id = LGCommon.stringToInt(ids[i]);
 					LGMUserAward a = userAwardFind(id);
-					eventSend(a.eventInfoName(), a, e.m_error);
+					if (a != null) eventSend(a.eventInfoName(), a, e.m_error);
 				}
 				return;
 			}
@@ -1393,9 +1393,8 @@ namespace SELSALIO.Modules.Storage
 			{
 				int id = LGCommon.stringToInt(ids[i]);
 				LGMUserAward a = userAwardFind(id);
-				// Looked up in m_awards; an id never stored there yields null, and
-				// a.eventInfoName() is called on it.
-				eventSend(a.eventInfoName(), a, e.m_error);
+				// Looked up in m_awards; an id never stored there yields null and is skipped.
+				if (a != null) eventSend(a.eventInfoName(), a, LGMError.errorUnknown);
 			}
 		}
 		
@@ -1440,7 +1439,7 @@ namespace SELSALIO.Modules.Storage
 				{
 					int id = LGCommon.stringToInt(ids[i]);
 					LGMUserGift a = userGiftFind(id);
-					eventSend(a.eventInfoName(), a, e.m_error);
+					if (a != null) eventSend(a.eventInfoName(), a, e.m_error);
 				}
 				return;
 			}
@@ -1459,7 +1458,7 @@ namespace SELSALIO.Modules.Storage
 			{
 				int id = LGCommon.stringToInt(ids[i]);
 				LGMUserGift a = userGiftFind(id);
-				eventSend(a.eventInfoName(), a, e.m_error);
+				if (a != null) eventSend(a.eventInfoName(), a, LGMError.errorUnknown);
 			}
 		}
 		
@@ -1505,7 +1504,7 @@ namespace SELSALIO.Modules.Storage
 		/// <summary>
 		/// Catalogue gift info reply handler. Gifts the reply lists are created in m_presents if
 		/// absent and refreshed; ids asked for but missing from the reply still get an event,
-		/// carrying e.m_error, which is not above zero on this path.
+		/// carrying errorUnknown.
 		/// </summary>
 		public void onGiftInfoEnd(LGEvent e)
 		{
@@ -1516,6 +1515,7 @@ namespace SELSALIO.Modules.Storage
 				{
 					int id = LGCommon.stringToInt(ids[i]);
 					LGMGift g = giftFind(id);
+					if (g == null) g = LGMGift.gift(id);
 					eventSend(g.eventInfoName(), g, e.m_error);
 				}
 				return;
@@ -1531,8 +1531,7 @@ namespace SELSALIO.Modules.Storage
 				LGMGift g = giftFind(id);
 				if (g == null) {
 					g = LGMGift.gift(node.attrInt("id"));
-					// Keyed by g.m_id, while onGiftListEnd keys new gifts by g.m_index, so the two
-					// paths can store the same gift under different keys.
+					// Keyed by g.m_id, as onGiftListEnd keys new gifts too.
 					m_presents.Add(g.m_id, g);
 				}
 				g.m_avlFrom = node.attrInt("avl_from");
@@ -1553,10 +1552,11 @@ namespace SELSALIO.Modules.Storage
 			for (int i = 0; i < ids.Count; i++)
 			{
 				int id = LGCommon.stringToInt(ids[i]);
-				// Here the lookup is by id in m_presents; an id never stored there gives null, and
-				// g.eventInfoName() is called on it.
+				// Here the lookup is by id in m_presents; an id never stored there gets a new,
+				// uncached gift for the event.
 				LGMGift g = gift(id);
-				eventSend(g.eventInfoName(), g, e.m_error);
+				if (g == null) g = LGMGift.gift(id);
+				eventSend(g.eventInfoName(), g, LGMError.errorUnknown);
 			}
 		}
 		
@@ -1601,9 +1601,8 @@ namespace SELSALIO.Modules.Storage
 				{
 					g = LGMGift.gift();
 					g.m_id = gifts.attrInt("id");
-					// New gifts are stored under g.m_index although giftFind looks up by id; an
-					// entry placed here is found again by id only if the two values match.
-					m_presents.Add(g.m_index, g);
+					// New gifts are stored under g.m_id, the key giftFind looks up.
+					m_presents.Add(g.m_id, g);
 				}
 				list.Add(g);
 				// m_order records the position in this reply, so the list order survives when the
