@@ -157,6 +157,7 @@ public class LGVModalCamera : LGVModal
             for (int i = 0; i < newSize; ++i)
             {
                 Color[] c = webcamTexture.GetPixels(newOffsetW, newOffsetH + i, newSize, 1);
+                System.Array.Reverse(c);
                 tex.SetPixels(0, newSize - 1 - i, newSize, 1, c);
             }
         }
