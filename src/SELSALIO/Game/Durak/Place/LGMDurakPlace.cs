@@ -42,7 +42,7 @@ namespace SELSALIO.Game.Durak.Place {
 
     protected override sealed void onLoadRecoverData( LGData data, bool immediate ) {
       // Leaves the hand untouched when no recovery data is present.
-      if ( data == null || data.node("RecoverData") == null || data.node("RecoverData").node("gameInfo") == null ) {
+      if ( data == null || data.node("RecoverData") == null || data.node("RecoverData").node("gameInfo") == null || data.node("RecoverData").node("gameInfo").node("deckInfo") == null ) {
         return;
       }
       // The trump suit comes from the suit of the card named by the kozyr attribute.
