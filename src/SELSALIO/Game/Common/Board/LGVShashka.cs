@@ -9,8 +9,8 @@ namespace SELSALIO.Game.Common.Board {
             set { 
                 if (_m_model == value) { return; }
                 var oldVal = _m_model;
-                _m_model = value;
                 if (oldVal != null) { destroy(); }
+                _m_model = value;
                 if(_m_model != null) { 
                     _m_model.m_view = this;
                     create();
@@ -63,7 +63,7 @@ namespace SELSALIO.Game.Common.Board {
                 if(this.Equals(m_model.m_view)) {
                     m_model.m_view = null;
                 }
-                m_model = null;
+                _m_model = null;
             }
             // unlink itself from parent
             if(m_owner != null) {				
