@@ -22,8 +22,8 @@ namespace SELSALIO.Game.Common.Board {
             set { 
                 if (_m_model == value) { return; }
                 var oldVal = _m_model;
-                _m_model = value;
                 if (oldVal != null && m_game != null) { destroy(); }
+                _m_model = value;
                 if(_m_model != null) { 
                     _m_model.m_view = this;
                     create();
