@@ -211,7 +211,6 @@ namespace UnityEngine
 
             public static byte[] encode(int w, int h, Color[] px, bool alpha)
             {
-                int channels = alpha ? 4 : 3;
                 var raw = new MemoryStream();
                 using (var z = new ZLibStream(raw, CompressionLevel.Optimal, true))
                     for (int row = 0; row < h; row++)
