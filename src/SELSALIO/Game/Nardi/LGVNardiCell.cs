@@ -362,7 +362,7 @@ public class LGVNardiCell : LGVBoardCell
 
 		// Bear-off cells keep the plain half-size area; points get 6% extra height, and the corner
 		// points 1, 24, 12 and 13 get 50% extra width shifted away from the board edge.
-		if (((LGMNardiCell)m_model as LGMNardiCell).isBearOff()) return general;
+		if (((LGMNardiCell)m_model).isBearOff()) return general;
 
 		general.height		= area.height * 1.06f;
 		if (m_model.m_id == 1  || m_model.m_id == 24 )

@@ -28,7 +28,7 @@ public class LGVDurakPlace : LGVGamePlace
 
         // The hand is created in Start, so it stays null until then and the methods below must
         // check it.
-        m_hand = LGVCardHandFan.hand((LGMCardHand)m_durak.m_hand, (m_game as LGVGame) as LGVGame, this);
+        m_hand = LGVCardHandFan.hand((LGMCardHand)m_durak.m_hand, m_game as LGVGame, this);
 
         // Put first among siblings so the seat's other elements draw over the cards.
         m_hand.transform.SetAsFirstSibling();
@@ -95,7 +95,7 @@ public class LGVDurakPlace : LGVGamePlace
         {
             LGMCard cc = m_hand.m_model.cardFind(card);
             if(cc == null) return;
-            ((cc.m_view as LGVCard) as LGVCard).onMoveEnd = showCard1;
+            (cc.m_view as LGVCard).onMoveEnd = showCard1;
         }
     }
 

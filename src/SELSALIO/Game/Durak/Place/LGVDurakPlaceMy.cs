@@ -34,7 +34,7 @@ public class LGVDurakPlaceMy : LGVGamePlaceMy, ILGVDurakPlaceMy
     {
         m_durak = m_model as LGMDurakPlace;
 
-        m_hand = LGVCardHandActive.handA((LGMCardHand)m_durak.m_hand, (m_game as LGVGame) as LGVGame, this, "Player 0 Field");
+        m_hand = LGVCardHandActive.handA((LGMCardHand)m_durak.m_hand, m_game as LGVGame, this, "Player 0 Field");
         m_hand.m_swiping = true;
         m_hand.m_dragging = true;
 
@@ -207,7 +207,7 @@ logMsg("Update Avail 4");
         {
             LGMCard cc = m_hand.m_model.cardFind(card);
             if(cc == null) return;
-            ((cc.m_view as LGVCard) as LGVCard).onMoveEnd = showCard1;
+            (cc.m_view as LGVCard).onMoveEnd = showCard1;
         }
     }
 
