@@ -226,9 +226,9 @@ namespace SELSALIO.Game.Bura
 					return(null);
 				if (m_state < 2)
 					return(null);
-				// Only a client whose m_joinType is 1 answers a TimerAsk, and it sends one
+				// Only a client that joined as a player answers a TimerAsk, and it sends one
 				// TimerSet that covers every place.
-				if (m_joinType == 1) {
+				if (m_joinType == LGMTable.LGMTableJoinType.LGMTableJoinTypePlayer) {
 					LGData d = LGData.lgData("TimerSet");
 					foreach (LGMGamePlace place in m_model.m_places) {
 						LGData t = LGData.lgData("timer");
