@@ -5,6 +5,7 @@ using System;
 using System.Linq;
 using System.Xml.Linq;
 using Xunit;
+using SELSALIO.Game.Common.Gof;
 using SELSALIO.Game.Common.Modal;
 using SELSALIO.Game.Durak;
 using SELSALIO.Models;
@@ -67,7 +68,7 @@ public sealed class DurakTable : IDisposable
 	public void came(bool watch)
 	{
 		Assert.True(m_h.runUntil(() => (view = top().GetComponentInChildren<LGVDurak>()) != null && view.m_model != null
-			&& (watch ? adapter().m_joinType == 2 : view.m_model.placeMy() != null)));
+			&& (watch ? adapter().m_joinType == LGMGofTable.Watcher : view.m_model.placeMy() != null)));
 	}
 
 	/// <summary>The other sits down, wanting a game or not yet.</summary>

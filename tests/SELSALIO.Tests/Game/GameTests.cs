@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using SELSALIO.Game.Common.Card;
+using SELSALIO.Game.Common.Gof;
 using SELSALIO.Game.Common.Modal;
 using SELSALIO.Game.Common.Place;
 using SELSALIO.Game.Durak;
@@ -93,7 +94,7 @@ public class GameTests
 			Assert.True(h.runUntil(() => t.model().m_places.All(p => ((LGMDurakPlace)p).m_hand.cardCount() == 6)));
 			t.view.openGameMenu();
 			h.root.GetComponentInChildren<LGVGameMenu>().onButtonWatchTouch();
-			Assert.True(h.runUntil(() => t.adapter().m_joinType == 2 && t.model().placeMy() == null));
+			Assert.True(h.runUntil(() => t.adapter().m_joinType == LGMGofTable.Watcher && t.model().placeMy() == null));
 			XElement update = t.other.take().Single(p => t.verb(p) == "table_update");
 			Assert.Equal(new[] { "player_del", "watcher_add" }, update.Elements().Select(e => e.Name.LocalName));
 		}
