@@ -38,7 +38,7 @@ public class SessionTests
 	}
 
 	// J8: the app goes to the background in the lobby and comes back: the session sleeps, wakes with the server and
-	// binds a new socket, the lobby stays; issue 4: a pack split over two frames is read whole (a balance push); a
+	// binds a new socket, the lobby stays; a pack split over two frames is read whole (a balance push); a
 	// reply to an id the session never sent ends the session, and J6: the lost session shows the fatal screen, whose
 	// close returns to the entry
 	[Fact]
