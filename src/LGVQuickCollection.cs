@@ -609,14 +609,14 @@ public class LGVQuickCollection : LGVObject
             m_idSelectedTableForRoom[pt] = 0;
         }
 
-        int ptherId = t.m_id;
+        int tableId = t.m_id;
         if (m_idSelectedTableForRoom.ContainsKey(pt))
         {
-            m_idSelectedTableForRoom[pt] = ptherId;
+            m_idSelectedTableForRoom[pt] = tableId;
         }
         else
         {
-            m_idSelectedTableForRoom.Add(pt, ptherId);
+            m_idSelectedTableForRoom.Add(pt, tableId);
         }
     }
 	
