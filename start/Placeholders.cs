@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 using SELSALIO.Modules.Modal;
 using SELSALIO.Modules.Navigator;
@@ -168,16 +169,16 @@ namespace Start
 			byte[] il = method.GetMethodBody()?.GetILAsByteArray();
 			for (int i = 5; il != null && i + 4 < il.Length; i++)
 			{
-				MethodInfo call = il[i] == 0x28 || il[i] == 0x6F ? member(method, il, i) as MethodInfo : null;
+				MethodInfo call = il[i] == OpCodes.Call.Value || il[i] == OpCodes.Callvirt.Value ? member(method, il, i) as MethodInfo : null;
 				// an engine component the class gets from its own object (its grid's GridLayoutGroup)
-				if (call?.Name == "GetComponent" && call.IsGenericMethod && il[i - 1] == 0x02 && !method.IsStatic)
+				if (call?.Name == "GetComponent" && call.IsGenericMethod && il[i - 1] == OpCodes.Ldarg_0.Value && !method.IsStatic)
 					component(owner.gameObject, call.GetGenericArguments()[0]);
 				if (call == null || call.IsStatic || !(call.Name == "find" || call.Name.EndsWith("Find", StringComparison.Ordinal) || call.Name == "FindChild"))
 					continue;
 				Type kind = call.IsGenericMethod && call.GetGenericArguments()[0].Assembly != typeof(LGVObject).Assembly ? call.GetGenericArguments()[0] : null;
-				string name = call.GetParameters().Length == 0 ? kind?.Name : il[i - 5] == 0x72 ? text(method, il, i - 5) : null;
+				string name = call.GetParameters().Length == 0 ? kind?.Name : il[i - 5] == OpCodes.Ldstr.Value ? text(method, il, i - 5) : null;
 				string format = member(method, il, i - 5)?.Name != "Format" ? null
-					: Enumerable.Range(i - 32, 27).Where(j => j >= 0 && il[j] == 0x72).Select(j => text(method, il, j)).LastOrDefault(f => f != null && f.Contains("{0}"));
+					: Enumerable.Range(i - 32, 27).Where(j => j >= 0 && il[j] == OpCodes.Ldstr.Value).Select(j => text(method, il, j)).LastOrDefault(f => f != null && f.Contains("{0}"));
 				foreach (string n in format != null ? Enumerable.Range(0, Numbered).Select(k => string.Format(format, k)) : new[] { name })
 					if (n != null)
 						component((owner.Find(n) ?? Placeholders.child(owner, n).transform).gameObject, kind);
@@ -211,7 +212,7 @@ namespace Start
 			{
 				byte[] il = method.GetMethodBody()?.GetILAsByteArray();
 				for (int i = 1; il != null && i + 4 < il.Length; i++)
-					if (il[i] == 0x7D && il[i - 1] != 0x14 && member(method, il, i) == (MemberInfo)field)
+					if (il[i] == OpCodes.Stfld.Value && il[i - 1] != OpCodes.Ldnull.Value && member(method, il, i) == (MemberInfo)field)
 						return true;
 			}
 			return false;
@@ -290,7 +291,7 @@ namespace Start
 			{
 				byte[] il = method.GetMethodBody()?.GetILAsByteArray();
 				for (int i = 0; il != null && i + 4 < il.Length; i++)
-					if (il[i] == 0x7B && member(method, il, i) == (MemberInfo)field)
+					if (il[i] == OpCodes.Ldfld.Value && member(method, il, i) == (MemberInfo)field)
 					{
 						Type t = built(method, il, i, field) ?? (handed ? null : got(method, il, i + 5, i + 96));
 						if (t != null)
@@ -305,11 +306,11 @@ namespace Start
 		static Type built(MethodInfo method, byte[] il, int i, FieldInfo field)
 		{
 			for (int j = i + 5; j + 4 < il.Length && j < i + 24; j++)
-				if (il[j] == 0x28 && member(method, il, j) is MethodInfo b && b.IsStatic && b.DeclaringType.Assembly == field.DeclaringType.Assembly
+				if (il[j] == OpCodes.Call.Value && member(method, il, j) is MethodInfo b && b.IsStatic && b.DeclaringType.Assembly == field.DeclaringType.Assembly
 					&& b.GetParameters().Any(p => p.ParameterType.IsAssignableFrom(field.FieldType)))
 				{
 					Type made = got(b, b.GetMethodBody().GetILAsByteArray(), 0, int.MaxValue);
-					Type kind = j + 9 < il.Length && il[j + 5] == 0x75 ? member(method, il, j + 5) as Type : null;
+					Type kind = j + 9 < il.Length && il[j + 5] == OpCodes.Isinst.Value ? member(method, il, j + 5) as Type : null;
 					return kind != null && (made == null || made.IsAssignableFrom(kind)) ? kind : made;
 				}
 			return null;
@@ -320,8 +321,8 @@ namespace Start
 		{
 			for (int j = from; j + 4 < il.Length && j < to; j++)
 			{
-				MemberInfo next = il[j] == 0x75 || il[j] == 0x28 || il[j] == 0x6F ? member(method, il, j) : null;
-				Type t = il[j] == 0x75 ? next as Type : next is MethodInfo m && m.Name == "GetComponent" && m.IsGenericMethod ? m.GetGenericArguments()[0] : null;
+				MemberInfo next = il[j] == OpCodes.Isinst.Value || il[j] == OpCodes.Call.Value || il[j] == OpCodes.Callvirt.Value ? member(method, il, j) : null;
+				Type t = il[j] == OpCodes.Isinst.Value ? next as Type : next is MethodInfo m && m.Name == "GetComponent" && m.IsGenericMethod ? m.GetGenericArguments()[0] : null;
 				if (t != null && (t.IsInterface || typeof(Component).IsAssignableFrom(t)))
 					return t;
 			}
@@ -342,7 +343,7 @@ namespace Start
 			{
 				byte[] il = method.GetMethodBody()?.GetILAsByteArray();
 				for (int i = 0; il != null && i + 9 < il.Length; i++)
-					if (il[i] == 0x7B && member(method, il, i) == (MemberInfo)field && (il[i + 5] == 0x28 || il[i + 5] == 0x6F)
+					if (il[i] == OpCodes.Ldfld.Value && member(method, il, i) == (MemberInfo)field && (il[i + 5] == OpCodes.Call.Value || il[i + 5] == OpCodes.Callvirt.Value)
 						&& member(method, il, i + 5)?.Name == "Instantiate")
 						return true;
 			}
@@ -354,7 +355,7 @@ namespace Start
 		{
 			byte[] il = method.GetMethodBody()?.GetILAsByteArray();
 			for (int i = 0; il != null && i + 4 < il.Length; i++)
-				if ((il[i] == 0x28 || il[i] == 0x6F) && member(method, il, i)?.Name == name)
+				if ((il[i] == OpCodes.Call.Value || il[i] == OpCodes.Callvirt.Value) && member(method, il, i)?.Name == name)
 					return true;
 			return false;
 		}
