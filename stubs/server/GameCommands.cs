@@ -1,4 +1,4 @@
-// Plain stand-in for the game server: a game at a table of the card and board rooms (protocol.md §3.6). Entering
+// Plain stand-in for the game server: a game at a table of the card and board rooms. Entering
 // (client_ready, context), the seats (waiter_to_player, waiter_to_watcher, watcher_to_player, player_to_watcher), a
 // game's start (game_ready, then game_offer, game_accept, game_begin) and its end (game_end); these games are
 // distributed (their clients run the rules), so the server relays their packets to every client of the table, the

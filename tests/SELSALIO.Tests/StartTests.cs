@@ -4,7 +4,7 @@ using SELSALIO.Modules.Navigator;
 
 public class StartTests
 {
-	// J1: the start's objects bring the application up: splash, the session config from the server stand-in, then the
+	// the start's objects bring the application up: splash, the session config from the server stand-in, then the
 	// entry scene on top of the splash
 	[Fact]
 	public void StartShowsTheSplashThenTheEntrySceneOnceTheSessionConfigArrived()

@@ -1,4 +1,4 @@
-// J40, J41: the bank scene and the low-balance screens, through the start's bootstrap, the real session and bank,
+// the bank scene and the low-balance screens, through the start's bootstrap, the real session and bank,
 // against the server stand-in.
 using System;
 using System.Linq;

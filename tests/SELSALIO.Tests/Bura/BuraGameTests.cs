@@ -1,4 +1,4 @@
-// J25 and J27 for Bura: the program (start, session, scene, window, adapter, model, view) creates a table with its
+// Bura: the program (start, session, scene, window, adapter, model, view) creates a table with its
 // convention view and plays a game to its end against another user, a plain protocol client whose moves the test
 // takes from the program's own model (in a distributed game every client knows the whole deal).
 using System;
@@ -18,7 +18,7 @@ using SELSALIO.Game.Common.Modal;
 public class BuraGameTests
 {
 	[Fact]
-	public void J27_createATableWithAConventionAndPlayAGameToItsEnd()
+	public void createATableWithAConventionAndPlayAGameToItsEnd()
 	{
 		using (Harness h = new Harness("bura"))
 		{
@@ -63,9 +63,9 @@ public class BuraGameTests
 		}
 	}
 
-	// J27 on a field narrower than a card: the first card played is laid out on the field
+	// on a field narrower than a card: the first card played is laid out on the field
 	[Fact]
-	public void J27_aCardPlayedComesToAFieldNarrowerThanACard()
+	public void aCardPlayedComesToAFieldNarrowerThanACard()
 	{
 		using (Harness h = new Harness("bura"))
 		{

@@ -1,4 +1,4 @@
-// J24, J26, J30, J31: a game at a table, through the window the game scene creates and the real adapter, against the
+// a game at a table, through the window the game scene creates and the real adapter, against the
 // server stand-in; the other player is a plain protocol client (DurakTable).
 using System;
 using System.Collections.Generic;
@@ -62,11 +62,11 @@ public class GameTests
 			t.view.onButtonGreenTouch(null);
 	}
 
-	// J24: from the room's list the user comes to watch the table the other sits at: the game scene joins it and shows
+	// from the room's list the user comes to watch the table the other sits at: the game scene joins it and shows
 	// the game; the user sits down with the free seat's join button, in that seat, and the other sees it; both are dealt;
 	// from the game's menu the user gets up to watch, the other sees that too
 	[Fact]
-	public void J24_userWatchesSitsDownThenWatches()
+	public void userWatchesSitsDownThenWatches()
 	{
 		using (Harness h = new Harness())
 		using (DurakTable t = new DurakTable(h))
@@ -100,11 +100,11 @@ public class GameTests
 		}
 	}
 
-	// J26: two players play Durak from the deal to its end: the server relays every packet to both, the models come to
+	// two players play Durak from the deal to its end: the server relays every packet to both, the models come to
 	// the same end, the responsible one asks to finish with the results, the other agrees, the server ends the game with
 	// them and both see the loser pay the winner the bet
 	[Fact]
-	public void J26_durakPlayedToTheEnd()
+	public void durakPlayedToTheEnd()
 	{
 		using (Harness h = new Harness())
 		using (DurakTable t = new DurakTable(h, deck: 2))
@@ -149,12 +149,12 @@ public class GameTests
 		}
 	}
 
-	// J30: a game ends by a vote the other asks for or when the other leaves: the seat to move has its clock running
+	// a game ends by a vote the other asks for or when the other leaves: the seat to move has its clock running
 	// down a second a second, on its timer too; the other asks for a draw, the user's game agrees, the server closes
 	// the vote and ends the game, the results show a draw, both players by name, and stay when the next game is
 	// offered; the user plays again, the other leaves during the game and the user wins its bet
 	[Fact]
-	public void J30_voteAndLeaveEndTheGame()
+	public void voteAndLeaveEndTheGame()
 	{
 		using (Harness h = new Harness())
 		using (DurakTable t = new DurakTable(h))
@@ -192,11 +192,11 @@ public class GameTests
 		return shown == null ? new string[0] : shown.GetComponentsInChildren<LGVGameResultElement>().Where(e => e.CashWin.text.Length > 0).Select(e => e.Nick.text + " " + e.CashWin.text);
 	}
 
-	// J31: the table's chat: a line the other wrote before shows, by the other's name, when the user comes to watch and
+	// the table's chat: a line the other wrote before shows, by the other's name, when the user comes to watch and
 	// opens the chat; the user's line goes to the other and comes back to the user's chat; the other's next line shows
 	// at once
 	[Fact]
-	public void J31_tableChat()
+	public void tableChat()
 	{
 		using (Harness h = new Harness())
 		using (DurakTable t = new DurakTable(h))

@@ -1,4 +1,4 @@
-// J18-J23, J25: the lobby, rooms and tables, through the start's bootstrap, the real session and the scenes' own handlers,
+// the lobby, rooms and tables, through the start's bootstrap, the real session and the scenes' own handlers,
 // against the server stand-in; other users are plain protocol clients. The server lives through all tests, so a test
 // looks at its own tables and at counts relative to what the server said before.
 using System;
@@ -99,7 +99,7 @@ public class LobbyTests
 	}
 
 	[Fact]
-	public void J18_lobbyCountersFollowTheRooms()
+	public void lobbyCountersFollowTheRooms()
 	{
 		using (Harness h = new Harness())
 		using (PlainClient other = new PlainClient())
@@ -115,7 +115,7 @@ public class LobbyTests
 	}
 
 	[Fact]
-	public void J19_webLobbySumsACategoryAndOpensIt()
+	public void webLobbySumsACategoryAndOpensIt()
 	{
 		using (Harness h = new Harness("web"))
 		using (PlainClient other = new PlainClient())
@@ -137,7 +137,7 @@ public class LobbyTests
 	}
 
 	[Fact]
-	public void J20_roomShowsItsTablesAsOthersCreateAndLeaveThem()
+	public void roomShowsItsTablesAsOthersCreateAndLeaveThem()
 	{
 		using (Harness h = new Harness())
 		using (PlainClient first = new PlainClient())
@@ -164,7 +164,7 @@ public class LobbyTests
 
 	// the web project: the lobby's category, its room tile, the web room enters the room and lists its tables, live
 	[Fact]
-	public void J20_webRoomEntersTheRoomAndListsItsTables()
+	public void webRoomEntersTheRoomAndListsItsTables()
 	{
 		using (Harness h = new Harness("web"))
 		using (PlainClient other = new PlainClient())
@@ -186,10 +186,10 @@ public class LobbyTests
 		}
 	}
 
-	// J8 in the web room: the app goes to the background and comes back; the room asks for its tables again, and its
+	// the web room: the app goes to the background and comes back; the room asks for its tables again, and its
 	// wait screen goes once they come
 	[Fact]
-	public void J20_webRoomIsFreeAgainAfterTheBackground()
+	public void webRoomIsFreeAgainAfterTheBackground()
 	{
 		using (Harness h = new Harness("web"))
 		using (PlainClient other = new PlainClient())
@@ -212,7 +212,7 @@ public class LobbyTests
 	}
 
 	[Fact]
-	public void J21_roomPagesAndFiltersItsTables()
+	public void roomPagesAndFiltersItsTables()
 	{
 		using (Harness h = new Harness())
 		using (PlainClient other = new PlainClient())
@@ -237,7 +237,7 @@ public class LobbyTests
 	}
 
 	[Fact]
-	public void J22_tableInfoShowsRulesAndWatchersLive()
+	public void tableInfoShowsRulesAndWatchersLive()
 	{
 		using (Harness h = new Harness())
 		using (PlainClient owner = new PlainClient())
@@ -264,7 +264,7 @@ public class LobbyTests
 
 	// the table's owner changes its rules while its info is open: the info shows the new rules
 	[Fact]
-	public void J22_tableInfoFollowsChangedRules()
+	public void tableInfoFollowsChangedRules()
 	{
 		using (Harness h = new Harness())
 		using (PlainClient owner = new PlainClient())
@@ -284,7 +284,7 @@ public class LobbyTests
 	}
 
 	[Fact]
-	public void J23_privateTableWantsItsPassword()
+	public void privateTableWantsItsPassword()
 	{
 		using (Harness h = new Harness())
 		using (PlainClient owner = new PlainClient())
@@ -312,7 +312,7 @@ public class LobbyTests
 	}
 
 	[Fact]
-	public void J25_createTableOrWithLowBalanceTheBalanceScene()
+	public void createTableOrWithLowBalanceTheBalanceScene()
 	{
 		using (Harness h = new Harness())
 		using (PlainClient other = new PlainClient())

@@ -1,4 +1,4 @@
-// J24, J25 and J28 for Nardi: the program (start, session, scene, window, adapter, model, view with its board, dice and
+// Nardi: the program (start, session, scene, window, adapter, model, view with its board, dice and
 // opening roll window) creates a table with its convention view and plays a game from the opening roll to its end
 // against another user, a plain protocol client: it rolls with the server's numbers and moves a checker a step the
 // rules allow (the program's model knows them: every client of a distributed game runs the same rules).
@@ -22,7 +22,7 @@ using SELSALIO.Game.Nardi.Place;
 public class NardiGameTests
 {
 	[Fact]
-	public void J28_createATableWithAConventionAndPlayAGameFromTheOpeningRollToItsEnd()
+	public void createATableWithAConventionAndPlayAGameFromTheOpeningRollToItsEnd()
 	{
 		using (Harness h = new Harness("nardi"))
 		{
@@ -76,11 +76,11 @@ public class NardiGameTests
 		}
 	}
 
-	// J24 for Nardi: the user who made the table and plays gets up from the game's menu to watch: the game ends as left
+	// Nardi: the user who made the table and plays gets up from the game's menu to watch: the game ends as left
 	// and the user sees the results; the user sits again with the free seat's join button, in a seat view a seat, its
 	// own the player's, accepts the next game from the results and is dealt again
 	[Fact]
-	public void J24_userGetsUpAndSitsAgain()
+	public void userGetsUpAndSitsAgain()
 	{
 		using (Harness h = new Harness("nardi"))
 		{

@@ -38,8 +38,8 @@ public class LGSEnterTests
 		}
 	}
 
-	// register (J15) and the session moves on to the lobby; after logout the entry offers the stored account, which
-	// logs on again (J11)
+	// register and the session moves on to the lobby; after logout the entry offers the stored account, which
+	// logs on again
 	[Fact]
 	public void AfterRegisterAndLogoutTheLastAccountLogsOnAgain()
 	{

@@ -16,10 +16,10 @@ public class LogonTests
 		h.until<LGSEnter>();
 	}
 
-	// J15 modal: register through the entry scene's enter modal, and a taken login is refused with the error's text,
-	// the wait overlay gone and back free; J10: the login modal maps a wrong password to the error scene and logs on
-	// with the right one; J9: the logon scene leaves a too-short login be, maps a wrong password to the error scene
-	// with its text (J5) and logs on with the right one
+	// register through the entry scene's enter modal, and a taken login is refused with the error's text,
+	// the wait overlay gone and back free; the login modal maps a wrong password to the error scene and logs on
+	// with the right one; the logon scene leaves a too-short login be, maps a wrong password to the error scene
+	// with its text and logs on with the right one
 	[Fact]
 	public void RegisterAndLogOnWithLoginAndPassword()
 	{
@@ -88,7 +88,7 @@ public class LogonTests
 		}
 	}
 
-	// J12: a guest through the enter modal (no account stored yet), then the quick logon of this device, which the
+	// a guest through the enter modal (no account stored yet), then the quick logon of this device, which the
 	// terms switch lets through
 	[Fact]
 	public void GuestAndQuickLogon()
@@ -113,7 +113,7 @@ public class LogonTests
 		}
 	}
 
-	// J13: VK, then Facebook: the network's sign-in, the secret key for its token, the social logon; J14: the platform
+	// VK, then Facebook: the network's sign-in, the secret key for its token, the social logon; the platform
 	// account from the entry button (Google Play on this platform; the Game Center scene is the same code)
 	[Fact]
 	public void SocialAndPlatformLogon()
@@ -145,7 +145,7 @@ public class LogonTests
 		}
 	}
 
-	// J4: the test build (version 1.00 of the durak project, whose release is 3.03) is told to update
+	// the test build (version 1.00 of the durak project, whose release is 3.03) is told to update
 	[Fact]
 	public void AnOldVersionIsToldToUpdate()
 	{

@@ -6,7 +6,7 @@ public class RemindRulesTests
 {
 	static LGApplication app() { return LGApplication.app(); }
 
-	// J16: the reminder scene (from the logon scene) and the reminder modal send only a well-formed e-mail, say it
+	// the reminder scene (from the logon scene) and the reminder modal send only a well-formed e-mail, say it
 	// was sent, and go back after a while: to the logon scene, to the login modal
 	[Fact]
 	public void RemindPassword()
@@ -40,7 +40,7 @@ public class RemindRulesTests
 		}
 	}
 
-	// J17: the rules from the quick logon, the help from the same scene, the rules modal from the register modal and
+	// the rules from the quick logon, the help from the same scene, the rules modal from the register modal and
 	// back to it
 	[Fact]
 	public void RulesAndHelp()
@@ -62,7 +62,7 @@ public class RemindRulesTests
 		}
 	}
 
-	// J17: the Info button of the login, register and reminder modals, reached from the entry scene, shows the help,
+	// the Info button of the login, register and reminder modals, reached from the entry scene, shows the help,
 	// whose back closes it
 	[Fact]
 	public void HelpFromTheModals()

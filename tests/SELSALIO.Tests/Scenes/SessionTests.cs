@@ -37,9 +37,9 @@ public class SessionTests
 		return Encoding.UTF8.GetBytes(text + "\0");
 	}
 
-	// J8: the app goes to the background in the lobby and comes back: the session sleeps, wakes with the server and
+	// the app goes to the background in the lobby and comes back: the session sleeps, wakes with the server and
 	// binds a new socket, the lobby stays; a pack split over two frames is read whole (a balance push); a
-	// reply to an id the session never sent ends the session, and J6: the lost session shows the fatal screen, whose
+	// reply to an id the session never sent ends the session, and the lost session shows the fatal screen, whose
 	// close returns to the entry
 	[Fact]
 	public void SleepWakeFramingAndTheLostSession()

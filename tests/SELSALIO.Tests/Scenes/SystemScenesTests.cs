@@ -5,8 +5,8 @@ using Xunit;
 // The screens the navigator itself shows, and leaving the app, from the entry scene.
 public class SystemScenesTests
 {
-	// J2, J3: a scene the code names but the build lacks and the asset list does not offer is reported "not available";
-	// J7: back returns from it, back on the entry scene asks to exit; "no" stays, "yes" quits
+	// a scene the code names but the build lacks and the asset list does not offer is reported "not available";
+	// back returns from it, back on the entry scene asks to exit; "no" stays, "yes" quits
 	[Fact]
 	public void MissingSceneIsNotAvailableAndBackLeadsToTheExitDialog()
 	{
@@ -30,7 +30,7 @@ public class SystemScenesTests
 		}
 	}
 
-	// J1: the navigator's jumps: a pop to the scene on top keeps it; the session's location of the lobby, with a scene
+	// the navigator's jumps: a pop to the scene on top keeps it; the session's location of the lobby, with a scene
 	// above the lobby, brings the lobby back into view
 	[Fact]
 	public void PopToTheTopSceneAndLocationOfTheLobbyBelow()

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J29: the slot machine from the slot lobby through the game scene and the casino adapter, against the server stand-in.
+// the slot machine from the slot lobby through the game scene and the casino adapter, against the server stand-in.
 public class SlotsJobTests
 {
 	Harness h;

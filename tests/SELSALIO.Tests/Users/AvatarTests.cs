@@ -9,7 +9,7 @@ public class AvatarTests
 {
 	static readonly Color Red = new Color(1, 0, 0, 1);
 
-	// J34: the profile's take button, "select from album", the gallery plugin hands back a picture: it becomes the
+	// the profile's take button, "select from album", the gallery plugin hands back a picture: it becomes the
 	// avatar on the server (avatar 0, the user's own); rotate turns it a quarter and uploads it again; "take photo":
 	// take the first camera's frame, again after changing the camera, accept: the second camera's frame, cropped
 	// square, is the avatar

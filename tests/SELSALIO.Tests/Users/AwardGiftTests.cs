@@ -9,7 +9,7 @@ using SELSALIO.Modules.Navigator;
 
 public class AwardGiftTests
 {
-	// J37: awards given while the user plays raise the nav bar's award notification; the award button lists them (the
+	// awards given while the user plays raise the nav bar's award notification; the award button lists them (the
 	// notification goes) and each award's info names what it is
 	[Fact]
 	public void AwardsAreNotifiedAndListed()
@@ -35,7 +35,7 @@ public class AwardGiftTests
 		}
 	}
 
-	// J38: a gift raises the gift notification; the gift button lists the user's gifts, each with its sender by name
+	// a gift raises the gift notification; the gift button lists the user's gifts, each with its sender by name
 	// and the catalogue gift
 	[Fact]
 	public void GiftsAreNotifiedAndListedWithTheirSender()

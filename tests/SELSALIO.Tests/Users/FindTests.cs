@@ -7,7 +7,7 @@ using SELSALIO.Modules;
 
 public class FindTests
 {
-	// J36: the lobby's find tile opens the search; a part of the nick, then gender, country, then online only narrow
+	// the lobby's find tile opens the search; a part of the nick, then gender, country, then online only narrow
 	// the users found, shown by their nicks
 	[Fact]
 	public void UsersAreFoundByNickGenderCountryAndOnline()

@@ -9,7 +9,7 @@ using SELSALIO.Modules.Navigator;
 
 public class PhotoTests
 {
-	// J39: the profile's album button shows the user's photos (the first one shown); the option
+	// the profile's album button shows the user's photos (the first one shown); the option
 	// button's "delete" removes the shown photo from the album, on the server too
 	[Fact]
 	public void AlbumShowsThePhotosAndDeletesOne()

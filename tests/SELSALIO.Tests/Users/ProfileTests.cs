@@ -5,7 +5,7 @@ using SELSALIO.Modules;
 
 public class ProfileTests
 {
-	// J33: the own profile from the bar's profile button: a nick another user has is refused with the profile error, a
+	// the own profile from the bar's profile button: a nick another user has is refused with the profile error, a
 	// free one is saved; sound and auto-end-turn off and "remember me" off outlive a restart; logging out returns to
 	// the entry scene
 	[Fact]

@@ -8,7 +8,7 @@ using SELSALIO.Modules.Chat;
 
 public class UserInfoTests
 {
-	// J35, J32: another user's card (as a seat's avatar opens it) shows the user; "add friend", then "remove" and "add
+	// another user's card (as a seat's avatar opens it) shows the user; "add friend", then "remove" and "add
 	// enemy" change the relation the server keeps, and the other user's client hears each change; a text the other
 	// user sends raises the nav bar's mail notification
 	[Fact]
