@@ -1,4 +1,4 @@
-// J18-J23, J25: the lobby, rooms and tables, through the start's bootstrap, the real session and the scenes' own handlers,
+// the lobby, rooms and tables, through the start's bootstrap, the real session and the scenes' own handlers,
 // against the server stand-in; other users are plain protocol clients. The server lives through all tests, so a test
 // looks at its own tables and at counts relative to what the server said before.
 using System;
@@ -99,7 +99,7 @@ public class LobbyTests
 	}
 
 	[Fact]
-	public void J18_lobbyCountersFollowTheRooms()
+	public void lobbyCountersFollowTheRooms()
 	{
 		using (Harness h = new Harness())
 		using (PlainClient other = new PlainClient())
@@ -115,7 +115,7 @@ public class LobbyTests
 	}
 
 	[Fact]
-	public void J19_webLobbySumsACategoryAndOpensIt()
+	public void webLobbySumsACategoryAndOpensIt()
 	{
 		using (Harness h = new Harness("web"))
 		using (PlainClient other = new PlainClient())
@@ -137,7 +137,7 @@ public class LobbyTests
 	}
 
 	[Fact]
-	public void J20_roomShowsItsTablesAsOthersCreateAndLeaveThem()
+	public void roomShowsItsTablesAsOthersCreateAndLeaveThem()
 	{
 		using (Harness h = new Harness())
 		using (PlainClient first = new PlainClient())
@@ -164,7 +164,7 @@ public class LobbyTests
 
 	// the web project: the lobby's category, its room tile, the web room enters the room and lists its tables, live
 	[Fact]
-	public void J20_webRoomEntersTheRoomAndListsItsTables()
+	public void webRoomEntersTheRoomAndListsItsTables()
 	{
 		using (Harness h = new Harness("web"))
 		using (PlainClient other = new PlainClient())
@@ -186,8 +186,33 @@ public class LobbyTests
 		}
 	}
 
+	// the web room: the app goes to the background and comes back; the room asks for its tables again, and its
+	// wait screen goes once they come
 	[Fact]
-	public void J21_roomPagesAndFiltersItsTables()
+	public void webRoomIsFreeAgainAfterTheBackground()
+	{
+		using (Harness h = new Harness("web"))
+		using (PlainClient other = new PlainClient())
+		{
+			LGApplication app = logon(h);
+			int id = create(other, "durak2_dozavala", 2, 2500);
+			LGVCategoryCollectionCategoryCell category = null;
+			Assert.True(h.runUntil(() => (category = top().GetComponentsInChildren<LGVCategoryCollectionCategoryCell>().FirstOrDefault(c => c.m_category.m_name == "durak")) != null));
+			category.onButtonPress();
+			top().GetComponentsInChildren<LGVCategoryCollectionRoomCell>().First(r => r.m_room.path(".") == "durak2_dozavala.1").onButtonPress();
+			LGSRoomWeb room = Assert.IsType<LGSRoomWeb>(top());
+			LGVTableCollection tables = room.GetComponentInChildren<LGVTableCollection>();
+			Assert.True(h.runUntil(() => tables.m_tables.Any(t => t.m_id == id) && !app.modalmanager().isModalWaitShow()));
+			PlayerLoop.SendApplicationPause(true);
+			h.wait(0.6);
+			PlayerLoop.SendApplicationPause(false);
+			Assert.True(h.runUntil(() => !app.session().isPause() && app.session().isOpen() && !app.modalmanager().isModalWaitShow()));
+			Assert.Same(room, top());
+		}
+	}
+
+	[Fact]
+	public void roomPagesAndFiltersItsTables()
 	{
 		using (Harness h = new Harness())
 		using (PlainClient other = new PlainClient())
@@ -212,7 +237,7 @@ public class LobbyTests
 	}
 
 	[Fact]
-	public void J22_tableInfoShowsRulesAndWatchersLive()
+	public void tableInfoShowsRulesAndWatchersLive()
 	{
 		using (Harness h = new Harness())
 		using (PlainClient owner = new PlainClient())
@@ -237,8 +262,29 @@ public class LobbyTests
 		}
 	}
 
+	// the table's owner changes its rules while its info is open: the info shows the new rules
 	[Fact]
-	public void J23_privateTableWantsItsPassword()
+	public void tableInfoFollowsChangedRules()
+	{
+		using (Harness h = new Harness())
+		using (PlainClient owner = new PlainClient())
+		{
+			logon(h);
+			int id = create(owner, "durak2_teams_p", 4, 10000);
+			LGSRoomQuick room = enter(h, "durak2_teams_p.1");
+			LGVQuickCollection cells = room.GetComponentInChildren<LGVQuickCollection>();
+			Assert.True(h.runUntil(() => listed(room).Contains(id)));
+			cells.onCellTouch(cells.m_tables.First(t => t.m_id == id));
+			room.onTableInfoTouch();
+			LGSTableInfo info = Assert.IsType<LGSTableInfo>(top());
+			Assert.True(h.runUntil(() => info.m_isInTableInfo));
+			owner.command("/durak2_teams_p/1/" + id + "/apply_convention", new XElement("convention", new XAttribute("places", 2)));
+			Assert.True(h.runUntil(() => info.GetComponentsInChildren<LGVTableInfoCell>().Any(c => text(c, "Caption") == "durak.durak_full_info_places" && text(c, "Value") == "2")));
+		}
+	}
+
+	[Fact]
+	public void privateTableWantsItsPassword()
 	{
 		using (Harness h = new Harness())
 		using (PlainClient owner = new PlainClient())
@@ -266,7 +312,7 @@ public class LobbyTests
 	}
 
 	[Fact]
-	public void J25_createTableOrWithLowBalanceTheBalanceScene()
+	public void createTableOrWithLowBalanceTheBalanceScene()
 	{
 		using (Harness h = new Harness())
 		using (PlainClient other = new PlainClient())

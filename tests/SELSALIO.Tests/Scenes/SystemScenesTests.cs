@@ -5,8 +5,8 @@ using Xunit;
 // The screens the navigator itself shows, and leaving the app, from the entry scene.
 public class SystemScenesTests
 {
-	// J2, J3: a scene the code names but the build lacks and the asset list does not offer is reported "not available";
-	// J7: back returns from it, back on the entry scene asks to exit; "no" stays, "yes" quits
+	// a scene the code names but the build lacks and the asset list does not offer is reported "not available";
+	// back returns from it, back on the entry scene asks to exit; "no" stays, "yes" quits
 	[Fact]
 	public void MissingSceneIsNotAvailableAndBackLeadsToTheExitDialog()
 	{
@@ -27,6 +27,27 @@ public class SystemScenesTests
 			h.modal<LGVModalExit>().onYesPress();
 			Assert.True(PlayerLoop.quitRequested);
 			Assert.IsType<LGSEnter>(Screens.top());
+		}
+	}
+
+	// the navigator's jumps: a pop to the scene on top keeps it; the session's location of the lobby, with a scene
+	// above the lobby, brings the lobby back into view
+	[Fact]
+	public void PopToTheTopSceneAndLocationOfTheLobbyBelow()
+	{
+		using (Harness h = new Harness())
+		{
+			LGSEnter enter = h.until<LGSEnter>();
+			Screens.navigator().scenePopTo(new[] { "LGSEnter" });
+			Assert.Same(enter, h.until<LGSEnter>());
+			Assert.True(h.runUntil(() => LGApplication.app().session().isConfig()));
+			LGApplication.app().session().loginGuest();
+			LGSLobby lobby = h.until<LGSLobby>();
+			Screens.navigator().gotoScene("LGSRules");
+			h.until<LGSRules>();
+			Screens.navigator().location("/lobby");
+			Assert.Same(lobby, h.until<LGSLobby>());
+			Assert.True(lobby.gameObject.activeInHierarchy);
 		}
 	}
 }
