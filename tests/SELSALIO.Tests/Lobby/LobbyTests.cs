@@ -259,25 +259,7 @@ public class LobbyTests
 			Assert.Empty(watchers.GetComponentsInChildren<LGVUser>());
 			watcher.command("/lobby/table_join", new XElement("table", new XAttribute("id", id), new XAttribute("room", 1), new XAttribute("handle", "durak2_teams_p"), new XAttribute("watch", "yes")));
 			Assert.True(h.runUntil(() => watchers.GetComponentsInChildren<LGVUser>().Length == 1));
-		}
-	}
-
-	// the table's owner changes its rules while its info is open: the info shows the new rules
-	[Fact]
-	public void tableInfoFollowsChangedRules()
-	{
-		using (Harness h = new Harness())
-		using (PlainClient owner = new PlainClient())
-		{
-			logon(h);
-			int id = create(owner, "durak2_teams_p", 4, 10000);
-			LGSRoomQuick room = enter(h, "durak2_teams_p.1");
-			LGVQuickCollection cells = room.GetComponentInChildren<LGVQuickCollection>();
-			Assert.True(h.runUntil(() => listed(room).Contains(id)));
-			cells.onCellTouch(cells.m_tables.First(t => t.m_id == id));
-			room.onTableInfoTouch();
-			LGSTableInfo info = Assert.IsType<LGSTableInfo>(top());
-			Assert.True(h.runUntil(() => info.m_isInTableInfo));
+			// the owner changes the rules while the info is open: the info shows the new rules
 			owner.command("/durak2_teams_p/1/" + id + "/apply_convention", new XElement("convention", new XAttribute("places", 2)));
 			Assert.True(h.runUntil(() => info.GetComponentsInChildren<LGVTableInfoCell>().Any(c => text(c, "Caption") == "durak.durak_full_info_places" && text(c, "Value") == "2")));
 		}
