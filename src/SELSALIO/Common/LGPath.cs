@@ -63,9 +63,8 @@ namespace SELSALIO.Common
 		public bool stateAdd(String stateFrom, String stateTo)
 		{
 			String state = null;
-			// Only an existing source state can be remapped; an unknown source is rejected, never
-			// added here.
-			if(!m_statesLibrary.TryGetValue(stateFrom, out state))
+			// Each source state is mapped once; a source already mapped is rejected.
+			if(m_statesLibrary.TryGetValue(stateFrom, out state))
 				return false;
 			
 			m_statesLibrary[stateFrom] = stateTo;
