@@ -99,8 +99,8 @@ namespace SELSALIO.Game.Common.Card {
             LGVCard card = cardObj.GetComponent<LGVCard>();
             card.m_owner = parent;
             card.m_animationDuration = 0.7f;
-            card.disclosed = true;
             card.setInverted(false);
+            card.disclosed = true;
             return card;
         }
         /// <summary>
