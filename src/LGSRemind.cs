@@ -49,6 +49,12 @@ public class LGSRemind : LGVSceneBase {
 	protected void onEventRemind(LGEvent e)
 	{
 		logMsg("Smth hapened " + e.m_name);	
+		// On an error the screen stays, as on a false return from remind.
+		if (e.m_error > 0)
+		{
+			resultText.text = "Fail";
+			return;
+		}
 		resultText.text = localizable("enter.RemindResult", "Your password was sent to e-mail");
 		eventSign(eventCloseMe, onSchedule);
 		// One-shot close after 2500 ms; onSchedule then steps back a scene.

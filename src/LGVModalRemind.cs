@@ -52,6 +52,11 @@ public class LGVModalRemind : LGVModal
 	protected void onEventRemind(LGEvent e)
 	{
 		logMsg("Smth hapened " + e.m_name);
+		if (e.m_error > 0)
+		{
+			resultText.text = "Fail";
+			return;
+		}
 		resultText.text = localizable("enter.RemindResult", "Your password was sent to e-mail");
 
 		eventSign(eventCloseMe, onSchedule);

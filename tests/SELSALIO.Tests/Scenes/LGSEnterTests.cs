@@ -10,6 +10,18 @@ public class LGSEnterTests
 
 	static LGVSceneBase top() { return Screens.top(); }
 
+	// a new account registered from the entry scene, on to the lobby: its login
+	public static string register(Harness h, string name)
+	{
+		h.until<LGSEnter>().onRegisterButtonPress();
+		LGSRegister register = h.until<LGSRegister>();
+		register.Login.text = name + DateTime.Now.Ticks + "@mail.example";
+		register.Password.text = "secret";
+		register.onRegisterButtonPress();
+		h.until<LGSLobby>();
+		return register.Login.text;
+	}
+
 	// each button opens its logon scene; with no stored account the last-account way stays shut
 	[Fact]
 	public void EntryButtonsOpenTheLogonScenes()
@@ -45,12 +57,7 @@ public class LGSEnterTests
 	{
 		using (Harness h = new Harness())
 		{
-			h.until<LGSEnter>().onRegisterButtonPress();
-			LGSRegister register = h.until<LGSRegister>();
-			register.Login.text = "enter" + DateTime.Now.Ticks + "@mail.example";
-			register.Password.text = "secret";
-			register.onRegisterButtonPress();
-			h.until<LGSLobby>();
+			string login = register(h, "enter");
 
 			LGApplication.app().m_login = null;
 			LGApplication.app().session().logout();
@@ -61,7 +68,7 @@ public class LGSEnterTests
 			h.until<LGSLogonLast>().onLogonButtonPress();
 			h.until<LGSLobby>();
 			Assert.True(LGApplication.app().session().isLogon());
-			Assert.Equal(register.Login.text, LGApplication.app().m_login);
+			Assert.Equal(login, LGApplication.app().m_login);
 		}
 	}
 }

@@ -6,13 +6,16 @@ public class RemindRulesTests
 {
 	static LGApplication app() { return LGApplication.app(); }
 
-	// the reminder scene (from the logon scene) and the reminder modal send only a well-formed e-mail, say it
-	// was sent, and go back after a while: to the logon scene, to the login modal
+	// the reminder scene (from the logon scene) and the reminder modal send only a well-formed e-mail; one with
+	// no account fails and stays; an account's e-mail is said to be sent, and they go back after a while: to the
+	// logon scene, to the login modal
 	[Fact]
 	public void RemindPassword()
 	{
 		using (Harness h = new Harness())
 		{
+			string login = LGSEnterTests.register(h, "remind");
+			app().session().logout();
 			h.until<LGSEnter>().onLogonButtonPress();
 			LGSLogon logon = h.until<LGSLogon>();
 			logon.onRemindButtonPress();
@@ -20,9 +23,15 @@ public class RemindRulesTests
 			scene.emailText.text = "";
 			scene.onEmailValueChange("");
 			Assert.False(scene.remindButton.interactable);
-			scene.emailText.text = "remind@mail.example";
+			scene.emailText.text = "nobody@mail.example";
 			scene.onEmailValueChange(scene.emailText.text);
 			Assert.True(scene.remindButton.interactable);
+			scene.onRemindPress();
+			Assert.True(h.runUntil(() => scene.resultText.text == "Fail"));
+			h.wait(3);
+			Assert.Same(scene, h.until<LGSRemind>());
+			scene.emailText.text = login;
+			scene.onEmailValueChange(scene.emailText.text);
 			scene.onRemindPress();
 			Assert.True(h.runUntil(() => scene.resultText.text == "Your password was sent to e-mail"));
 			Assert.Same(logon, h.until<LGSLogon>(5));
@@ -31,7 +40,11 @@ public class RemindRulesTests
 			LGVModalRemind modal = h.modal<LGVModalRemind>();
 			modal.onEmailValueChange("");
 			Assert.False(modal.remindButton.interactable);
-			modal.emailText.text = "remind@mail.example";
+			modal.emailText.text = "nobody@mail.example";
+			modal.onEmailValueChange(modal.emailText.text);
+			modal.onRemindPress();
+			Assert.True(h.runUntil(() => modal.resultText.text == "Fail"));
+			modal.emailText.text = login;
 			modal.onEmailValueChange(modal.emailText.text);
 			modal.onRemindPress();
 			Assert.True(h.runUntil(() => modal.resultText.text == "Your password was sent to e-mail"));

@@ -1311,6 +1311,11 @@ namespace SELSALIO.Modules.Session {
         eventSend( eventRemind, this, e.m_error );
         return;
       }
+      if( http.responseData().isError() ) {
+        logMsg("remind password error = " + http.responseData().error());
+        eventSend( eventRemind, this, http.responseData().error() );
+        return;
+      }
       http.cancel();
       logMsg("remind password ok");
       eventSend( eventRemind, this, errorNone );
