@@ -20,10 +20,15 @@ public class SessionTests
 		return h.until<LGSLobby>();
 	}
 
+	static LGSocketPack sessionSocket()
+	{
+		return (LGSocketPack)typeof(LGSession).GetField("m_socket", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(app().session());
+	}
+
 	// frames as the socket hands them to the session's pack reader
 	static void receive(params byte[][] frames)
 	{
-		object socket = typeof(LGSession).GetField("m_socket", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(app().session());
+		LGSocketPack socket = sessionSocket();
 		MethodInfo onReceive = typeof(LGSocketPack).GetMethod("onReceive", BindingFlags.NonPublic | BindingFlags.Instance);
 		foreach (byte[] frame in frames)
 			onReceive.Invoke(socket, new object[] { frame });
@@ -65,6 +70,20 @@ public class SessionTests
 			h.until<LGSFatal>().onCloseTouch();
 			h.until<LGSEnter>();
 			Assert.False(app().session().isLogon());
+		}
+	}
+
+	// the application ends in the lobby: its session closes the socket to the server
+	[Fact]
+	public void TheEndClosesTheSocket()
+	{
+		using (Harness h = new Harness())
+		{
+			quickLogon(h);
+			LGSocketPack socket = sessionSocket();
+			Assert.True(socket.isConnect());
+			app().destroy();
+			Assert.False(socket.isConnect());
 		}
 	}
 }

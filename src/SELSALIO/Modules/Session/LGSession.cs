@@ -619,6 +619,9 @@ namespace SELSALIO.Modules.Session {
       stop();
       m_state = stateDestroy;
       close();
+      // close() returns at once past stateClose and tells no one; the socket and the requests are
+      // still released.
+      clean();
       base.onDestroy();
       logMsg("session destroy ok");
     }
