@@ -1985,7 +1985,7 @@ namespace SELSALIO.Modules.Session {
 
       string xorStr = LGCommon.xorEncode2(gcid, quick);
       for (int i = xorStr.Length - 4; i >= 4; i -= 4) {
-        xorStr.Insert(i, "-");
+        xorStr = xorStr.Insert(i, "-");
       }
 
       m_state = stateLoginGamecenterQuery;
