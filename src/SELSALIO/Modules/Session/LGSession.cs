@@ -227,6 +227,11 @@ namespace SELSALIO.Modules.Session {
     public static string eventTimeout = "/event/user/timeout";
 
     /// <summary>
+    /// Событие: global message
+    /// </summary>
+    public static string eventMessage = "/event/user/message";
+
+    /// <summary>
     /// Нету состояния
     /// </summary>
     public static int stateNone = 0;
@@ -3004,7 +3009,7 @@ namespace SELSALIO.Modules.Session {
 
       LGSessionRequest r = (LGSessionRequest)e.m_data;
 
-      eventSend( eventBlock, this, r.error() );
+      eventSend( eventMessage, this, r.error() );
       if (r.isError()) {
         close(errorUnknown);
         return;
