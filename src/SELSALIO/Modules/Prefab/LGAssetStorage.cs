@@ -256,7 +256,7 @@ namespace SELSALIO.Modules.Prefab
             while (!Caching.ready)
                 yield return null;
 
-            string path = "http://html5.bundle-host.example/Resources/bundle/Android/" + BundleURL;
+            string path = "https://html5.bundle-host.example/Resources/bundle/Android/" + BundleURL;
 
             using (WWW www = WWW.LoadFromCacheOrDownload (path, version))
             {
@@ -290,7 +290,7 @@ namespace SELSALIO.Modules.Prefab
             while (!Caching.ready)
                 yield return null;
 
-            string path = "http://html5.bundle-host.example/Resources/bundle/Android/" + BundleURL;
+            string path = "https://html5.bundle-host.example/Resources/bundle/Android/" + BundleURL;
 
             m_www = WWW.LoadFromCacheOrDownload (path, version);
             yield return m_www;
